@@ -1,0 +1,4 @@
+namespace Common
+{
+  public enum SystemIcon {None, Application, Asterisk, Error, Exclamation, Hand, Information, Question, Shield, Warning, WinLogo}
+}

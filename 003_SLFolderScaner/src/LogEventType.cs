@@ -1,0 +1,12 @@
+namespace SLFolderScaner
+{
+	/// <summary>
+	/// Тип типы событий журрнала
+	/// </summary>
+	public enum LogEventType
+	{
+		Information,
+		Warning,
+		Error
+	}
+}

@@ -1,0 +1,16 @@
+/*
+ * COM clock status values: Bad is 0, Better is 1 and Good is 2.
+ */
+using System.Runtime.InteropServices;
+
+
+namespace FDExtSrvdLib
+{
+	[TypeIdentifier("c03de31d-62ba-4114-ab08-06f493fb98ff", "FDExtSrvdLib.CClockStatusType")]
+	public enum CClockStatusType
+	{
+		ClockStatus_Bad = 0,
+		ClockStatus_Better = 1,
+		ClockStatus_Good = 2
+	}
+}

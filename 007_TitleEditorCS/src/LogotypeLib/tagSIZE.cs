@@ -1,0 +1,19 @@
+/*
+ * Two 32-bit ints laid out like the Win32 SIZE structure, used as the grid argument of the title
+ * interfaces.
+ */
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+
+namespace LogotypeLib
+{
+	[StructLayout(LayoutKind.Sequential, Pack=4)]
+	[TypeIdentifier("9deabbf8-2b80-4a5c-a5ac-e6819f36d0e8", "LogotypeLib.tagSIZE")]    
+	public struct tagSIZE    
+	{
+		public int cx;
+
+		public int cy;
+	}
+}

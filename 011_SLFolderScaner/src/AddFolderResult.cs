@@ -1,0 +1,10 @@
+namespace SLFolderScaner {
+
+    public enum AddFolderResult {
+        NewFolder,
+        ChildExist,
+        ParentExist,
+        AlreadyExist
+    }
+
+}

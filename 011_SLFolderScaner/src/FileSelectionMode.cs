@@ -1,0 +1,8 @@
+namespace SLFolderScaner {
+
+    public enum FileSelectionMode {
+        Folders,
+        Files
+    }
+
+}

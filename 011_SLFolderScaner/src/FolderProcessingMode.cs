@@ -1,0 +1,8 @@
+namespace SLFolderScaner {
+
+    public enum FolderProcessingMode {
+        Flat,
+        Deep
+    }
+
+}

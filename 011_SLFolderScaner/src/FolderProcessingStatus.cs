@@ -1,0 +1,10 @@
+namespace SLFolderScaner {
+
+    public enum FolderProcessingStatus {
+        Idle,
+        Scanning,
+        ProcessingFile,
+        Waiting
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace SLFolderScaner {
+
+    interface IFSEListListener {
+        void OnEntryRemoved(IFSEntry entry);
+    }
+
+}

@@ -1,0 +1,10 @@
+namespace SLFolderScaner {
+
+    public enum ProcessingState {
+        Inactive,
+        Activating,
+        Active,
+        Deactivating
+    }
+    
+}
