@@ -1,0 +1,22 @@
+#!/usr/bin/env bash
+# Builds everything (All.slnx) and runs every test project under tests/ with xunit's net48 console under Mono and Xvfb.
+# `bash run-tests.sh Name...` builds and runs only tests/Name.Tests.
+set -u
+cd "$(dirname "$0")"
+if [ $# -eq 0 ]; then
+  dotnet build All.slnx -c Release -nologo -clp:ErrorsOnly || exit 1
+  set -- $(ls -d tests/*.Tests | sed 's|tests/||; s|\.Tests$||')
+else
+  for n in "$@"; do dotnet build "tests/$n.Tests/$n.Tests.csproj" -c Release -nologo -clp:ErrorsOnly || exit 1; done
+fi
+packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+dlls=()
+for n in "$@"; do dlls+=("tests/$n.Tests/bin/Release/net48/$n.Tests.dll"); done
+log=$(mktemp)
+xvfb-run -a mono "$runner" "${dlls[@]}" -noappdomain -parallel none | tee "$log"
+rc=${PIPESTATUS[0]}
+awk '/Total: [0-9]+, Errors/ { gsub(",", ""); t += $3; e += $5; f += $7; s += $9 }
+     END { printf "%d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s }' "$log"
+rm -f "$log"
+exit $rc
