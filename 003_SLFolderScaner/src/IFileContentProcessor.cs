@@ -7,7 +7,8 @@ namespace SLFolderScaner
 	{
 		None,           // Ничего не писать
 		LogNormal,      // записывать только error.log, oper.log и norm.log
-		LogExtras       // записывать только error.log, oper.log и extras.log
+		LogExtras,      // записывать только error.log, oper.log и extras.log
+		ProcessingContextOnly
 	}
 	/// <summary>
 	/// Интерфейс класса который может анализрировать содержимое сосотояния файла и принимать решение година ли данный файл для анализа,

@@ -7,6 +7,7 @@ namespace SLFolderScaner
 	{
 		Information,
 		Warning,
-		Error
+		Error,
+		Activities
 	}
 }

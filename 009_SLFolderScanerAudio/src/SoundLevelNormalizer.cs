@@ -15,7 +15,7 @@ namespace SLFolderScaner.Audio
     /// *********************************************************************
     /// Обработчик обработчиков выравнивания уровней звука
     /// *********************************************************************
-    public class SoundLevelNormalizer : IFileContentProcessor, IFileContentProcessor2, IDisposable
+    public partial class SoundLevelNormalizer : IFileContentProcessor, IFileContentProcessor2, IDisposable
     {
         /// *********************************************************************
         /// Диапазон определения уровней звука в дБ

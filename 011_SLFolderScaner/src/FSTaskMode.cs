@@ -6,7 +6,8 @@ namespace SLFolderScaner {
     enum FSTaskMode : byte {
         Flat = 0,
         Deep = 1,
-        ForceFileProcessing = 2
+        ForceFileProcessing = 2,
+        FileProcessing = ForceFileProcessing
     }
 
 }

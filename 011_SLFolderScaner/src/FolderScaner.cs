@@ -775,6 +775,7 @@ namespace SLFolderScaner
                                 CurrentFileName = file.FullName;
 
                                 var info = new FileInfo(file.FullName);
+                                info.Refresh();
 
                                 // Each file waits FileProcessingTimeout before processing; a stop
                                 // during this wait exits at once, and the finally block still

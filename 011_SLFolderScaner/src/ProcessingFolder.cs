@@ -635,7 +635,7 @@ namespace SLFolderScaner
 
 			try
 			{
-				string slIniName = Path.ChangeExtension( fileName, "SLIni" );
+				string slIniName = System.IO.Path.ChangeExtension( fileName, "SLIni" );
 				using ( StreamWriter sw = new StreamWriter( slIniName ) )
 					sw.WriteLine( "VolumeDB=0" );
 			}
@@ -689,8 +689,7 @@ namespace SLFolderScaner
 
 				FolderSettings folderSettings = file.Owner.Settings;
 				// BS.1770 mode replaces the level with its own setting; any mode not listed falls
-				// back to FilePeak.
-				SoundLevelNormalizer.CurrentLevel = folderSettings.SoundLevel;
+				// back to FilePeak. The level is set after the mode, since the mode picks its slot.
 				switch ( folderSettings.SoundNormalizationMode )
 				{
 					case SoundNormalizationMode.PeakLevel:
@@ -698,6 +697,9 @@ namespace SLFolderScaner
 						break;
 					case SoundNormalizationMode.TrackPeakLevel:
 						SoundLevelNormalizer.Mode = NormalizationMode.FileTrackPeak;
+						break;
+					case SoundNormalizationMode.Rms:
+						SoundLevelNormalizer.Mode = NormalizationMode.Rms;
 						break;
 					case SoundNormalizationMode.ITU_BS_1770:
 						SoundLevelNormalizer.Mode = NormalizationMode.ITU_BS_1770;
@@ -707,6 +709,8 @@ namespace SLFolderScaner
 						SoundLevelNormalizer.Mode = NormalizationMode.FilePeak;
 						break;
 				}
+				if ( SoundLevelNormalizer.Mode != NormalizationMode.ITU_BS_1770 )
+					SoundLevelNormalizer.CurrentLevel = folderSettings.SoundLevel;
 
 				// Null tells the normalizer there is no data rate limit.
 				if ( folderSettings.LimitDataRate )

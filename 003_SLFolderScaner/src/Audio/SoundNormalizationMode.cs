@@ -4,6 +4,10 @@ namespace SLFolderScaner.Audio
 	{
 		Max,
 		Rms,
-		BS1770_23
+		BS1770_23,
+		TrackPeakLevel,
+		PeakLevel = Max,
+		ITU_BS_1770 = BS1770_23,
+		BS1770 = BS1770_23
 	}
 }
