@@ -379,7 +379,10 @@ namespace SLSlideShow2AVI
                     {
                         WriteNextVideo((int)(Math.Round(dPicDur - TotalWrittenFrames)), null);
                         if (NeedToAbort)
+                        {
+                            Exit(true);
                             return;
+                        }
                     }
                     InData.FramesCount += dPicDur;
                 }
@@ -448,7 +451,10 @@ namespace SLSlideShow2AVI
                             sLastOp="WriteNextVideo";
                             WriteNextVideo((int)(Math.Round(dPicDur)), tChunk);
                             if (NeedToAbort)
+                            {
+                                Exit(true);
                                 return;
+                            }
                             InData.FramesCount += dPicDur;
                         }
                     }
@@ -475,7 +481,7 @@ namespace SLSlideShow2AVI
                 }
             }
             InData.FreeBuf();
-            Exit(false);
+            Exit(NeedToAbort);
         }
 
         private static void ShowForm()
