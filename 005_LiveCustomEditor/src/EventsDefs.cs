@@ -1,5 +1,6 @@
 using System;
 using ExtendedInterface.Localization;
+using LiveSettingsControl;
 
 namespace LiveCustomEditor
 {

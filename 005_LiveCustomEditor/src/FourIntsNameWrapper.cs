@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ExtendedInterface.Windows.Forms.ProprtyGridCustomizer;
+using LiveSettingsControl;
 
 namespace LiveCustomEditor
 {
@@ -11,6 +12,11 @@ namespace LiveCustomEditor
         public FourIntsNameWrapper(FourInts fi)
             : base(fi)
         {
+        }
+
+        public new FourInts Unwrap
+        {
+            get { return (FourInts)base.Unwrap; }
         }
     }
 

@@ -15,6 +15,7 @@ using System.Threading;
 using LiveCustomEditor.Properties;
 using System.Xml.XPath;
 using LogotypeLib;
+using LiveSettingsControl;
 
 
 namespace LiveCustomEditor
@@ -121,7 +122,7 @@ namespace LiveCustomEditor
                         string classQuery = "liveboards/board[@name='" + BoardTypeString + "']/src/name/culture[@name='";
                         string culture = System.Threading.Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName;
                         XmlNodeList sourceNodes = BoardsConfig.SelectNodes(classQuery + culture + "']");
-                        if (sourceNodes == null)
+                        if (sourceNodes == null || sourceNodes.Count == 0)
                             sourceNodes = BoardsConfig.SelectNodes(classQuery + "en']");
                         ArrayList srcs = new ArrayList();
                         foreach (XmlNode src in sourceNodes)
@@ -293,7 +294,7 @@ namespace LiveCustomEditor
             {
                 if (boardsConfig == null)
                 {
-                    string exDir = Assembly.GetEntryAssembly().Location.Substring(0, Assembly.GetEntryAssembly().Location.LastIndexOf("\\")) + "\\";
+                    string exDir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
                     string localFileName = Path.Combine(exDir, liveBoardsConfigName);
                     boardsConfig = new XmlDocument();
                     if (File.Exists(localFileName))
@@ -933,7 +934,7 @@ namespace LiveCustomEditor
 
             if (this.AudioLine != 0)
             {
-                writer.WriteLine("AudioLine = {0}", AudioLine);
+                writer.WriteLine("AudioLine = {0}", AudioLine + 1);
             }
 
             writer.WriteLine("TransitionTime = {0}", TransitionTime);
@@ -992,7 +993,7 @@ namespace LiveCustomEditor
                 }
                 catch (Exception exc)
                 {
-                    errResult.AppendFormat(Resources.LineErrorFormat, exc.Message, currentLine, line.Trim());
+                    errResult.AppendFormat(Resources.LineErrorFormat, currentLine, exc.Message, line.Trim());
                     errResult.AppendLine();
                 }
                 currentLine++;

@@ -15,6 +15,8 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.IO;
 using PritaRo;
+using TitleProperties = PritaRo.TitleProperties;
+using LiveSettingsControl;
 using ExtendedInterface;
 using ExtendedInterface.PerfCounters;
 using ExtendedInterface.Multimedia;
@@ -467,8 +469,8 @@ namespace LiveCustomEditor
 			InitializeComponent();
 
 			// Wired after InitializeComponent, which creates drawingCtrl1.
-			drawingCtrl1.RegionChangedEvent += new RegionChangedHandler( OnRegionChanged );
-			drawingCtrl1.NewRectangleEvent += new NewRectangleHandler( this.OnNewRectangle );
+			drawingCtrl1.RegionChangedEvent += new LiveSettingsControl.RegionChangedHandler( OnRegionChanged );
+			drawingCtrl1.NewRectangleEvent += new LiveSettingsControl.NewRectangleHandler( this.OnNewRectangle );
 			timer = new ExtendedInterface.Multimedia.Timer();
 			timer.Mode = TimerMode.Periodic;
 			// The initial 0.04 s frame time and 40 ms period match the default 25 fps set below.
@@ -832,7 +834,7 @@ namespace LiveCustomEditor
 			this.groupBox3 = new System.Windows.Forms.GroupBox();
 			this.propGrid = new System.Windows.Forms.PropertyGrid();
 			this.DrawingControlPanel = new System.Windows.Forms.Panel();
-			this.drawingCtrl1 = new LiveCustomEditor.DrawingCtrl();
+			this.drawingCtrl1 = new LiveSettingsControl.DrawingCtrl();
 			this.slider = new System.Windows.Forms.TrackBar();
 			this.tbCurrentFrameView = new System.Windows.Forms.TextBox();
 			this.tbDurationView = new System.Windows.Forms.TextBox();

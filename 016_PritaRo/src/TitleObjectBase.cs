@@ -13,7 +13,7 @@ using ExtendedInterface.Localization;
 
 namespace PritaRo
 {
-    public abstract class TitleObjectBase : TitleRegionsCollection, IDisposable
+    public abstract partial class TitleObjectBase : TitleRegionsCollection, IDisposable
     {
         public const double NANOSECONDS = 1000000000.0;
         public const double UNITS = 10000000.0;
@@ -126,7 +126,7 @@ namespace PritaRo
         }
 
         [Browsable(false)]
-        public virtual int ChiefElement
+        public virtual int ChiefElementIndex
         {
             get
             {
@@ -138,7 +138,7 @@ namespace PritaRo
                     throw new SLArgumentOutOfRangeException(this.TitleLog, Name, value, "Invalid range of chief element.");
 
                 _chiefElement = value;
-                int index = ChiefElement - 1;
+                int index = ChiefElementIndex - 1;
                 for (int i = 0; i < Items.Count; i++)
                 {
                     try
@@ -157,7 +157,7 @@ namespace PritaRo
         {
             get
             {
-                return ChiefElement > 0 && ChiefElement <= Items.Count;
+                return ChiefElementIndex > 0 && ChiefElementIndex <= Items.Count;
             }
         }
 
@@ -189,7 +189,7 @@ namespace PritaRo
         {
             ResetNames();
             int res = base.Add(item);
-            ChiefElement = _chiefElement;
+            ChiefElementIndex = _chiefElement;
             return res;
         }
 
@@ -211,7 +211,7 @@ namespace PritaRo
 
             ResetNames();
 
-            ChiefElement = CE + 1;
+            ChiefElementIndex = CE + 1;
         }
 
         public override void Insert(int index, TitleRegionBase item)
@@ -223,14 +223,14 @@ namespace PritaRo
 
             if (CE >= index)
                 CE++;
-            ChiefElement = CE + 1;
+            ChiefElementIndex = CE + 1;
         }
 
         public override int AddRange(TitleRegionBase[] x)
         {
             int res = base.AddRange(x);
             ResetNames();
-            ChiefElement = _chiefElement;
+            ChiefElementIndex = _chiefElement;
             return res;
         }
 
@@ -238,7 +238,7 @@ namespace PritaRo
         {
             int res = base.AddRange(x);
             ResetNames();
-            ChiefElement = _chiefElement;
+            ChiefElementIndex = _chiefElement;
             return res;
         }
 
@@ -322,7 +322,7 @@ namespace PritaRo
                 if (string.Compare(Path.GetExtension(task).Trim(new char[] { '.' }), GetTaskExtensionBase(), true) == 0)
                     return null;
 
-                return Items[ChiefElement - 1];
+                return Items[ChiefElementIndex - 1];
             }
 
             return null;
@@ -593,7 +593,7 @@ namespace PritaRo
             }
 
             if (!taskOnly)
-                ChiefElement = chief > count ? 0 : chief;
+                ChiefElementIndex = chief > count ? 0 : chief;
             
             if (taskOnly)
             {
@@ -679,7 +679,7 @@ namespace PritaRo
                         }
 
                         int index = Items.IndexOf(item);
-                        if (index != -1 && index == ChiefElement - 1)
+                        if (index != -1 && index == ChiefElementIndex - 1)
                             ISChift = true;
 
                         item.CheckTask(reader, getInfo, out RegionState, out curHrRes, out curErrorMsg, out curEndTime);
@@ -695,7 +695,7 @@ namespace PritaRo
                         curErrorMsg = exGenerall.Message;
                     }
 
-					if (ChiefElement > 0)
+					if (ChiefElementIndex > 0)
 					{
 						chanFound = true;
 						if (ISChift)
@@ -944,9 +944,9 @@ namespace PritaRo
             
             if (ChiefPresent)
             {
-                TitleRegionBase region = Items[ChiefElement - 1];
+                TitleRegionBase region = Items[ChiefElementIndex - 1];
                 if (region != null)
-                    res += region.IRunTime.GetFileMask();
+                    res += "|" + region.IRunTime.GetFileMask();
 
             }
 
@@ -1033,7 +1033,7 @@ namespace PritaRo
                 throw new SLXmlException(this.TitleLog, strCountXMLAttrMessage, null, reader.LineNumber, reader.LinePosition);
             }
 
-            ChiefElement = chief > count ? 0 : chief;
+            ChiefElementIndex = chief > count ? 0 : chief;
             
             // try to set filename, if not already done
             string taskPropName = TitleProperties.TitlePropertySpecFileName.DestinationFileName;
@@ -1165,7 +1165,7 @@ namespace PritaRo
                 if (tb != null)
                 {
                     xmlWr.WriteAttributeString(strVisibleXMLAttr, XmlConvert.ToString(tb.Visible));
-                    xmlWr.WriteAttributeString(strChiefElementXMLAttr, XmlConvert.ToString(tb.ChiefElement));
+                    xmlWr.WriteAttributeString(strChiefElementXMLAttr, XmlConvert.ToString(tb.ChiefElementIndex));
                 }
             }
             if (name != null && name != string.Empty)

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using PritaRo.TitleProperties;
 
 using SLTOOLKITLib;
+using SLTitleHelperLib;
 using SLLogDllLib;
 using System.Globalization;
 using ExtendedInterface.Localization;
@@ -760,7 +761,7 @@ namespace PritaRo
 
     }
 	#region Project Base Class
-	public abstract class TitleProjectBase : TitleObjectsCollection, IDisposable
+	public abstract partial class TitleProjectBase : TitleObjectsCollection, IDisposable
 	{
         private const string strRootNode = "TitleProject";
         public const string strCountXMLAttr = "count";
@@ -772,7 +773,7 @@ namespace PritaRo
         /// </summary>
         protected bool disposed;
 
-	    private EStandard standart;
+	    private ExtendedInterface.TV.EStandard standart;
 
 		// Maximum of the object ZOrderBase
 		private int _lastZOrderBase;
@@ -897,7 +898,7 @@ namespace PritaRo
 		}
 
 		[Browsable( false )]
-		public virtual EStandard Standard 
+		public virtual ExtendedInterface.TV.EStandard Standard 
 		{
 			get
 			{
@@ -908,19 +909,19 @@ namespace PritaRo
 				standart = value;
 				switch( standart )
 				{
-					case EStandard.PAL720x576:
+					case ExtendedInterface.TV.EStandard.PAL720x576:
 						ScreenSize = new Size( 720, 576 );
 						FrameRate = 25;
 						break;
-					case EStandard.NTSC720x480:
+					case ExtendedInterface.TV.EStandard.NTSC720x480:
 						ScreenSize = new Size( 720, 480 );
 						FrameRate = 29.97;
 						break;
-					case EStandard.PALHALF352x576:
+					case ExtendedInterface.TV.EStandard.PALHALF352x576:
 						ScreenSize = new Size( 352, 576 );
 						FrameRate = 25;
 						break;
-					case EStandard.NTSCHALF352x480:
+					case ExtendedInterface.TV.EStandard.NTSCHALF352x480:
 						ScreenSize = new Size( 352, 480 );
 						FrameRate = 29.97;
 						break;
@@ -954,7 +955,7 @@ namespace PritaRo
 
 		protected virtual void ResetZOrderBase()
 		{
-			_lastZOrderBase = 0;
+			_lastZOrderBase = ZOrderBase;
 		}
 
         // Step between automatically assigned zOrderBase values
@@ -976,11 +977,11 @@ namespace PritaRo
 		public virtual int GetZOrderBaseAuto()
 		{
 			while( !CheckUniqueZOrder( _lastZOrderBase ) )
-				_lastZOrderBase += MaxZOrderDif;
+				_lastZOrderBase += ZOrderIncrement;
 			
 			int newZOrder = _lastZOrderBase;
 
-			_lastZOrderBase += MaxZOrderDif;
+			_lastZOrderBase += ZOrderIncrement;
 
 			return newZOrder;
 		}
@@ -1105,23 +1106,23 @@ namespace PritaRo
 				Size		projectSize = (Size)sizeConverter.ConvertFromInvariantString( reader[ strSizeXMLAttr ] );
 				if( projectSize.Width == 720 && projectSize.Height == 576 )
 				{
-					Standard = EStandard.PAL720x576;
+					Standard = ExtendedInterface.TV.EStandard.PAL720x576;
 				}
 				else if( projectSize.Width == 720 && projectSize.Height == 480 )
 				{
-					Standard = EStandard.NTSC720x480;
+					Standard = ExtendedInterface.TV.EStandard.NTSC720x480;
 				}
 				else if( projectSize.Width == 352 && projectSize.Height == 576 )
 				{
-					Standard = EStandard.PALHALF352x576;
+					Standard = ExtendedInterface.TV.EStandard.PALHALF352x576;
 				}
 				else if( projectSize.Width == 352 && projectSize.Height == 480 )
 				{
-					Standard = EStandard.NTSCHALF352x480;
+					Standard = ExtendedInterface.TV.EStandard.NTSCHALF352x480;
 				}
 				else
 				{
-					Standard = EStandard.Unknown;
+					Standard = ExtendedInterface.TV.EStandard.Custom;
 					ScreenSize = projectSize;
 					FrameRate = 25;
 				}
@@ -1267,7 +1268,7 @@ namespace PritaRo
 		}
 
         public TitleLog TitleLog { get { return _titleLog; } }
-        public void SetLogObjectInternal(object iUnknown)
+        public void SetLogginObjectInternal(object iUnknown)
         {
             TitleLog.SetLogObject(iUnknown, Name);
 
@@ -1295,7 +1296,7 @@ namespace PritaRo
  	}
     #endregion
 
-    public class TitleLog
+    public partial class TitleLog
     {
         protected ISLLSLogging   _iSLLogging;
 
@@ -1331,7 +1332,7 @@ namespace PritaRo
         {
             if (_iSLLogging != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject( _iSLLogging );
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_iSLLogging)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_iSLLogging);
                 _iSLLogging = null;
             }
         }

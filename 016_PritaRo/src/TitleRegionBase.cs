@@ -18,7 +18,7 @@ using SLLogDllLib;
 namespace PritaRo
 {
 
-    public class TitleRegionBase : ISLTMTitleCallback, ISLTMTitleCallbackStatus, IDisposable
+    public partial class TitleRegionBase : ISLTMTitleCallback, ISLTMTitleCallbackStatus, IDisposable
     {
         #region Static
 
@@ -76,7 +76,7 @@ namespace PritaRo
                 return _iCommonAlpha;
             }
         }
-        public PropertyBag Properties
+        public PropertyBag PropertyBag
         {
             get { return _properties; }
         }
@@ -224,7 +224,7 @@ namespace PritaRo
                         if (reader.Name == string.Empty)
                             continue;
 
-                        int prop_i = Properties.Properties.IndexOf(XmlConvert.DecodeName(reader.Name));
+                        int prop_i = PropertyBag.Properties.IndexOf(XmlConvert.DecodeName(reader.Name));
                         if (prop_i == -1)
                         {
                             string strErr = LocalizationManager.Inst.FormatP(typeof(TitleRegionBase), this.Design.name, "NameNotPresent", XmlConvert.DecodeName(reader.Name), this.Design.name);
@@ -232,7 +232,7 @@ namespace PritaRo
                         }
 
                         TitleProperties.TitlePropertySpec spec;
-                        spec = (TitleProperties.TitlePropertySpec)Properties.Properties[prop_i];
+                        spec = (TitleProperties.TitlePropertySpec)PropertyBag.Properties[prop_i];
                         spec.Deserialize(reader);
                     }
                     catch (ProcessedException)
@@ -363,7 +363,7 @@ namespace PritaRo
                 _iCommonAlpha = null;
                 if (_titleComObject != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_titleComObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
                 }
                 _titleComObject = null;
             }
@@ -381,12 +381,12 @@ namespace PritaRo
 
             try
             {
-                _titleComObject = Activator.CreateInstance(Type.GetTypeFromCLSID(_titleClsid, true));
+                _titleComObject = ComRegistry.ClassRegistry.CreateInstance(_titleClsid);
 
                 if (!(_titleComObject is ISLTMTitleDesign))
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
-                    _titleComObject = Activator.CreateInstance(Type.GetTypeFromCLSID(TitleProjectBase.CLSID_ExternalWrapper));
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_titleComObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
+                    _titleComObject = ComRegistry.ClassRegistry.CreateInstance(TitleProjectBase.CLSID_ExternalWrapper);
 
                     ISLTMTitleWrapper wrapper = (ISLTMTitleWrapper)_titleComObject;
 
@@ -417,7 +417,7 @@ namespace PritaRo
                 ISLTMTitleLog logObj = _titleComObject as ISLTMTitleLog;
                 if (logObj != null)
                 {
-                    logObj.SetLogingObject(TitleLog.ISLLogging);
+                    logObj.SetLogObject(TitleLog.ISLLogging);
                                 
                 }
             }
@@ -428,7 +428,7 @@ namespace PritaRo
                 _iCommonAlpha = null;
                 if (_titleComObject != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_titleComObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
                 }
                 _titleComObject = null;
 
@@ -441,7 +441,7 @@ namespace PritaRo
                 _iCommonAlpha = null;
                 if (_titleComObject != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_titleComObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_titleComObject);
                 }
                 _titleComObject = null;
 
@@ -479,7 +479,7 @@ namespace PritaRo
             xmlWr.WriteAttributeString(strVisibleXMLAttr, XmlConvert.ToString(Visible));
             xmlWr.WriteAttributeString(strNameXMLAttr, Name);
 
-            foreach(TitleProperties.TitlePropertySpec spec in Properties.Properties)
+            foreach(TitleProperties.TitlePropertySpec spec in PropertyBag.Properties)
             {
                 if (spec.ReadOnly == false)
                     spec.Serialize(xmlWr, saveTaskOnly);
@@ -874,7 +874,7 @@ namespace PritaRo
             ISLTMTitleLog logObj = IRunTime as ISLTMTitleLog;
             if (logObj != null)
             {
-                logObj.SetLogingObject(TitleLog.ISLLogging);
+                logObj.SetLogObject(TitleLog.ISLLogging);
                                 
             }
         }
@@ -944,8 +944,15 @@ namespace PritaRo
             return InternalShow(ex, name, type, 2);
         }
 
+        /// <summary>Set by the host (ISLTMWarnings): no box is shown; a warning answers IgnoreWarning, an error refuses.</summary>
+        public static bool Suppress;
+        public static bool IgnoreWarning;
+
         protected static DialogResult InternalShow(Exception ex, string name, MessageType type, int stackLevel)
         {
+            if (Suppress)
+                return type == MessageType.Error ? DialogResult.OK : (IgnoreWarning ? DialogResult.Yes : DialogResult.No);
+
             string captionIDString = LocalizationManager.Inst.Format(typeof(WarningBox), "PropertyLoadErrorCaption", name);
             string msgIDString = "PropertyLoadError";
             MessageBoxButtons buttons = MessageBoxButtons.OK;
@@ -964,6 +971,10 @@ namespace PritaRo
                     msgIDString = "CreatingRegionError";
                     buttons = MessageBoxButtons.YesNo;
                     icon = MessageBoxIcon.Question;
+                    break;
+                case MessageType.IgnoreError:
+                    msgIDString = "IgnoreError";
+                    buttons = MessageBoxButtons.YesNo;
                     break;
                 default:
                     break;
@@ -987,7 +998,8 @@ namespace PritaRo
         {
             Warning,
             Error,
-            WarningCreation
+            WarningCreation,
+            IgnoreError
         }
     }
 

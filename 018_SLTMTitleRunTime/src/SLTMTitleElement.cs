@@ -3,6 +3,8 @@ using System.Runtime.InteropServices;
 
 using PritaRo;
 using PritaRo.Scripting;
+using LogotypeLib;
+using LogotypeLib.Extensions;
 
 namespace SLTMTitleRunTime
 {

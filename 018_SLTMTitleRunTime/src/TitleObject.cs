@@ -12,6 +12,8 @@ using PritaRo;
 using ExtendedInterface;
 using ExtendedInterface.Localization;
 using LogotypeLib.Extensions;
+using SLTMRunTimeStatus = LogotypeLib.SLTMRunTimeStatus;
+using EMediaPresent = LogotypeLib.EMediaPresent;
 
 namespace SLTMTitleRunTime
 {
@@ -99,7 +101,7 @@ namespace SLTMTitleRunTime
 
             try
             {
-                CTargetParams param = iTitleTarget.GetTargetParams();
+                SLTitleHelperLib.CTargetParams param = iTitleTarget.GetTargetParams();
 
                 if (param.m_DX != this.DX || param.m_DY != this.DY)
                 {

@@ -100,7 +100,7 @@ namespace SLTMTitleRunTime
                     if (serverTargetMgrClassGuid != Guid.Empty)
                     {
                         ISLTitleServerTargetMgr castTitleServerTargetMgr = null;
-                        castTitleServerTargetMgr = (ISLTitleServerTargetMgr)Activator.CreateInstance(System.Type.GetTypeFromCLSID(serverTargetMgrClassGuid));
+                        castTitleServerTargetMgr = (ISLTitleServerTargetMgr)ComRegistry.ClassRegistry.CreateInstance(serverTargetMgrClassGuid);
                         ISLTitleServerTargetMgrExt titleServerTargetMgrExt = castTitleServerTargetMgr as ISLTitleServerTargetMgrExt;
                         if (titleServerTargetMgrExt != null)
                         {
@@ -146,17 +146,17 @@ namespace SLTMTitleRunTime
                 {
                     if (_iTitleTarget != null)
                     {
-                        Marshal.ReleaseComObject(_iTitleTarget);
+                        if (Marshal.IsComObject(_iTitleTarget)) Marshal.ReleaseComObject(_iTitleTarget);
                         _iTitleTarget = null;
                     }
                     if (_iTitleServerTarget != null)
                     {
-                        Marshal.ReleaseComObject(_iTitleServerTarget);
+                        if (Marshal.IsComObject(_iTitleServerTarget)) Marshal.ReleaseComObject(_iTitleServerTarget);
                         _iTitleServerTarget = null;
                     }
                     if (_iResourceHolder != null)
                     {
-                        Marshal.ReleaseComObject(_iResourceHolder);
+                        if (Marshal.IsComObject(_iResourceHolder)) Marshal.ReleaseComObject(_iResourceHolder);
                         _iResourceHolder = null;
                     }
                 }
@@ -199,7 +199,7 @@ namespace SLTMTitleRunTime
                 }
 
                 ReInit();
-                TitleProperties.TitlePropertySpecFileName.DestinationFileName = fileName;
+                PritaRo.TitleProperties.TitlePropertySpecFileName.DestinationFileName = fileName;
 
                 using (System.IO.FileStream file = System.IO.File.OpenRead(fileName))
                     this.LoadFromStream(file, zOrderBase);
@@ -336,7 +336,7 @@ namespace SLTMTitleRunTime
             ISLTitleTarget iTitleTarget = new SLTitleTargetClass();
             if (serverTargetMgrClassGuid != Guid.Empty)
             {
-                ISLTitleServerTargetMgr castTitleServerTargetMgr = (ISLTitleServerTargetMgr)Activator.CreateInstance(System.Type.GetTypeFromCLSID(serverTargetMgrClassGuid));
+                ISLTitleServerTargetMgr castTitleServerTargetMgr = (ISLTitleServerTargetMgr)ComRegistry.ClassRegistry.CreateInstance(serverTargetMgrClassGuid);
                 castTitleServerTargetMgr.get_TargetByIndex(boardIndex, out titleServerTarget);
             }
             if (titleServerTarget != null)

@@ -43,7 +43,7 @@ public static class BeltaDexDialog {
 		} catch {
 			// Description is formatted through ToString, which returns its current translation.
 			// Product and version share the first line of the message.
-			WPFMB.Show(ProgramImage,string.Format("{0} {1}\n{2}\n{3}",ProgramInfo.Product,ProgramInfo.FileVersion,Description,ProgramInfo.Copyright),Title,Ok);
+			WPFMB.Show(ProgramImage,string.Format("{0} {1}\n{2}\n{3}",ProgramInfo.Product,ProgramInfo.FileVersion,Description,ProgramInfo.Copyright),Title,Ok,null,null);
 		}
 	}
 

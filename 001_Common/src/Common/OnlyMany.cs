@@ -42,6 +42,7 @@ namespace Common {
             break;
           ++Number;
         }
+        MailServer.Message+=OnlyMany_Message;
       }
     }
 

@@ -34,6 +34,8 @@ namespace ElnoLia {
 
     public void Check(FileInfo fi, ref bool changed) {
       if (Time!=fi.LastWriteTimeUtc.Ticks || Size!=fi.Length) {
+        Time=fi.LastWriteTimeUtc.Ticks;
+        Size=fi.Length;
         VType=AviFile.ReadType(fi.FullName);
         LType=AviFile.LFcc(VType);
         changed=true;

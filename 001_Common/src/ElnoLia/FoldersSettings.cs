@@ -53,7 +53,7 @@ namespace ElnoLia
         }
         
         public string ShowPath { get { return Path.Value; } }
-        public string ShowRecursive { get { return Recursive.Val ? Yes : ""; } }
+        public string ShowRecursive { get { return Recursive.Val ? Yes.Translation : ""; } }
 
         public void Update()
         {
@@ -112,7 +112,10 @@ namespace ElnoLia
                 FileStream fs = File.Create(name);
                 BinaryWriter bw = new BinaryWriter(fs);
                 for (int i = 0; i < Elements.Count; i++)
+                {
+                    this[i].TopDir.Name = this[i].Path.Val;
                     this[i].TopDir.Write(bw);
+                }
                 bw.Close();
             }
             catch (Exception ex)

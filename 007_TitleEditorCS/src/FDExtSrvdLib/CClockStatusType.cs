@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 
 namespace FDExtSrvdLib
 {
-	[TypeIdentifier("c03de31d-62ba-4114-ab08-06f493fb98ff", "FDExtSrvdLib.CClockStatusType")]
 	public enum CClockStatusType
 	{
 		ClockStatus_Bad = 0,

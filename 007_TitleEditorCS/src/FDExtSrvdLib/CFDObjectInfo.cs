@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 namespace FDExtSrvdLib
 {
 	[StructLayout(LayoutKind.Sequential, Pack=4)]
-	[TypeIdentifier("c03de31d-62ba-4114-ab08-06f493fb98ff", "FDExtSrvdLib.CFDObjectInfo")]
 	public struct CFDObjectInfo
 	{
 		public int m_Valid;

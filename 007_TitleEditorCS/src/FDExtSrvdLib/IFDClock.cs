@@ -13,7 +13,6 @@ namespace FDExtSrvdLib
 	[ComImport]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	[Guid("F1E46502-D993-4DA3-B8CD-D8CD991DAE26")]
-	[TypeIdentifier]
 	public interface IFDClock
 	{
 		[MethodImpl(MethodImplOptions.InternalCall)]

@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 namespace LogotypeLib
 {
 	[ComImport]    
-	[TypeIdentifier]    
 	[Guid("67380D72-FF50-45BE-A161-6D063F275E68")]    
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]        
 	public interface ISLTMTitleIcons    

@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 namespace LogotypeLib
 {
 	[ComImport]    
-	[TypeIdentifier]    
 	[Guid("4130C6E5-9A3E-403D-8781-58F9E90EF3F4")]                    
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLTMTitleLangId    

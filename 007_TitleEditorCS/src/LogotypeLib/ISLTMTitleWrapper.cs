@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 namespace LogotypeLib
 {
 	[ComImport]    
-	[TypeIdentifier]    
 	[Guid("40E1BC67-658D-4F5D-9479-7F2D8E2AC871")]                    
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLTMTitleWrapper    

@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 namespace LogotypeLib
 {
 	[ComImport]    
-	[TypeIdentifier]    
 	[Guid("B2403536-E354-402B-9E5E-9DCD0081BB0B")]                    
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLTMTitleWrapper2    

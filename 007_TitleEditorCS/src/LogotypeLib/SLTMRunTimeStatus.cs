@@ -1,5 +1,6 @@
 /*
  * Run states: eNone is -1 and the rest count up implicitly, from eStopping at 0 to eRunning at 4.
+ * Callers compare them by order (the lowest state of an object's elements wins).
  */
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -7,7 +8,6 @@ using System.Runtime.InteropServices;
 
 namespace LogotypeLib
 {
-	[TypeIdentifier("9deabbf8-2b80-4a5c-a5ac-e6819f36d0e8", "LogotypeLib.SLTMRunTimeStatus")]    
 	public enum SLTMRunTimeStatus    
 	{
 		eNone = -1,
@@ -15,6 +15,14 @@ namespace LogotypeLib
 		ePreparing,
 		eStopped,
 		eStarting,
-		eRunning
+		eRunning,
+		// The same states under the names the runtime (018) and the older editor files use.
+		eError = ePreparing,
+		SLTM_RT_STATUS_ERR = ePreparing,
+		SLTM_RT_STATUS_BUSY = ePreparing,
+		SLTM_RT_STATUS_STOP = eStopped,
+		SLTM_RT_STATUS_PAUSE = eStarting,
+		SLTM_RT_STATUS_RUNN = eRunning,
+		SLTM_RT_STATUS_COMPLETED = eRunning
 	}
 }

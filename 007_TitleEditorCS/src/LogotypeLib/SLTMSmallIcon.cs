@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 
 namespace LogotypeLib
 {
-	[TypeIdentifier("9deabbf8-2b80-4a5c-a5ac-e6819f36d0e8", "LogotypeLib.SLTMSmallIcon")]    
 	[StructLayout(LayoutKind.Sequential, Pack=4)]    
 	[Guid("0007D08C-0585-4262-9636-BCEACDC37F3F")]    
 	public struct SLTMSmallIcon    

@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 namespace LogotypeLib
 {
 	[StructLayout(LayoutKind.Sequential, Pack=4)]
-	[TypeIdentifier("9deabbf8-2b80-4a5c-a5ac-e6819f36d0e8", "LogotypeLib.tagSIZE")]    
 	public struct tagSIZE    
 	{
 		public int cx;

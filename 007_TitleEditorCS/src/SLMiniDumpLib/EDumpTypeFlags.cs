@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 
 namespace SLMiniDumpLib
 {
-	[TypeIdentifier("6979e6a7-5fac-472f-89a9-dec95378f0f0", "SLMiniDumpLib.EDumpTypeFlags")]    
 	public enum EDumpTypeFlags    
 	{
 		eDTNoDump,

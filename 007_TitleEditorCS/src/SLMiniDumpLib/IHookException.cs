@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 namespace SLMiniDumpLib
 {
 	[ComImport]    
-	[TypeIdentifier]        
 	[Guid("4024E58E-5A2F-4CFD-BBA6-FE2B2695335C")]
 	public interface IHookException    
 	{

@@ -11,7 +11,6 @@ namespace SLMiniDumpLib
 {
 	[ComImport]    
 	[Guid("D297EBA8-FCDE-49B3-8C22-4CE4BE119F49")]
-	[TypeIdentifier]    
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]    
 	public interface IHookException2    
 	{

@@ -19,6 +19,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using BelleVio;
 using ExtendedInterface;
 using ExtendedInterface.TV;
 using LiveSettingsControl;
@@ -326,7 +327,7 @@ namespace LiveSettingsEditor
       SettingsTools.WriteLiveSettingsToString(lsControl, out finalState);
       if (_modifiedInOpen || (_initState != null && !_initState.Equals(finalState)))
       {
-        DialogResult res = MessageBox.Show(Resources.FileModified,
+        DialogResult res = MessageBox.Show(String.Format(Resources.FileModified, CurrentFile),
                                        Assembly.GetExecutingAssembly().GetName().Name, MessageBoxButtons.YesNoCancel);
         switch (res)
         {

@@ -22,11 +22,11 @@ using ExtendedInterface.Localization;
 
 namespace PritaRo.TitleProperties
 {
-	public abstract class TitlePropertySpec : PropertySpec
+	public abstract partial class TitlePropertySpec : PropertySpec
 	{
 		public const string valueXMLAttrStr		= "value";
 
-		readonly TitleRegionBase _region;
+		protected readonly TitleRegionBase _region;
 		readonly int _index;
 		SLTMPropertyFlags _flags;
 
@@ -545,7 +545,7 @@ namespace PritaRo.TitleProperties
                  if (arr.Length != 4)
 					throw new InvalidCastException();
 
-				return new Rectangle(arr[0], arr[1], arr[2], arr[3]);
+				return Rectangle.FromLTRB(arr[0], arr[1], arr[2], arr[3]);
 			}
 			set
 			{

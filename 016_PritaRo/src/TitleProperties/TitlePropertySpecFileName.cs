@@ -95,7 +95,7 @@ namespace PritaRo.TitleProperties
 			}
 		}
 
-		private bool IsFileSpec(string str)
+		public static bool IsFileSpec(string str)
 		{
 			return (string.IsNullOrEmpty(str) || !string.IsNullOrEmpty(Path.GetPathRoot(str)) || !string.IsNullOrEmpty(Path.GetDirectoryName(str)));
 		}

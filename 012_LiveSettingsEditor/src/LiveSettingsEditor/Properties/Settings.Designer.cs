@@ -100,9 +100,9 @@ namespace LiveSettingsEditor.Properties {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("Reset")]
-        public global::LiveCustomEditor.DestinationUpdateMode DestUpdateMode {
+        public global::LiveSettingsControl.DestinationUpdateMode DestUpdateMode {
             get {
-                return ((global::LiveCustomEditor.DestinationUpdateMode)(this["DestUpdateMode"]));
+                return ((global::LiveSettingsControl.DestinationUpdateMode)(this["DestUpdateMode"]));
             }
             set {
                 this["DestUpdateMode"] = value;

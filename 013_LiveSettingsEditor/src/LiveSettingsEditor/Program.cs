@@ -1,0 +1,17 @@
+// Entry point of LiveSettingsEditor, missing from the first commit: MainForm reads the command line itself.
+using System;
+using System.Windows.Forms;
+
+namespace LiveSettingsEditor
+{
+  static class Program
+  {
+    [STAThread]
+    static void Main()
+    {
+      Application.EnableVisualStyles();
+      Application.SetCompatibleTextRenderingDefault(false);
+      Application.Run(new MainForm());
+    }
+  }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using LiveSettingsControl;
+using LiveSettingsEditor;
+
+namespace LiveSettingsEditor.Tests
+{
+  /// <summary>Reflection and message-loop helpers: the jobs run through MainForm's own private handlers.</summary>
+  static class Ui
+  {
+    const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+    public static object Get(object o, string name)
+    {
+      for (Type t = o.GetType(); t != null; t = t.BaseType)
+      {
+        FieldInfo f = t.GetField(name, All);
+        if (f != null) return f.GetValue(o);
+        PropertyInfo p = t.GetProperty(name, All);
+        if (p != null) return p.GetValue(o, null);
+      }
+      throw new MissingMemberException(o.GetType().Name, name);
+    }
+
+    public static object Call(object o, string name, params object[] args)
+    {
+      for (Type t = o.GetType(); t != null; t = t.BaseType)
+      {
+        MethodInfo m = t.GetMethods(All).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+        if (m != null)
+        {
+          try { return m.Invoke(o, args); }
+          catch (TargetInvocationException e) { throw e.InnerException; }
+        }
+      }
+      throw new MissingMethodException(o.GetType().Name, name);
+    }
+
+    public static void Click(object o, string handler) { Call(o, handler, o, EventArgs.Empty); }
+
+    /// <summary>Back to the default settings (user.config of the test runner), so each test starts alike.</summary>
+    public static ApplicationSettingsBase Settings()
+    {
+      return (ApplicationSettingsBase)typeof(MainForm).Assembly.GetType("LiveSettingsEditor.Properties.Settings")
+        .GetProperty("Default").GetValue(null, null);
+    }
+
+    public static ApplicationSettingsBase ResetSettings()
+    {
+      var settings = Settings();
+      settings.Reset();
+      settings["Language"] = 1033;
+      return settings;
+    }
+
+    public static MainForm NewForm()
+    {
+      var form = new MainForm();
+      form.Show();
+      Application.DoEvents();
+      return form;
+    }
+
+    public static LiveSettingsCtrl Control(MainForm form) { return (LiveSettingsCtrl)Get(form, "lsControl"); }
+
+    /// <summary>The property grid's descriptor of a settings property, and the object it edits.</summary>
+    public static PropertyDescriptor Property(LiveSettingsCtrl control, string name, out object component)
+    {
+      component = ((PropertyGrid)Get(control, "propGrid")).SelectedObject;
+      return TypeDescriptor.GetProperties(component)[name];
+    }
+
+    public static void SetProperty(LiveSettingsCtrl control, string name, object value)
+    {
+      object component;
+      PropertyDescriptor pd = Property(control, name, out component);
+      pd.SetValue(component, value is string && pd.PropertyType != typeof(string) ? pd.Converter.ConvertFrom(value) : value);
+    }
+
+    public static string PropertyText(LiveSettingsCtrl control, string name)
+    {
+      object component;
+      PropertyDescriptor pd = Property(control, name, out component);
+      return pd.Converter.ConvertToString(pd.GetValue(component));
+    }
+
+    public static string Text(LiveSettingsCtrl control)
+    {
+      var writer = new StringWriter();
+      control.SaveToText(writer);
+      return writer.ToString();
+    }
+
+    public static void Pump(Func<bool> done, int ms = 5000)
+    {
+      var watch = Stopwatch.StartNew();
+      while (!done() && watch.ElapsedMilliseconds < ms)
+      {
+        Application.DoEvents();
+        System.Threading.Thread.Sleep(5);
+      }
+    }
+
+    public static string TempFile(string name, string text)
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "LiveSettingsTests-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      string file = Path.Combine(dir, name);
+      if (text != null) File.WriteAllText(file, text);
+      return file;
+    }
+  }
+
+  /// <summary>Answers every modal window that opens while it lives, and keeps the texts it showed.</summary>
+  sealed class ModalAnswer : IDisposable
+  {
+    readonly Timer _timer = new Timer { Interval = 50 };
+    readonly HashSet<Form> _before;
+    public readonly List<string> Shown = new List<string>();
+
+    public ModalAnswer(DialogResult answer)
+    {
+      _before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+      _timer.Tick += delegate
+      {
+        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !_before.Contains(f)).ToList())
+        {
+          _before.Add(form);
+          Shown.Add(Describe(form));
+          form.DialogResult = answer;
+        }
+      };
+      _timer.Start();
+    }
+
+    static string Describe(Control control)
+    {
+      FieldInfo message = control.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+      string text = control.Text + "\n" + (message == null ? "" : message.GetValue(control) + "\n");
+      foreach (Control child in control.Controls) text += Describe(child);
+      return text;
+    }
+
+    public string All { get { return string.Join("\n", Shown); } }
+
+    public void Dispose() { _timer.Dispose(); }
+  }
+}
