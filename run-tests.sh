@@ -11,11 +11,12 @@ else
 fi
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-dlls=()
-for n in "$@"; do dlls+=("tests/$n.Tests/bin/Release/net48/$n.Tests.dll"); done
 log=$(mktemp)
-xvfb-run -a mono "$runner" "${dlls[@]}" -noappdomain -parallel none | tee "$log"
-rc=${PIPESTATUS[0]}
+rc=0
+for n in "$@"; do   # each test assembly in a process of its own
+  xvfb-run -a mono "$runner" "tests/$n.Tests/bin/Release/net48/$n.Tests.dll" -noappdomain -parallel none | tee -a "$log"
+  [ "${PIPESTATUS[0]}" = 0 ] || rc=1
+done
 awk '/Total: [0-9]+, Errors/ { gsub(",", ""); t += $3; e += $5; f += $7; s += $9 }
      END { printf "%d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s }' "$log"
 rm -f "$log"

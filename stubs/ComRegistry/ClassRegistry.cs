@@ -77,14 +77,30 @@ namespace ComRegistry
         {
           types = e.Types;
         }
+        catch (Exception)
+        {
+          continue; // an assembly whose dependencies are not here (WPF under Mono) registers nothing
+        }
         foreach (Type type in types)
         {
-          if (type != null && type.IsClass && !type.IsAbstract && !type.IsImport && type.GetConstructor(Type.EmptyTypes) != null
-            && Attribute.IsDefined(type, typeof(GuidAttribute), false))
+          if (type != null && IsClass(type))
           {
             yield return type;
           }
         }
+      }
+    }
+
+    static bool IsClass(Type type)
+    {
+      try
+      {
+        return type.IsClass && !type.IsAbstract && !type.IsImport && type.GetConstructor(Type.EmptyTypes) != null
+          && Attribute.IsDefined(type, typeof(GuidAttribute), false);
+      }
+      catch (Exception)
+      {
+        return false;
       }
     }
   }
