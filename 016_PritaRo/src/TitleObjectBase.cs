@@ -1025,6 +1025,10 @@ namespace PritaRo
                     loadCount++;
 
                 }
+                else if (reader.NodeType == XmlNodeType.Element && reader.Name == strScriptXMLNode)
+                {
+                    DeserializeScript(reader);
+                }
             }
 
             if (count != loadCount)
@@ -1034,6 +1038,8 @@ namespace PritaRo
             }
 
             ChiefElementIndex = chief > count ? 0 : chief;
+            if (ScriptCode != null)
+                SetupScripting(ScriptCode);
             
             // try to set filename, if not already done
             string taskPropName = TitleProperties.TitlePropertySpecFileName.DestinationFileName;
@@ -1155,6 +1161,11 @@ namespace PritaRo
         /// <param name="saveTaskOnly">Flag if only task.</param>
         public static void Serialize(System.Xml.XmlWriter xmlWr, TitleRegionsCollection Items, string name, int zOrderBase, bool saveTaskOnly)
         {
+            Serialize(xmlWr, Items, name, zOrderBase, saveTaskOnly, null, true);
+        }
+
+        static void Serialize(System.Xml.XmlWriter xmlWr, TitleRegionsCollection Items, string name, int zOrderBase, bool saveTaskOnly, DrasaNor.RenroNorFullCert fullCert, bool saveScriptProperty)
+        {
             xmlWr.WriteStartElement(strRootNode);
 
             xmlWr.WriteAttributeString(strCountXMLAttr, Items.Count.ToString()); // (count)
@@ -1177,6 +1188,9 @@ namespace PritaRo
             {
                 item.Save(xmlWr, saveTaskOnly);
             }
+            TitleObjectBase scripted = Items as TitleObjectBase;
+            if (scripted != null && !saveTaskOnly)
+                scripted.SerializeScript(xmlWr, fullCert, saveScriptProperty);
 
             xmlWr.WriteEndElement();
         }

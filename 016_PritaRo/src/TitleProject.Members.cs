@@ -32,7 +32,7 @@ namespace PritaRo
         }
 
         /// <summary>The z-order from which the objects' automatic z-orders count.</summary>
-        public int ZOrderBase { get; set; }
+        public virtual int ZOrderBase { get; set; }
 
         public virtual void LoadFromStream(Stream stream, int zOrderBase)
         {
@@ -48,7 +48,7 @@ namespace PritaRo
 
         public uint SoftwareID { get; set; }
 
-        public bool DebugScript { get; set; }
+        public virtual bool DebugScript { get; set; }
 
         private double _volume = 1.0;
 
@@ -87,11 +87,16 @@ namespace PritaRo
         /// <summary>Brackets a load or save of many objects; the editor holds its tree meanwhile.</summary>
         public virtual void BeginSerialize()
         {
+            Serializing = true;
         }
 
         public virtual void EndSerialize()
         {
+            Serializing = false;
         }
+
+        /// <summary>True between BeginSerialize and EndSerialize (the editor skips redraws meanwhile).</summary>
+        public bool Serializing { get; private set; }
 
         /// <summary>Connects every object to the output: the title target's size must be the project's.</summary>
         public virtual void SetTitlingEngine(object iTitleServerTarget, ISLTitleTarget iTitleTarget, ISLResourceHolder iResourceHolder)

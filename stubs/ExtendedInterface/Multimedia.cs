@@ -23,6 +23,7 @@ namespace ExtendedInterface.Multimedia
     private System.Threading.Timer _timer;
     private int _period = 10;
     private bool _running;
+    private int _ticking;
 
     public TimerMode Mode { get; set; }
 
@@ -96,6 +97,11 @@ namespace ExtendedInterface.Multimedia
         _running = false;
       }
       ISynchronizeInvoke sync = SynchronizingObject;
+      // Like the multimedia timer's one callback thread: a tick that comes while the last one still runs is dropped.
+      if (Interlocked.CompareExchange(ref _ticking, 1, 0) != 0)
+      {
+        return;
+      }
       try
       {
         if (sync != null && sync.InvokeRequired)
@@ -111,6 +117,10 @@ namespace ExtendedInterface.Multimedia
       catch (InvalidOperationException)
       {
         // the synchronizing control has no handle any more
+      }
+      finally
+      {
+        Interlocked.Exchange(ref _ticking, 0);
       }
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for the title renderer's text and picture elements (COM servers, not in the repo), created by
 // their CLSID. Their properties cover every kind PritaRo's specs handle; the task of each is a file.
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using LogotypeLib;
@@ -45,6 +47,23 @@ namespace TitleElements
     {
       return Filter;
     }
+
+    /// <summary>The text in its font size, colour and alignment, moved by Offset, over its shadow (black, half opaque).</summary>
+    protected override void Draw(Graphics g, Rectangle rc)
+    {
+      int[] offset = (int[])this[OffsetIndex], shadow = (int[])this[ShadowIndex];
+      using (Font font = new Font(FontFamily.GenericSansSerif, (float)(double)this[FontSizeIndex], GraphicsUnit.Point))
+      using (StringFormat format = new StringFormat { Alignment = (StringAlignment)(int)this[AlignIndex] })
+      using (Brush shadowBrush = new SolidBrush(Color.FromArgb(128, Color.Black)))
+      using (Brush brush = new SolidBrush(Color.FromArgb((int)this[ColorIndex])))
+      {
+        string text = (string)this[TextIndex];
+        rc.Offset(offset[0], offset[1]);
+        if (shadow[0] != 0 || shadow[1] != 0)
+          g.DrawString(text, font, shadowBrush, new Rectangle(rc.X + shadow[0], rc.Y + shadow[1], rc.Width, rc.Height), format);
+        g.DrawString(text, font, brush, rc, format);
+      }
+    }
   }
 
   /// <summary>A picture from a file; its task (FileName) is the picture file.</summary>
@@ -70,6 +89,19 @@ namespace TitleElements
     public override string GetFileMask()
     {
       return Filter;
+    }
+
+    /// <summary>The picture file stretched over the rectangle at its Opacity; nothing without a file.</summary>
+    protected override void Draw(Graphics g, Rectangle rc)
+    {
+      string file = (string)this[FileNameIndex];
+      if (!File.Exists(file)) return;
+      using (Image picture = Image.FromFile(file))
+      using (ImageAttributes attributes = new ImageAttributes())
+      {
+        attributes.SetColorMatrix(new ColorMatrix { Matrix33 = (int)this[OpacityIndex] / 255f });
+        g.DrawImage(picture, rc, 0, 0, picture.Width, picture.Height, GraphicsUnit.Pixel, attributes);
+      }
     }
   }
 }

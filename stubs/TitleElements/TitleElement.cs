@@ -1,12 +1,16 @@
 // Stand-in for the title renderer's elements (COM servers, not in the repo; a renderer is not rebuilt): the
 // design, runtime, alpha, chief, icon and log interfaces that PritaRo, the editor and the runtime call, over a
-// list of typed properties. Nothing is drawn: playing is a clock in frames from Start to the end of Duration.
+// list of typed properties. Playing is a clock in frames from Start to the end of Duration; while it plays, an
+// element given a target with a surface shows its picture (Draw) in a region there, at its rectangle and alpha.
 using System;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using LogotypeLib;
 using SLLogDllLib;
+using SLTitleHelperLib;
 
 namespace TitleElements
 {
@@ -30,6 +34,8 @@ namespace TitleElements
     private long _alphaStart, _alphaEnd;
     private string _task = "";
     private bool _stopping;
+    private ISLTitleRegion _region;
+    private int _changes, _drawnChanges = -1;
 
     /// <summary>Name, ZOrder and Position first (the indexes PritaRo's specs know), then the element's own.</summary>
     protected TitleElement(string name, string description, int durationIndex, params SLTMPropertyInfo[] own)
@@ -98,7 +104,7 @@ namespace TitleElements
     public object this[int index]
     {
       get { return _values[index] is int[] ? ((int[])_values[index]).Clone() : _values[index]; }
-      set { _values[index] = Check(_infos[index], value); OnPropertyChanged(index); }
+      set { _values[index] = Check(_infos[index], value); OnPropertyChanged(index); _changes++; }
     }
 
     public object get_Prop(int index) { return this[index]; }
@@ -147,13 +153,83 @@ namespace TitleElements
     {
       _frameRate = frameRate > 0 ? frameRate : 25;
       if (zOrder != 0) _values[ZOrderIndex] = zOrder;
+      ISLTitleSurface surface = target as ISLTitleSurface;
+      if (surface != null)
+      {
+        _region = (ISLTitleRegion)surface.CreateTitleRectRegion(resHolder, 0, 0);
+        SLTitleRegionClass region = _region as SLTitleRegionClass;
+        if (region != null) region.Rendering += OnRendering;
+        _drawnChanges = -1;
+      }
       Trace("TitleState", "Init");
     }
 
     public void Uninit()
     {
       _start = _end = -1;
+      SLTitleRegionClass region = _region as SLTitleRegionClass;
+      _region = null;
+      if (region != null)
+      {
+        region.Rendering -= OnRendering;
+        region.Dispose();
+      }
     }
+
+    /// <summary>Before each frame of the target: the region is shown while the element plays, at its rectangle,
+    /// z-order and alpha, with its picture drawn again after a change.</summary>
+    void OnRendering(long frame)
+    {
+      ISLTitleRegion region = _region;
+      if (region == null) return;
+      SLTMRunTimeStatus status = Status;
+      bool shown = status == SLTMRunTimeStatus.eRunning || status == SLTMRunTimeStatus.eStopping;
+      region.SetActive(shown ? 1 : 0, shown ? 1 : 0, 0);
+      if (!shown) return;
+      tagRECT r = Rect;
+      CRegionInfo info = new CRegionInfo { x0 = r.left, y0 = r.top, x1 = r.right, y1 = r.bottom, z = zOrder, alfa = Alpha, ShowLastHalfShot = 1 };
+      CSLTitleRegionPlacementFlds taken;
+      region.SetParameters(CSLTitleRegionPlacementFlds.SLTRG_All, out taken, ref info);
+      int changes = _changes;
+      if (changes != _drawnChanges && r.right > r.left && r.bottom > r.top)
+      {
+        DrawShot(region, r.right - r.left, r.bottom - r.top);
+        _drawnChanges = changes;
+      }
+    }
+
+    /// <summary>Draws the element's picture and writes it into the region as its next shot (B, G, R, A bytes).</summary>
+    void DrawShot(ISLTitleRegion region, int dx, int dy)
+    {
+      byte[] pixels = new byte[dx * dy * 4];
+      using (Bitmap bitmap = new Bitmap(dx, dy, PixelFormat.Format32bppArgb))
+      {
+        using (Graphics g = Graphics.FromImage(bitmap))
+        {
+          Draw(g, new Rectangle(0, 0, dx, dy));
+        }
+        BitmapData data = bitmap.LockBits(new Rectangle(0, 0, dx, dy), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+        for (int y = 0; y < dy; y++)
+          Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * dx * 4, dx * 4);
+        bitmap.UnlockBits(data);
+      }
+      IntPtr address = Marshal.AllocHGlobal(IntPtr.Size);
+      try
+      {
+        uint size;
+        region.GetShotBuff((uint)pixels.Length, (uint)pixels.Length, address, out size, 0);
+        Marshal.Copy(pixels, 0, Marshal.ReadIntPtr(address), pixels.Length);
+        CTitleShotInfo shot = new CTitleShotInfo { DataType = CTitleShotDataType.TitleShotDataType_BGRA, ShotNumber = _changes, dx = dx, dy = dy };
+        region.ConfirmShotSize(0, (uint)pixels.Length, ref shot);
+      }
+      finally
+      {
+        Marshal.FreeHGlobal(address);
+      }
+    }
+
+    /// <summary>The element's picture in <paramref name="rc"/> (its rectangle's size), on a transparent ground.</summary>
+    protected abstract void Draw(Graphics g, Rectangle rc);
 
     public string TaskName { get { return _task; } }
 
@@ -164,6 +240,7 @@ namespace TitleElements
         throw new COMException("Task file not found: " + task, E_FAIL);
       ApplyTask(task ?? "");
       _task = task ?? "";
+      _changes++;
     }
 
     protected abstract void ApplyTask(string task);
@@ -220,6 +297,16 @@ namespace TitleElements
     public void Stop(int atShot, int tDuration)
     {
       ((ISLTMTitleChiefElement)this).Stop(atShot, tDuration);
+    }
+
+    public void StartPreview()
+    {
+      Start(0, 0);
+    }
+
+    public void StopPreview()
+    {
+      Abort(0);
     }
 
     public void Abort(int tDuration)

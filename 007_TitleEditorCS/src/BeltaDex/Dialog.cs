@@ -43,8 +43,7 @@ namespace BeltaDex
 			// null, which is how every other member tells that the component is missing.
 			try
 			{
-				Type tp = Type.GetTypeFromCLSID(CLSID);
-				_aboutObj = Activator.CreateInstance(tp);
+				_aboutObj = ComRegistry.ClassRegistry.CreateInstance(CLSID);
 			}
 			catch
 			{ }

@@ -52,7 +52,7 @@ namespace FDExtSrvd
 			{
 				// If creation throws, the field stays null and the next access tries again.
 				if (_FDExtMgr == null)
-					_FDExtMgr = (FDExtSrvdLib.FDExtMgr)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2934125D-8DB2-483F-BCFC-0FEE30F2E533")));
+					_FDExtMgr = (FDExtSrvdLib.FDExtMgr)ComRegistry.ClassRegistry.CreateInstance(new Guid("2934125D-8DB2-483F-BCFC-0FEE30F2E533"));
 				return _FDExtMgr;
 			}
 		}

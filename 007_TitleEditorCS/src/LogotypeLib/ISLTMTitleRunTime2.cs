@@ -39,6 +39,9 @@ namespace LogotypeLib
 		/// <summary>0 plays once, 1 loops, 2 is static (stays until stopped).</summary>
 		int Loopped { get; set; }
 		void GetPlayInfo(out int currTime, out int restTime, out int allDuration, out int loopped);
+		/// <summary>Plays the element in the editor's preview from now on, and stops that play.</summary>
+		void StartPreview();
+		void StopPreview();
 	}
 
 	public interface ISLTMTitleRunTime6

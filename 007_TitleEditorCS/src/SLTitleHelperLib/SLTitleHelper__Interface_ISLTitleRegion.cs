@@ -33,6 +33,11 @@ namespace SLTitleHelperLib
         SLTRG_ToAlfa = 0x0020,
 
         SLTRG_All = 0x00FF,
+
+        TitleRegionFld_SrctX0 = 0x0100,
+        TitleRegionFld_SrctY0 = 0x0200,
+        TitleRegionFld_SrctX1 = 0x0400,
+        TitleRegionFld_SrctY1 = 0x0800,
     }
 
     public enum CTitleShotDataType

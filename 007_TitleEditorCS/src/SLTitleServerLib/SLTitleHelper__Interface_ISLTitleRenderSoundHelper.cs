@@ -18,6 +18,12 @@ namespace SLTitleServerLib
         public System.IntPtr m_Buffer;
     };
 
+    /// <summary>Which fields of CSoundTargetParams a call sets.</summary>
+    public enum CSoundTargetParamsFlags
+    {
+        SoundTargetParam_All = -1
+    }
+
     [StructLayout(LayoutKind.Sequential, Pack = 8), ComConversionLoss]
     public struct CSoundTargetParams
     {

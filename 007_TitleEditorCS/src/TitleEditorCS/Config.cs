@@ -500,7 +500,7 @@ namespace TitleEditorCS
 			_recentCapacity = 10;
             _installedElements = new InstalledElement[] { };
 
-            _developerInfo = new SLTitleCert();
+            _developerInfo = new RenroNorCert();
             // The script certificate is given the version of the assembly that defines
             // TitleProjectBase, not this editor's version.
             _scriptInfo = new SLTitleScriptCert(typeof(PritaRo.TitleProjectBase).Assembly.GetName().Version.ToString());
@@ -523,7 +523,7 @@ namespace TitleEditorCS
 			_recentCapacity = 10;
             _installedElements = new InstalledElement[] { };
 
-            _developerInfo = new SLTitleCert();
+            _developerInfo = new RenroNorCert();
             _scriptInfo = new SLTitleScriptCert(typeof(PritaRo.TitleProjectBase).Assembly.GetName().Version.ToString());
             BeginDeserialize(deserialize);
         }
@@ -619,13 +619,9 @@ namespace TitleEditorCS
         }
         private static string GetUserSettingsDir(Assembly myAssembly)
         {
-            string result = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            // Takes the Personal folder's parent by cutting at its last separator, then appends
-            // Application Data, company, product and assembly name. For X:\Root\Documents this
-            // gives X:\Root\Application Data\ followed by those names.
-            Int32 lastPos = result.LastIndexOf(Path.DirectorySeparatorChar);
-            result = result.Remove(lastPos, result.Length - lastPos);
-            result = Path.Combine(result, "Application Data");
+            // The user's application data folder (X:\Root\Application Data on the first systems, ~/.config
+            // under Mono), then company, product and assembly name.
+            string result = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             result = Path.Combine(result, Application.CompanyName);
             result = Path.Combine(result, Application.ProductName);
             result = Path.Combine(result, myAssembly.GetName().Name);
@@ -714,7 +710,7 @@ namespace TitleEditorCS
         [ExtendedInterface.Windows.Forms.ProprtyGridCustomizer.ChangeProperty(ExtendedInterface.Windows.Forms.ProprtyGridCustomizer.ChangeAction.None),
         ExtendedInterface.Windows.Forms.ProprtyGridCustomizer.SortIndex(0),
         Browsable(false)]
-        public SLTitleCert DeveloperInfo
+        public RenroNorCert DeveloperInfo
         {
             get{return _developerInfo;}
             set{_developerInfo = value;}
@@ -733,7 +729,7 @@ namespace TitleEditorCS
         static object lockFlag = new object();
         static Config instance = null;
         
-        private SLTitleCert _developerInfo;
+        private RenroNorCert _developerInfo;
         private SLTitleScriptCert _scriptInfo;
         #endregion
 

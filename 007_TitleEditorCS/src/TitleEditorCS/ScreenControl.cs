@@ -20,7 +20,6 @@ using SLTOOLKITLib;
 using PritaRo;
 using SoftLab.DirectSound;
 using Win32;
-using SLTitleControls;
 using TitleEditorCS.Clocks;
 
 namespace TitleEditorCS
@@ -30,6 +29,8 @@ namespace TitleEditorCS
 	{
 		public partial class RegionEventArgs : EventArgs
 		{
+			public TitleRegion[] regions;
+
 			public RegionEventArgs(System.Collections.ArrayList _regions)
 			{
 				regions = (TitleRegion[])_regions.ToArray(typeof(TitleRegion));
@@ -447,6 +448,8 @@ namespace TitleEditorCS
 			}
 		}
 
+		private TitleProjectDesign _project;
+
 		public void SetProject(TitleProjectDesign project)
 		{
 			_project = project;
@@ -472,7 +475,7 @@ namespace TitleEditorCS
 						if (_newRegionAction && Project.RegionGuid != Guid.Empty)
 						{
 							selectAction = SelectAction.NewRegion;
-							Project.OnSelChanged(null);
+							Project.OnSelChanged((TitleRegion)null);
 						}
 						else if (reg == null)
 						{
@@ -488,7 +491,7 @@ namespace TitleEditorCS
 										selectAction = SelectAction.SelectRegions;
 									break;
 							}
-							Project.OnSelChanged(null);
+							Project.OnSelChanged((TitleRegion)null);
 						}
 						else
 							switch (ModifierKeys)
@@ -1951,6 +1954,7 @@ namespace TitleEditorCS
 		{
 			bool preview = Preview;
 			Preview = false;
+			MinimumSize = ZoomedSize;	// the stored minimum follows the screen, so that the size can shrink
 			Size = ZoomedSize;
 			CreateMemoryGraphics();
 			InvalidateRedraw();

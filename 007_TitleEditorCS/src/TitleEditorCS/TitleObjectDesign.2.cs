@@ -23,7 +23,7 @@ using TitleEditorCS.Scripting;
 
 namespace TitleEditorCS
 {
-	public class TitleObjectDesign : TitleObjectBase
+	public partial class TitleObjectDesign : TitleObjectBase
 	{
         public class PropertyWrapper
         {

@@ -17,9 +17,7 @@ using DrasaNor;
 using SLTitleHelperLib;
 using TitleEditorCS.Scripting;
 using LogotypeLib;
-using SLTMDefaultTitleControls.TitleXML;
 using System.Globalization;
-using TitleEditorCS.Forms.XML;
 
 namespace TitleEditorCS
 {
@@ -51,12 +49,12 @@ namespace TitleEditorCS
             }
         }
 
-        internal static void SerializeTemplate(FileStream stream, TitleObjectDesign titleObject, SLTitleFullCert fullCert, bool saveScriptProperty)
+        internal static void SerializeTemplate(FileStream stream, TitleObjectDesign titleObject, RenroNorFullCert fullCert, bool saveScriptProperty)
         {
             SerializeList(stream, titleObject, fullCert, saveScriptProperty);
         }
 
-        public static void SerializeList(Stream stream, TitleRegionsCollection regions, SLTitleFullCert fullCert, bool saveScriptProperty)
+        public static void SerializeList(Stream stream, TitleRegionsCollection regions, RenroNorFullCert fullCert, bool saveScriptProperty)
         {
             XmlTextWriter writer = null;
             try
@@ -113,6 +111,8 @@ namespace TitleEditorCS
 
             internal partial class TitleTaskFileNameEditor : UITypeEditor
             {
+                protected OpenFileDialog openFileDialog = null;
+
                 public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
                 {
                     if (context != null && provider != null)
@@ -211,11 +211,16 @@ namespace TitleEditorCS
 
             #endregion
 
+            protected TitleObjectDesign parent;
+
             public PropertyWrapper(TitleObjectDesign parent)
             {
                 this.parent = parent;
             }
 
+            [LocDisplayName("TOName", typeof(PropertyWrapper))]
+            [LocCategory("General", typeof(PropertyWrapper))]
+            [LocDescription("TONameDescription", typeof(PropertyWrapper))]
             [SortIndex(0)]
             public string Name
             {
@@ -226,7 +231,11 @@ namespace TitleEditorCS
                 }
             }
 
-            [SortIndex(1), MergableProperty(false)]
+            [LocCategory("General", typeof(PropertyWrapper))]
+            [LocDisplayName("TOZOrderBase", typeof(PropertyWrapper))]
+            [LocDescription("TOZOrderBaseDescription", typeof(PropertyWrapper))]
+            [MergableProperty(false)]
+            [SortIndex(1)]
             public int ZOrderBase
             {
                 get { return parent.ZOrderBase; }
@@ -236,13 +245,24 @@ namespace TitleEditorCS
                 }
             }
 
-            [SortIndex(2), MergableProperty(false), ReadOnly(true)]
+            [LocCategory("General", typeof(PropertyWrapper))]
+            [ReadOnly(true)]
+            [LocDisplayName("TOZOrderBaseReal", typeof(PropertyWrapper))]
+            [LocDescription("TOZOrderBaseRealDescription", typeof(PropertyWrapper))]
+            [MergableProperty(false)]
+            [SortIndex(2)]
             public int ZOrderBaseReal
             {
                 get { return parent.ZOrderBaseReal; }
             }
 
-            [SortIndex(3), MergableProperty(false)]
+            [LocDisplayName("TOChiefName", typeof(PropertyWrapper))]
+            [LocCategory("General", typeof(PropertyWrapper))]
+            [LocDescription("TOChiefNameDescription", typeof(PropertyWrapper))]
+            [Editor(typeof(TitleChiefNameEditor), typeof(UITypeEditor))]
+            [TypeConverter(typeof(TitleChiefNameConverter))]
+            [MergableProperty(false)]
+            [SortIndex(3)]
             public int ChiefElement
             {
                 get { return parent.ChiefElementIndex; }
@@ -272,7 +292,15 @@ namespace TitleEditorCS
                 }
             }
 
-            [Browsable(true), SortIndex(4), MergableProperty(false)]
+            [LocDisplayName("TOTaskName", typeof(PropertyWrapper))]
+            [LocCategory("Script", typeof(PropertyWrapper))]
+            [LocDescription("TOTaskNameDescription", typeof(PropertyWrapper))]
+            [Editor(typeof(TitleTaskFileNameEditor), typeof(UITypeEditor))]
+            [Browsable(true)]
+            [ScriptReadOnly]
+            [ScriptBrowsable]
+            [SortIndex(4)]
+            [MergableProperty(false)]
             public string TaskName
             {
                 get { return parent.ScriptTask; }
@@ -282,7 +310,13 @@ namespace TitleEditorCS
                 }
             }
 
-            [SortIndex(5), MergableProperty(false)]
+            [LocDisplayName("TOScriptEnabled", typeof(PropertyWrapper))]
+            [LocCategory("Script", typeof(PropertyWrapper))]
+            [LocDescription("TOScriptEnabledDescription", typeof(PropertyWrapper))]
+            [ScriptReadOnly]
+            [ScriptBrowsable]
+            [SortIndex(5)]
+            [MergableProperty(false)]
             public bool ScriptEnabled
             {
                 get { return parent.ScriptPresent; }
@@ -292,7 +326,12 @@ namespace TitleEditorCS
                 }
             }
 
-            [SortIndex(6), MergableProperty(false)]
+            [LocDisplayName("TOScriptProperties", typeof(PropertyWrapper))]
+            [LocCategory("Script", typeof(PropertyWrapper))]
+            [LocDescription("TOScriptPropertiesDescription", typeof(PropertyWrapper))]
+            [ScriptBrowsable]
+            [SortIndex(6)]
+            [MergableProperty(false)]
             public ScriptPropertyBag ScriptProperties
             {
                 get
@@ -303,13 +342,25 @@ namespace TitleEditorCS
                 }
             }
 
-            [SortIndex(7), MergableProperty(false)]
+            [LocDisplayName("TODeveloperInfo", typeof(PropertyWrapper))]
+            [LocCategory("Script", typeof(PropertyWrapper))]
+            [LocDescription("TODeveloperInfoDescription", typeof(PropertyWrapper))]
+            [TypeConverter(typeof(LocScriptInfoConverter<DeveloperInfoWrapper>))]
+            [ScriptInfoBrowsable]
+            [SortIndex(7)]
+            [MergableProperty(false)]
             public DeveloperInfoWrapper DeveloperInfo
             {
                 get { return parent.DeveloperInfoWrapper; }
             }
 
-            [SortIndex(8), MergableProperty(false)]
+            [LocDisplayName("TOScriptInfo", typeof(PropertyWrapper))]
+            [LocCategory("Script", typeof(PropertyWrapper))]
+            [LocDescription("TOScriptInfoDescription", typeof(PropertyWrapper))]
+            [TypeConverter(typeof(LocScriptInfoConverter<ScriptInfoWrapper>))]
+            [ScriptBrowsable]
+            [SortIndex(8)]
+            [MergableProperty(false)]
             public ScriptInfoWrapper ScriptInfo
             {
                 get { return parent.ScriptInfoWrapper; }
@@ -317,6 +368,8 @@ namespace TitleEditorCS
 
             public partial class TitleChiefNameEditor : UITypeEditor
             {
+                private IWindowsFormsEditorService _windowsFormsEditorService;
+
                 public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
                 {
                     if (context != null && context.Instance != null && provider != null)
@@ -504,6 +557,13 @@ namespace TitleEditorCS
             #endregion
         }
 
+        private object _propertyWrapper;
+        private bool _hide = false;
+        TitleEditorCS.Scripting.ScriptInfoWrapper _scriptInfoWrapper = null;
+        TitleEditorCS.Scripting.DeveloperInfoWrapper _developerInfoWrapper = null;
+
+        public TreeNode TreeNode { get; set; }
+
         #region Constructors
         public TitleObjectDesign(TitleProjectDesign parent)
             : base(parent)
@@ -657,7 +717,7 @@ namespace TitleEditorCS
                     return SLTMRunTimeStatus.eNone;
 
                 bool bNoValue = false;
-                SLTMRunTimeStatus retval = OnGetStatus(ref bNoValue);
+                SLTMRunTimeStatus retval = OnGetStatus(out bNoValue);
                 if (bNoValue)
                 {
                     return retval;
@@ -720,7 +780,7 @@ namespace TitleEditorCS
                 {
                     if (this.Visible)
                     {
-                        OnStart(0d, 0d, ref bNoValue);
+                        OnStart(0d, 0d, out bNoValue);
                         if (bNoValue)
                         {
                             return;
@@ -782,9 +842,9 @@ namespace TitleEditorCS
             {
                 if (this.Visible)
                 {
-                    OnAbort(0d, ref bNoValue);
+                    OnAbort(0d, out bNoValue);
                     bNoValue = false;
-                    OnStart(0d, 0d, ref bNoValue);
+                    OnStart(0d, 0d, out bNoValue);
                     if (bNoValue)
                     {
                         return;
@@ -792,7 +852,7 @@ namespace TitleEditorCS
                 }
                 else
                 {
-                    OnAbort(0d, ref bNoValue);
+                    OnAbort(0d, out bNoValue);
                     if (bNoValue)
                     {
                         return;

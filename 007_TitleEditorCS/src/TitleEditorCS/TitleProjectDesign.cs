@@ -7,8 +7,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using PritaRo;
 using PritaRo.Scripting;
+using TitleProperties = PritaRo.TitleProperties;
 using ExtendedInterface.Windows.Forms;
-using ExtendedInterface.Serialization;
 using TitleEditorCS.Scripting;
 using TitleEditorCS.Properties;
 using ExtendedInterface.Windows.Forms.ProprtyGridCustomizer;
@@ -17,6 +17,77 @@ namespace TitleEditorCS
 {
 	public partial class TitleProjectDesign : TitleProjectBase, IUnDoManClient
 	{
+		#region fields
+		private ScreenControl _screenControl = null;
+		protected PropertyGrid _propertyGrid = null;
+		protected TreeViewMS _treeView = null;
+		protected TitleEditorCS.Scripting.ScriptIDEsContainer _scriptIDEsContainer = null;
+		protected TitleObjectDesign _currTitleObject = null;
+		protected UnDoMan _UnDoMan;
+		private int _paintReenter = 0;
+		protected object propertyWraper;
+		protected int fileCount = 1;
+		Guid regionGuid = Guid.Empty;
+		private int _currentRegionImageIndex = 2;
+		private System.Windows.Forms.DataFormats.Format clipboardRegionsFormat;
+		private System.Windows.Forms.DataFormats.Format clipboardObjectFormat;
+		private System.Windows.Forms.DataFormats.Format clipboardRestartFormat;
+		private System.Windows.Forms.DataFormats.Format clipboardDummyFormat;
+		private bool draft = false;
+		private UnDoState currState = null;
+		private bool _moveForward = false;
+
+		public TreeNode TreeNode { get; private set; }
+		public TitleRegionsCollection SelectedRegions { get; private set; }
+		public bool ModificationState { get; private set; }
+
+		protected partial class PassOfRegionsEventArgs
+		{
+			public bool secondLoop = false;
+		}
+		protected partial class CheckNewSizeArgs
+		{
+			private Rectangle _newScreenRect;
+		}
+		protected partial class FindNameArgs
+		{
+			private string _name;
+			private TitleRegion _currRegion;
+			private bool _nameFound = false;
+		}
+		protected partial class SelectRegionsArg
+		{
+			private Rectangle _rect;
+			private TitleProjectDesign _project;
+			private TitleRegionsCollection _selectedRegs = new TitleRegionsCollection();
+		}
+		protected partial class FindRegionArgs
+		{
+			private Point _point;
+			private TitleRegion _currRegion;
+			private TitleRegion _foundRegion;
+			private bool _currFound = false;
+			private bool _regFound = false;
+		}
+		protected partial class OnPaintRegionsArgs
+		{
+			private PaintEventArgs _paintEventArgs;
+		}
+		public partial class DraftChangedArgs
+		{
+			private bool _draft;
+		}
+		private partial class UnDoState
+		{
+			private byte[] _state;
+			private string _fileName;
+			public bool Draft = true;
+			public bool ideIsActive = false;
+			public object ideState = null;
+			private int _stateHash = 0;
+		}
+		#endregion fields
+
 
 		#region project properties overrides
 		public override bool Interlaced
@@ -321,7 +392,7 @@ namespace TitleEditorCS
 			}
 		}
 
-		internal void ExportTemplate(TitleObjectDesign titleObject, string fileName, DrasaNor.SLTitleFullCert fullCert, bool saveScriptProperty)
+		internal void ExportTemplate(TitleObjectDesign titleObject, string fileName, DrasaNor.RenroNorFullCert fullCert, bool saveScriptProperty)
 		{
 			Cursor oldCursor = Cursor.Current;
 			Cursor.Current = Cursors.WaitCursor;

@@ -13,7 +13,7 @@ using ExtendedInterface.Windows.Forms;
 
 namespace TitleEditorCS
 {
-	public class TitleRegion : TitleRegionBase, ISynchronizeInvoke
+	public partial class TitleRegion : TitleRegionBase, ISynchronizeInvoke
 	{
 		public const int thick = 6;
 		private const int MaxClipRect = 9;

@@ -8,18 +8,27 @@ using System.Xml;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using PritaRo;
+using TitleProperties = PritaRo.TitleProperties;
 using DrasaNor;
 using LogotypeLib;
 using TitleEditorCS.Properties;
 
 namespace TitleEditorCS
 {
-	public class TitleRegion : TitleRegionBase, ISynchronizeInvoke
+	public partial class TitleRegion : TitleRegionBase, ISynchronizeInvoke
 	{
 		/*--------------------- private ------------------------------------ */
 
-		private const int minX = 64;
-		private const int minY = 20;
+		/// <summary>Indices of the handles that Resize takes (the order of _clipRects).</summary>
+		public static class RESIZE_INDEX
+		{
+			public const int RIGHT = 5;
+			public const int BOTTOM = 6;
+			public const int MOVE = 8;
+		}
+
+		internal const int minX = 64;
+		internal const int minY = 20;
 		private Rectangle[] _clipRects = new Rectangle[9];
 		private static System.Windows.Forms.Cursor[] _cursors
 			= new System.Windows.Forms.Cursor[9];

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
-using TitleCommon;
-using TitleContainers;
 using ExtendedInterface.Windows.Forms;
 
 namespace TitleEditorCS

@@ -42,10 +42,9 @@ namespace TitleEditorCS
             object obj = null;
             if (Guid.Empty == wrapper)
             {
-                System.Type type = System.Type.GetTypeFromCLSID(clsid, true);
                 try
                 {
-                    obj = System.Activator.CreateInstance(type);
+                    obj = ComRegistry.ClassRegistry.CreateInstance(clsid);
                     if (obj is ISLTMTitleLangId)
                     {
                         ISLTMTitleLangId titleLangId = (ISLTMTitleLangId)obj;
@@ -70,8 +69,7 @@ namespace TitleEditorCS
         }
         object CreateWrapper(Guid wrapper, Guid clsid)
         {
-            System.Type type = System.Type.GetTypeFromCLSID(wrapper);
-            object obj = System.Activator.CreateInstance(type);
+            object obj = ComRegistry.ClassRegistry.CreateInstance(wrapper);
             if (obj is ISLTMTitleWrapper)
             {
                 ISLTMTitleWrapper titleInterface = (ISLTMTitleWrapper)obj;

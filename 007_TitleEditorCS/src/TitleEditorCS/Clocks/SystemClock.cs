@@ -88,13 +88,22 @@ namespace TitleEditorCS.Clocks
 			return freq;
 		}
 
-		[DllImport(@"Kernel32.dll")]
-		static extern bool QueryPerformanceCounter(out Int64 performanceCount);
+		// The Windows timers through their managed equivalents, which also run where kernel32 and winmm don't.
+		static bool QueryPerformanceCounter(out Int64 performanceCount)
+		{
+			performanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+			return true;
+		}
 
-		[DllImport(@"Kernel32.dll")]
-		static extern bool QueryPerformanceFrequency(out Int64 frequency);
-		
-		[DllImport(@"Winmm.dll")]
-		static extern UInt32 timeGetTime();
+		static bool QueryPerformanceFrequency(out Int64 frequency)
+		{
+			frequency = System.Diagnostics.Stopwatch.Frequency;
+			return true;
+		}
+
+		static UInt32 timeGetTime()
+		{
+			return (UInt32)Environment.TickCount;
+		}
 	}
 }

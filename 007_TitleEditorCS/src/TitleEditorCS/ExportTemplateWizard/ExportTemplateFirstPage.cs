@@ -182,7 +182,7 @@ namespace TitleEditorCS.ExportTemplateWizard
 					else
 					{
 						// Kept so that swapping certificates can be detected further down.
-						SLTitleFullCert cert = wizard.FullCertificate;
+						RenroNorFullCert cert = wizard.FullCertificate;
 						bool certChanged;
 
 						if (cbEncrypted.Checked)
@@ -199,7 +199,7 @@ namespace TitleEditorCS.ExportTemplateWizard
 							RSAKey pubKey = RSAKey.CreateSLRootKey();
 							using (TextReader rd = new StreamReader(wizard.CertificateFile))
 							{
-								wizard.FullCertificate = new SLTitleFullCert(rd.ReadToEnd(), pubKey);
+								wizard.FullCertificate = new RenroNorFullCert(rd.ReadToEnd(), pubKey);
 								rd.Close();
 							}
 

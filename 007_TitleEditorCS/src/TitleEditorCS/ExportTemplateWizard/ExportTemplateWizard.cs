@@ -22,7 +22,7 @@ public partial class ExportTemplateWizard : global::ExtendedInterface.Windows.Fo
     /// <summary>
     /// When this is non-null, ExportTemplateInfoPage disables its certificate grid.
     /// </summary>
-    public SLTitleFullCert FullCertificate;
+    public RenroNorFullCert FullCertificate;
     /// <summary>
     /// Must be assigned before either info page activates, because both pages dereference
     /// ScriptInfo and its certificates.

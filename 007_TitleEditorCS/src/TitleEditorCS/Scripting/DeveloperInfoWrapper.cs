@@ -2,13 +2,14 @@ using ExtendedInterface.Windows.Forms;
 using ExtendedInterface.Localization;
 using DrasaNor;
 using System.ComponentModel;
+using ProprtyGridCustomizer = ExtendedInterface.Windows.Forms.ProprtyGridCustomizer;
 
 namespace TitleEditorCS.Scripting
 {
     public class DeveloperInfoWrapper
     {
-        SLTitleCert _parent;
-        public DeveloperInfoWrapper(SLTitleCert parent)
+        RenroNorCert _parent;
+        public DeveloperInfoWrapper(RenroNorCert parent)
         {
             _parent = parent;
         }
