@@ -36,6 +36,7 @@ namespace TitleElements
     private bool _stopping;
     private ISLTitleRegion _region;
     private int _changes, _drawnChanges = -1;
+    private tagSIZE _grid;
 
     /// <summary>Name, ZOrder and Position first (the indexes PritaRo's specs know), then the element's own.</summary>
     protected TitleElement(string name, string description, int durationIndex, params SLTMPropertyInfo[] own)
@@ -63,7 +64,7 @@ namespace TitleElements
     #region ISLTMTitleDesign
     public string Description { get; private set; }
     public string name { get { return (string)_values[NameIndex]; } set { _values[NameIndex] = value; } }
-    public tagSIZE grid { set { } }
+    public tagSIZE grid { set { _grid = value; } }
     public int zOrder { get { return (int)_values[ZOrderIndex]; } set { this[ZOrderIndex] = value; } }
     public int zOrderBase { set { } }
     public int AlignToGrid { get { return 1; } }
@@ -79,13 +80,24 @@ namespace TitleElements
     public tagPOINT Location
     {
       get { tagRECT r = Rect; return new tagPOINT { x = r.left, y = r.top }; }
-      set { tagRECT r = Rect; Rect = new tagRECT { left = value.x, top = value.y, right = value.x + r.right - r.left, bottom = value.y + r.bottom - r.top }; }
+      set
+      {
+        // AlignToGrid: the top left corner (and a new Size) snaps to the nearest grid point
+        int x = Snap(value.x, _grid.cx), y = Snap(value.y, _grid.cy);
+        tagRECT r = Rect;
+        Rect = new tagRECT { left = x, top = y, right = x + r.right - r.left, bottom = y + r.bottom - r.top };
+      }
+    }
+
+    static int Snap(int value, int grid)
+    {
+      return grid > 0 ? (value + Math.Sign(value) * grid / 2) / grid * grid : value;
     }
 
     public tagSIZE Size
     {
       get { tagRECT r = Rect; return new tagSIZE { cx = r.right - r.left, cy = r.bottom - r.top }; }
-      set { tagRECT r = Rect; Rect = new tagRECT { left = r.left, top = r.top, right = r.left + value.cx, bottom = r.top + value.cy }; }
+      set { tagRECT r = Rect; Rect = new tagRECT { left = r.left, top = r.top, right = r.left + Snap(value.cx, _grid.cx), bottom = r.top + Snap(value.cy, _grid.cy) }; }
     }
 
     public SLTMPropertyInfo GetPropertyInfo(int index)
@@ -95,6 +107,7 @@ namespace TitleElements
 
     public void Init(tagSIZE grid, object pICallback, int bDesignMode)
     {
+      _grid = grid;
       _callback = pICallback as ISLTMTitleCallbackStatus;
     }
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Scripting.Tests
 {
-  /// <summary>The script wizard's routes, clicked through as a user does.</summary>
+  /// <summary>The script wizard's routes from an existing file, clicked through as a user does (from a template: ScriptEditorJobs).</summary>
   public class WizardJobs
   {
     static T Page<T>(ScriptWizardForm wizard) where T : Control
@@ -26,30 +26,6 @@ namespace Scripting.Tests
       TitleObject title = RunTimeScripts.Load(RunTimeScripts.Project(""), out mgr);
       Assert.False(title.ScriptPresent);
       return title;
-    }
-
-    [Fact]
-    public void EmbeddedFromTemplate()
-    {
-      TitleProjectMgr mgr;
-      TitleObject title = Title(out mgr);
-      using (ScriptWizardForm wizard = new ScriptWizardForm(title, false, null))
-      {
-        wizard.Show();
-        Assert.True(wizard.CurrentPage is SourcePage);
-        ((CommandLink)Page<SourcePage>(wizard).Controls["commandFromTemplate"]).PerformClick();
-        Assert.True(wizard.CurrentPage is EmbeddedFromTemplatePage);
-        wizard.Controls.OfType<EmbeddedFromTemplatePage>().First().Controls.OfType<ListBox>().Single().SelectedIndex = 1;
-        Button(wizard, "&Next >").PerformClick();
-        Assert.True(wizard.CurrentPage is FinishPage);
-        Button(wizard, "&Finish").PerformClick();
-      }
-      Assert.True(title.ScriptPresent);
-      Assert.False(title.ScriptCode.FileBased);
-      Assert.Contains("startCount++", title.ScriptCode.Source);
-      Assert.Equal(0, title.ScriptCompileErrorCount);
-      Assert.Equal(2, title.ScriptPropertyBag.Properties.Count);
-      mgr.Uninit();
     }
 
     [Theory]

@@ -91,6 +91,8 @@ namespace TitleEditorCS
             treeForm.CopyHandler += delegate { project.OnCopy(); };
             treeForm.DeleteHandler += delegate { project.DeleteSelected(false); };
             treeForm.SelectAllHandler += delegate { project.SelectAll(); };
+            treeForm.CreateScriptHandler += delegate { CreateScript(); };
+            treeForm.UpdateScriptHandler += delegate { UpdateScript(); };
             treeForm.LoadTaskHandler += new EventHandler(treeForm_LoadTaskHandler);
             treeForm.SaveTaskHandler += new EventHandler(treeForm_SaveTaskHandler);
             treeForm.ImportObjectTemplateHandler += new EventHandler(treeForm_ImportObjectTemplateHandler);
@@ -484,6 +486,36 @@ namespace TitleEditorCS
             if (fileName != null)
             {
                 project.UpdateScriptFromFile(fileName);
+            }
+        }
+
+        /// <summary>The script wizard for the selected object, embedded or file-based as the user answers first.</summary>
+        private void CreateScript()
+        {
+            TitleObjectDesign titleObject = project.GetSelectedTitleObject();
+            bool? fileBased = titleObject == null ? null : BririNix.ScriptWizard.ScriptWizardForm.AskFileBased(this);
+            if (fileBased == null)
+            {
+                return;
+            }
+            string folder = string.IsNullOrEmpty(project.FileName) ? Config.Instance.InitialDirectory : Path.GetDirectoryName(project.FileName);
+            using (var wizard = new BririNix.ScriptWizard.ScriptWizardForm(titleObject, fileBased.Value, folder))
+            {
+                wizard.ShowDialog(this);
+            }
+        }
+
+        /// <summary>Replaces the script of the selected object by the one of an object template file.</summary>
+        private void UpdateScript()
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Filter = Resources.ObjectTemplateFiles + Resources.AllFilesFilter;
+                dialog.InitialDirectory = Config.Instance.InitialTemplateDirectory;
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    project.UpdateScriptFromFile(dialog.FileName);
+                }
             }
         }
 

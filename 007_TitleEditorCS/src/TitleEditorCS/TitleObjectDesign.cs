@@ -879,6 +879,15 @@ namespace TitleEditorCS
             Parent.CreateScriptIde(scriptHost);
         }
 
+        /// <summary>A new script from the script wizard; the tree, the grid and the undo state follow.</summary>
+        public override void CreateScript(ScriptCode code)
+        {
+            _scriptInfoWrapper = null;
+            _developerInfoWrapper = null;
+            base.CreateScript(code);
+            Parent.OnRefreshInfo();
+        }
+
 
         #endregion
 

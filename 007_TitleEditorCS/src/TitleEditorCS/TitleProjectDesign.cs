@@ -1943,7 +1943,7 @@ namespace TitleEditorCS
 			{
 				if (state1 == null || state2 == null) return false;
 				if (state1.ideIsActive != state2.ideIsActive) return false;
-				if (!state1.ideState.Equals(state2.ideState)) return false;
+				if (!Equals(state1.ideState, state2.ideState)) return false;
 				return !IsDraft(state1, state2);
 			}
 			public static bool IsDraft(UnDoState state1, UnDoState state2)

@@ -61,7 +61,7 @@ namespace TitleEditorCS
 
             if (!(obj is ISLTMTitleDesign))
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(obj)) System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
                 obj = null;
             }
 
@@ -86,7 +86,7 @@ namespace TitleEditorCS
             }
             else
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(obj)) System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
                 obj = null;
             }
 
@@ -157,7 +157,7 @@ namespace TitleEditorCS
                 designInterface.name,
                 designInterface.Description);
             designInterface = null;
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(obj)) System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
             obj = null;
             Config.Instance.AddInstalledElement(element);
 

@@ -1,0 +1,299 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using ExtendedInterface.Windows.Forms;
+using Microsoft.Win32;
+using PritaRo.Scripting;
+using TitleEditorCS;
+using TitleEditorCS.Scripting;
+using TitleEditorCS.Tests;
+using Xunit;
+
+namespace Scripting.Tests
+{
+  /// <summary>The script jobs of the editor, through MainForm as Program.Main starts it.</summary>
+  public class ScriptEditorJobs
+  {
+    static readonly Guid TextElement = new Guid("7B1C4A8E-2F36-4D59-9E0A-C3B5D1F28A64");
+
+    public ScriptEditorJobs()
+    {
+      Ui.ResetSettings();
+      ScriptEnable(1);
+      PritaRo.WarningBox.Suppress = false;     // the runtime's tests suppress message boxes as its host does
+    }
+
+    static void ScriptEnable(int value)
+    {
+      Registry.LocalMachine.CreateSubKey("SOFTWARE\\BelnoTia\\FDTitle").SetValue("ScriptEnable", value);
+    }
+
+    /// <summary>Runs each step on the next modal window that opens, in order.</summary>
+    sealed class ModalSteps : IDisposable
+    {
+      readonly Timer _timer = new Timer { Interval = 50 };
+      readonly HashSet<Form> _seen;
+      readonly Queue<Action<Form>> _steps;
+
+      public ModalSteps(params Action<Form>[] steps)
+      {
+        _steps = new Queue<Action<Form>>(steps);
+        _seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+        _timer.Tick += delegate
+        {
+          foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !_seen.Contains(f)).ToList())
+          {
+            _seen.Add(form);
+            if (_steps.Count > 0) _steps.Dequeue()(form);
+          }
+        };
+        _timer.Start();
+      }
+
+      public int Left { get { return _steps.Count; } }
+
+      public void Dispose() { _timer.Dispose(); }
+    }
+
+    /// <summary>The idle times in which the undo manager takes the project's state.</summary>
+    static void Idle(MainForm form)
+    {
+      object undo = Ui.Get(form.Project, "_UnDoMan");
+      for (int i = 0; i < 6; i++) Ui.Call(undo, "OnIdle", form, EventArgs.Empty);
+    }
+
+    static void Press(Form wizard, string text)
+    {
+      wizard.Controls.OfType<Button>().Single(b => b.Text == text && b.Enabled).PerformClick();
+    }
+
+    /// <summary>A new project whose object has a text element; the object is selected in the tree.</summary>
+    static TitleObjectDesign NewObject(MainForm form, out TitleRegion region)
+    {
+      TitleProjectDesign project = form.Project;
+      project.RegionGuid = TextElement;
+      project.CreateRegion(new Rectangle(64, 48, 320, 80));
+      region = (TitleRegion)project.SelectedRegions[0];
+      TitleObjectDesign title = (TitleObjectDesign)project.Items[0];
+      project.OnSelChanged(title.TreeNode);
+      Application.DoEvents();
+      return title;
+    }
+
+    /// <summary>The tree's Create Script button: the question (Yes: file-based), then the wizard's steps.</summary>
+    static void CreateScript(MainForm form, DialogResult fileBased, Action<Form> wizardSteps)
+    {
+      var button = (ToolStripButton)Ui.Get(Ui.Get(form, "treeForm"), "createScriptToolStripButton");
+      Ui.Call(Ui.Get(form, "treeForm"), "UpdateUI");
+      Assert.True(button.Available && button.Enabled);
+      using (var steps = new ModalSteps(question => question.DialogResult = fileBased, wizardSteps))
+      {
+        button.PerformClick();
+        Assert.Equal(0, steps.Left);
+      }
+    }
+
+    /// <summary>An embedded script from the second template (start and stop).</summary>
+    static void FromTemplate(Form wizard)
+    {
+      ((CommandLink)wizard.Controls.Find("commandFromTemplate", true).Single()).PerformClick();
+      wizard.Controls.Find("EmbeddedFromTemplatePage", false).Single().Controls.OfType<ListBox>().Single().SelectedIndex = 1;
+      Press(wizard, "&Next >");
+      Press(wizard, "&Finish");
+    }
+
+    /// <summary>A main window whose object has a text element and an embedded script of the second template.</summary>
+    static MainForm FormWithScript(out TitleObjectDesign title, out TitleRegion region)
+    {
+      MainForm form = Ui.NewForm();
+      title = NewObject(form, out region);
+      CreateScript(form, DialogResult.No, FromTemplate);
+      return form;
+    }
+
+    static ScriptIDEForm Ide(MainForm form)
+    {
+      var container = (ScriptIDEsContainer)Ui.Get(form, "scriptIDEsContainer");
+      return (ScriptIDEForm)((TabControl)container.Controls[0]).TabPages.Cast<TabPage>().Single().Controls[0];
+    }
+
+    static TextBox Source(ScriptIDEForm ide)
+    {
+      return (TextBox)Ui.Get(ide, "textBoxSource");
+    }
+
+    [Fact]
+    public void CreateScriptWithTheWizardOpensItsIde()
+    {
+      using (MainForm form = Ui.NewForm())
+      {
+        TitleRegion region;
+        TitleObjectDesign title = NewObject(form, out region);
+        Assert.False(form.Project.IsObjectSelAndScriptPresent());
+        CreateScript(form, DialogResult.No, FromTemplate);
+
+        Assert.True(title.ScriptPresent);
+        Assert.False(title.ScriptCode.FileBased);
+        Assert.Contains("startCount++", title.ScriptCode.Source);
+        Assert.True(form.Project.IsObjectSelAndScriptPresent());
+        var container = (ScriptIDEsContainer)Ui.Get(form, "scriptIDEsContainer");
+        Assert.Equal(1, container.IdeCount);
+        Assert.True(container.Visible);
+        Assert.Same(title, Ide(form).Host);
+        Assert.Contains("startCount++", Source(Ide(form)).Text);
+      }
+    }
+
+    [Fact]
+    public void CompileListsAnErrorThatLeadsToItsLine()
+    {
+      TitleRegion region;
+      TitleObjectDesign title;
+      using (MainForm form = FormWithScript(out title, out region))
+      {
+        ScriptIDEForm ide = Ide(form);
+        TextBox source = Source(ide);
+        source.Text = "var a = 1;\r\nvar b = ;\r\n";
+        Assert.False(ide.Compile());
+        Assert.Equal(1, title.ScriptCompileErrorCount);
+
+        ScriptOutputForm output = ((ScriptIDEsContainer)Ui.Get(form, "scriptIDEsContainer")).Output;
+        var list = (ListBox)Ui.Get(output, "listBox1");
+        Assert.Contains("(Line:2 ", list.Items.Cast<object>().Single().ToString());
+        list.SelectedIndex = 0;
+        Ui.Call(output, "listBox1_DoubleClick", list, EventArgs.Empty);
+        Assert.Equal(source.Text.IndexOf("var b = ;") + 8, source.SelectionStart);
+
+        source.Text = "var a = 1;\r\nvar b = 2;\r\n";
+        Assert.True(ide.Compile());
+        Assert.Empty(list.Items);
+        Assert.Equal(0, title.ScriptCompileErrorCount);
+        Assert.Equal("var a = 1;\nvar b = 2;\n", title.ScriptCode.Source);
+      }
+    }
+
+    [Fact]
+    public void PreviewRunsTheStartHandler()
+    {
+      TitleRegion region;
+      TitleObjectDesign title;
+      using (MainForm form = FormWithScript(out title, out region))
+      {
+        Source(Ide(form)).Text = "function OnStart(tStart, tDuration) {\r\n  " + region.Name + "['Text'] = 'Scripted';\r\n}\r\n";
+        Assert.True(Ide(form).Compile());
+
+        // What the screen's preview does once the engine runs: each object starts, here by its script alone.
+        form.Project.StartPreview();
+        Assert.Equal("Scripted", region.ScriptWrapper["Text"]);
+      }
+    }
+
+    [Fact]
+    public void ScriptPropertiesInTheGridAndUndoWithTheIdeOpen()
+    {
+      TitleRegion region;
+      TitleObjectDesign title;
+      using (MainForm form = FormWithScript(out title, out region))
+      {
+        Idle(form);
+        object wrapper = title.propertyWrapper;     // what the grid shows for the object
+        var bag = (ScriptPropertyBag)TypeDescriptor.GetProperties(wrapper)["ScriptProperties"].GetValue(wrapper);
+        PropertyDescriptor enabled = TypeDescriptor.GetProperties(bag)["enabled"];
+        Assert.Equal(true, enabled.GetValue(bag));
+        enabled.SetValue(bag, false);
+        Idle(form);
+
+        form.Project.OnUnDo();
+        var undone = (TitleObjectDesign)form.Project.Items[0];
+        Assert.Equal(true, TypeDescriptor.GetProperties(undone.ScriptPropertyBag)["enabled"].GetValue(undone.ScriptPropertyBag));
+        Assert.Same(undone, Ide(form).Host);
+        form.Project.OnReDo();
+        var redone = (TitleObjectDesign)form.Project.Items[0];
+        Assert.Equal(false, TypeDescriptor.GetProperties(redone.ScriptPropertyBag)["enabled"].GetValue(redone.ScriptPropertyBag));
+        Assert.Same(redone, Ide(form).Host);
+      }
+    }
+
+    [Fact]
+    public void UpdateScriptFromATemplateFileRefusesOtherNames()
+    {
+      TitleRegion region;
+      TitleObjectDesign title;
+      using (MainForm form = FormWithScript(out title, out region))
+      {
+        string file = Path.Combine(Ui.TempDir(), "Caption.tmpl");
+        Ui.Call(form.Project, "ExportTemplate", title, file, null, true);
+        string template = File.ReadAllText(file).Replace("startCount++", "startCount += 2");
+        File.WriteAllText(file, template, System.Text.Encoding.Unicode);
+
+        using (var answer = new ModalAnswer(DialogResult.OK))
+        {
+          Assert.True((bool)Ui.Call(form.Project, "UpdateScriptFromFile", file), answer.All + File.ReadAllText(file));
+        }
+        Assert.Contains("startCount += 2", title.ScriptCode.Source);
+
+        File.WriteAllText(file, Regex.Replace(template, "<ScriptName>[^<]*</ScriptName>", "<ScriptName>Other</ScriptName>").Replace("startCount += 2", "startCount += 3"), System.Text.Encoding.Unicode);
+        using (var answer = new ModalAnswer(DialogResult.OK))
+        {
+          Assert.Equal(false, Ui.Call(form.Project, "UpdateScriptFromFile", file));
+          Assert.Contains("Other", answer.All);
+        }
+        Assert.Contains("startCount += 2", title.ScriptCode.Source);
+      }
+    }
+
+    [Fact]
+    public void SavedProjectKeepsEmbeddedAndFileBasedScripts()
+    {
+      string dir = Ui.TempDir(), file = Path.Combine(dir, "scripts.tpj");
+      using (MainForm form = Ui.NewForm())
+      {
+        TitleRegion region;
+        TitleObjectDesign title = NewObject(form, out region);
+        form.Project.FileName = file;
+        CreateScript(form, DialogResult.Yes, wizard =>
+        {
+          ((CommandLink)wizard.Controls.Find("commandFromTemplate", true).Single()).PerformClick();
+          Press(wizard, "&Next >");     // the template page, with the project's folder and the object's name
+          Press(wizard, "&Finish");
+        });
+        string script = Path.Combine(dir, title.Name + ".js");
+        Assert.Equal(script, title.ScriptCode.FileName);
+        Assert.True(File.Exists(script));
+
+        form.Project.OnNewObject();
+        form.Project.RegionGuid = TextElement;
+        form.Project.CreateRegion(new Rectangle(64, 200, 320, 80));
+        form.Project.OnSelChanged(((TitleObjectDesign)form.Project.Items[1]).TreeNode);
+        CreateScript(form, DialogResult.No, FromTemplate);
+        Ui.Click(form, "saveMenuItem_Click");
+
+        form.Project.New();
+        Ui.Call(form.Project, "LoadFromFile", file);
+        Assert.Equal(2, form.Project.Items.Count);
+        Assert.Equal(script, form.Project.Items[0].ScriptCode.FileName);
+        Assert.Equal(File.ReadAllText(script), form.Project.Items[0].ScriptCode.Source);
+        Assert.False(form.Project.Items[1].ScriptCode.FileBased);
+        Assert.Contains("startCount++", form.Project.Items[1].ScriptCode.Source);
+      }
+    }
+
+    [Fact]
+    public void CreateScriptButtonIsHiddenWhenScriptsAreOff()
+    {
+      ScriptEnable(0);
+      using (MainForm form = Ui.NewForm())
+      {
+        TitleRegion region;
+        NewObject(form, out region);
+        Ui.Call(Ui.Get(form, "treeForm"), "UpdateUI");
+        Assert.False(((ToolStripButton)Ui.Get(Ui.Get(form, "treeForm"), "createScriptToolStripButton")).Available);
+      }
+    }
+  }
+}
