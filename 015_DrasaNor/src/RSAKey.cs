@@ -87,6 +87,18 @@ namespace DrasaNor
             return new RSAKey(tN, tE, tD);
             
         }
+
+        /// <summary>
+        /// The public key of the root certificate (resource PrivaDorRootPubKey), which opens the developers' certificates.
+        /// </summary>
+        public static RSAKey CreateSLRootKey()
+        {
+            if (string.IsNullOrEmpty(Properties.Resources.PrivaDorRootPubKey))
+                throw new CryptographicException("The root key that opens developer certificates is not in this build.");
+            RSAKey key = new RSAKey();
+            key.FromXmlString(Properties.Resources.PrivaDorRootPubKey);
+            return key;
+        }
         #endregion
         #region load/save
         #region XmlSave

@@ -105,8 +105,8 @@ namespace ExtendedInterface.Windows.Forms
       }
       if (old != null)
         old.Visible = false;
+      // Pages keep their places in Controls (no BringToFront): "" in Move steps to the adjacent page by that order.
       page.Visible = true;
-      page.BringToFront();
       return true;
     }
 

@@ -3,9 +3,6 @@
 // picture of 32-bit pixels (B, G, R, A bytes; top row first) from one buffer to another, bilinear.
 // Every format number is taken as 32-bit pixels. ScreenControl creates the class by its CLSID.
 using System;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
 namespace ICONVERTIMAGELib

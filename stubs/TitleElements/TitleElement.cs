@@ -1,6 +1,7 @@
 // Stand-in for the title renderer's elements (COM servers, not in the repo; a renderer is not rebuilt): the
 // design, runtime, alpha, chief, icon and log interfaces that PritaRo, the editor and the runtime call, over a
-// list of typed properties. Playing is a clock in frames from Start to the end of Duration; while it plays, an
+// list of typed properties (a changed one is reported to the host's ISLTMTitleCallback; with AlignToGrid the top
+// left corner and the size snap to the grid). Playing is a clock in frames from Start to the end of Duration; while it plays, an
 // element given a target with a surface shows its picture (Draw) in a region there, at its rectangle and alpha.
 using System;
 using System.Diagnostics;
@@ -19,12 +20,13 @@ namespace TitleElements
   {
     public const int NameIndex = 0, ZOrderIndex = 1, PositionIndex = 2;
     const int E_FAIL = unchecked((int)0x80004005);
-    protected const SLTMPropertyFlags Edit = SLTMPropertyFlags.SLTM_PropFlags_Browsable | SLTMPropertyFlags.SLTM_PropFlags_Preview;
+    protected const SLTMPropertyFlags Edit = SLTMPropertyFlags.SLTM_PropFlags_Browsable | SLTMPropertyFlags.SLTM_PropFlags_Preview | SLTMPropertyFlags.SLTM_PropFlags_Mergable;
 
     private readonly SLTMPropertyInfo[] _infos;
     private readonly object[] _values;
     private readonly int _durationIndex;
     private ISLTMTitleCallbackStatus _callback;
+    private ISLTMTitleCallback _host;
     private ISLLSLogging _log;
     private readonly Stopwatch _clock = Stopwatch.StartNew();
     private int _frameRate = 25;
@@ -44,7 +46,7 @@ namespace TitleElements
       Description = description;
       _durationIndex = durationIndex;
       _infos = new SLTMPropertyInfo[3 + own.Length];
-      _infos[0] = Info("Name", SLTMKnownTypes.SLTM_Type_String, "Name of the element", name, null, Edit);
+      _infos[0] = Info("Name", SLTMKnownTypes.SLTM_Type_String, "Name of the element", name, null, Edit & ~SLTMPropertyFlags.SLTM_PropFlags_Mergable);
       _infos[1] = Info("ZOrder", SLTMKnownTypes.SLTM_Type_Int32, "Z-order, 0 = automatic", 0, new[] { 0, 100000 }, Edit);
       _infos[2] = Info("Position", SLTMKnownTypes.SLTM_Type_Rectangle, "Left, top, right, bottom", new[] { 0, 0, 160, 40 }, null, Edit);
       own.CopyTo(_infos, 3);
@@ -109,6 +111,7 @@ namespace TitleElements
     {
       _grid = grid;
       _callback = pICallback as ISLTMTitleCallbackStatus;
+      _host = pICallback as ISLTMTitleCallback;
     }
 
     public void BeginInit() { }
@@ -117,7 +120,7 @@ namespace TitleElements
     public object this[int index]
     {
       get { return _values[index] is int[] ? ((int[])_values[index]).Clone() : _values[index]; }
-      set { _values[index] = Check(_infos[index], value); OnPropertyChanged(index); _changes++; }
+      set { _values[index] = Check(_infos[index], value); OnPropertyChanged(index); _changes++; if (_host != null) _host.OnPropertyValueChanged(index); }
     }
 
     public object get_Prop(int index) { return this[index]; }

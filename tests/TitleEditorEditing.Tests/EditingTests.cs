@@ -1,5 +1,5 @@
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
@@ -25,10 +25,10 @@ namespace TitleEditorCS.Tests
     }
 
     /// <summary>A mouse action on the screen at a point of the TV screen (zoom 1:1).</summary>
-    static void Mouse(MainForm form, string action, int x, int y, MouseButtons button = MouseButtons.Left)
+    static void Mouse(MainForm form, string action, int x, int y)
     {
       if (action == "Down") form.Project.ScreenControl.Focus();   // a click takes the focus from the grid
-      Ui.Call(form.Project.ScreenControl, "ScreenControl_Mouse" + action, form.Project.ScreenControl, new MouseEventArgs(button, 1, x, y, 0));
+      Ui.Call(form.Project.ScreenControl, "ScreenControl_Mouse" + action, form.Project.ScreenControl, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
     }
 
     static void Drag(MainForm form, Point from, Point to)
@@ -51,11 +51,11 @@ namespace TitleEditorCS.Tests
       Ui.Call(form.Project.ScreenControl, "ScreenControl_KeyDown", form.Project.ScreenControl, new KeyEventArgs(keys));
     }
 
-    static System.Collections.Generic.IEnumerable<GridItem> GridItems(PropertyGrid grid)
+    static IEnumerable<GridItem> GridItems(PropertyGrid grid)
     {
       GridItem root = grid.SelectedGridItem;
       while (root.Parent != null) root = root.Parent;
-      var all = new System.Collections.Generic.List<GridItem> { root };
+      var all = new List<GridItem> { root };
       for (int i = 0; i < all.Count; i++) all.AddRange(all[i].GridItems.Cast<GridItem>());
       return all;
     }
@@ -105,6 +105,7 @@ namespace TitleEditorCS.Tests
         project.OnToggleSelection(c);
         Assert.Equal(new[] { b, c }, project.SelectedRegions.Cast<TitleRegion>());
         Assert.Equal(2, Grid(form).SelectedObjects.Length);
+        Assert.Contains(GridItems(Grid(form)), i => i.Label == "Duration");   // what the two kinds share
 
         Drag(form, new Point(8, 8), new Point(300, 200));
         Assert.Equal(new[] { a, b }, project.SelectedRegions.Cast<TitleRegion>());
@@ -239,7 +240,9 @@ namespace TitleEditorCS.Tests
         Ui.Click(treeForm, "miMoveDown_Click");
         Assert.Same(second, project.Items[1]);
 
-        try { typeof(TreeView).GetMethod("OnAfterLabelEdit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(tree, new object[] { new NodeLabelEditEventArgs(second.TreeNode, "Captions") }); } catch (Exception e) { throw new Exception(e.ToString()); }
+        second.TreeNode.BeginEdit();
+        tree.Controls.OfType<TextBox>().Single().Text = "Captions";
+        second.TreeNode.EndEdit(false);
         Assert.Equal("Captions", second.Name);
         Assert.Equal("Captions", second.TreeNode.Text);
 
@@ -249,9 +252,11 @@ namespace TitleEditorCS.Tests
         first.TreeNode.Checked = false;
         Ui.Call(tree, "OnAfterCheck", new TreeViewEventArgs(first.TreeNode, TreeViewAction.ByMouse));
         Assert.False(first.Visible);
-        first.TreeNode.Checked = a.TreeNode.Checked = true;
-        Ui.Call(tree, "OnAfterCheck", new TreeViewEventArgs(first.TreeNode, TreeViewAction.ByMouse));
-        Ui.Call(tree, "OnAfterCheck", new TreeViewEventArgs(a.TreeNode, TreeViewAction.ByMouse));
+        foreach (TreeNode node in new[] { first.TreeNode, a.TreeNode })
+        {
+          node.Checked = true;
+          Ui.Call(tree, "OnAfterCheck", new TreeViewEventArgs(node, TreeViewAction.ByMouse));
+        }
         Assert.True(a.IsVisible());
 
         // Drag the region's node onto the other object's node.
@@ -311,5 +316,72 @@ namespace TitleEditorCS.Tests
         Assert.Equal(MainForm.UIFlags.canBwd, project.UIFlags & (MainForm.UIFlags.canBwd | MainForm.UIFlags.canFwd));
       }
     }
+
+    [Fact]
+    public void ADoubleClickLoadsARegionsTaskFileAndTheTreeSavesAndLoadsAnObjectsTask()
+    {
+      using (MainForm form = Ui.NewForm())
+      {
+        TitleProjectDesign project = form.Project;
+        ScreenControl screen = project.ScreenControl;
+        TitleRegion a = Draw(form, 0, new Rectangle(16, 24, 136, 64));
+        string dir = Ui.TempDir(), text = Path.Combine(dir, "news.txt");
+        File.WriteAllText(text, "Evening news");
+        Cursor.Position = screen.PointToScreen(new Point(60, 50));
+        using (new FileAnswer(text))
+        {
+          Ui.Call(screen, "ScreenControl_DoubleClick", screen, EventArgs.Empty);
+        }
+        object bag = a.PropertyBag;
+        Assert.Equal("Evening news", TypeDescriptor.GetProperties(bag)["Text"].GetValue(bag));
+
+        // The tree's task buttons follow the selection of an object with regions.
+        TitleObjectDesign title = (TitleObjectDesign)project.Items[0];
+        object treeForm = Ui.Get(form, "treeForm");
+        var save = (ToolStripItem)Ui.Get(treeForm, "treeSaveTaskToolStripButton");
+        Ui.Call(treeForm, "UpdateUI");
+        Assert.False(save.Enabled);
+        Tree(form).SelectedNode = title.TreeNode;
+        Ui.Call(treeForm, "UpdateUI");
+        Assert.True(save.Enabled);
+        Assert.True(((ToolStripItem)Ui.Get(treeForm, "treeLoadTaskToolStripButton")).Enabled);
+
+        string task = Path.Combine(dir, title.GetTaskExtension());
+        using (new FileAnswer(task))
+        {
+          save.PerformClick();
+        }
+        Assert.True(File.Exists(task));
+        TypeDescriptor.GetProperties(bag)["Text"].SetValue(bag, "Changed");
+        using (new FileAnswer(task))
+        {
+          ((ToolStripItem)Ui.Get(treeForm, "treeLoadTaskToolStripButton")).PerformClick();
+        }
+        Assert.Equal("Evening news", TypeDescriptor.GetProperties(bag)["Text"].GetValue(bag));
+      }
+    }
+  }
+
+  /// <summary>Answers the file dialog that opens while it lives with a file name and its Open or Save button.</summary>
+  sealed class FileAnswer : IDisposable
+  {
+    readonly Timer _timer = new Timer { Interval = 100 };
+
+    public FileAnswer(string fileName)
+    {
+      var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+      _timer.Tick += delegate
+      {
+        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !seen.Contains(f)).ToList())
+        {
+          seen.Add(form);
+          form.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+          form.Controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+        }
+      };
+      _timer.Start();
+    }
+
+    public void Dispose() { _timer.Dispose(); }
   }
 }

@@ -19,6 +19,8 @@ namespace TitleEditorCS
         private System.Windows.Forms.ToolStripMenuItem pasteMenuItem;
         private System.Windows.Forms.ToolStripMenuItem deleteMenuItem;
         private System.Windows.Forms.ToolStripMenuItem selectAllMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem previewMenuItem;
+        private System.Windows.Forms.ToolStripButton previewButton;
         private System.Windows.Forms.ToolStripMenuItem languageMenu;
         private System.Windows.Forms.ToolStripMenuItem englishMenuItem;
         private System.Windows.Forms.ToolStripMenuItem russianMenuItem;
@@ -85,11 +87,13 @@ namespace TitleEditorCS
             this.pasteMenuItem = MenuItem("&Paste", Properties.Resources.PasteHS, System.Windows.Forms.Keys.None, this.pasteMenuItem_Click);
             this.deleteMenuItem = MenuItem("&Delete", Properties.Resources.DeleteHS, System.Windows.Forms.Keys.None, this.deleteMenuItem_Click);
             this.selectAllMenuItem = MenuItem("Select &All", null, System.Windows.Forms.Keys.None, this.selectAllMenuItem_Click);
+            this.previewMenuItem = MenuItem("Pre&view", Properties.Resources.StartPreview, System.Windows.Forms.Keys.F5, this.previewMenuItem_Click);
             this.editMenu = new System.Windows.Forms.ToolStripMenuItem("&Edit");
             this.editMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
                 this.undoMenuItem, this.redoMenuItem, new System.Windows.Forms.ToolStripSeparator(),
                 this.cutMenuItem, this.copyMenuItem, this.pasteMenuItem, this.deleteMenuItem,
-                new System.Windows.Forms.ToolStripSeparator(), this.selectAllMenuItem });
+                new System.Windows.Forms.ToolStripSeparator(), this.selectAllMenuItem,
+                new System.Windows.Forms.ToolStripSeparator(), this.previewMenuItem });
             this.editMenu.DropDownOpening += new System.EventHandler(this.editMenu_DropDownOpening);
 
             this.englishMenuItem = MenuItem(Properties.Resources.SwitchToEnglish, Properties.Resources.USA, System.Windows.Forms.Keys.None, this.languageMenuItem_Click);
@@ -112,7 +116,8 @@ namespace TitleEditorCS
             this.toolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
                 Button(this.newMenuItem), Button(this.openMenuItem), Button(this.saveMenuItem), new System.Windows.Forms.ToolStripSeparator(),
                 Button(this.cutMenuItem), Button(this.copyMenuItem), Button(this.pasteMenuItem), Button(this.deleteMenuItem), new System.Windows.Forms.ToolStripSeparator(),
-                Button(this.undoMenuItem), Button(this.redoMenuItem) });
+                Button(this.undoMenuItem), Button(this.redoMenuItem), new System.Windows.Forms.ToolStripSeparator(),
+                this.previewButton = Button(this.previewMenuItem) });
 
             this.statusLabel = new System.Windows.Forms.ToolStripStatusLabel(Properties.Resources.Ready);
             this.statusLabel.Spring = true;

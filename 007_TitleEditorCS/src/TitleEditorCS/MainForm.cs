@@ -96,6 +96,7 @@ namespace TitleEditorCS
             treeForm.LoadTaskHandler += new EventHandler(treeForm_LoadTaskHandler);
             treeForm.SaveTaskHandler += new EventHandler(treeForm_SaveTaskHandler);
             treeForm.ImportObjectTemplateHandler += new EventHandler(treeForm_ImportObjectTemplateHandler);
+            treeForm.ExportObjectTemplateHandler += new EventHandler(treeForm_ExportObjectTemplateHandler);
             treeForm.UpdateScriptHandler += new EventHandler(treeForm_UpdateScriptHandler);
             typesForm.TitleElementSelectionEvent += new TypesForm.TitleElementSelectionHandle(typesForm_TitleElementSelectionEvent);
             screenForm.ScreenControl.CoordChangedEvent += new ScreenControl.CoordChangedHandle(ScreenControl_CoordChangedEvent);
@@ -356,6 +357,9 @@ namespace TitleEditorCS
         private void pasteMenuItem_Click(object sender, EventArgs e) { project.OnPaste(); }
         private void deleteMenuItem_Click(object sender, EventArgs e) { project.DeleteSelected(false); }
         private void selectAllMenuItem_Click(object sender, EventArgs e) { project.SelectAll(); }
+
+        /// <summary>Starts the preview, or stops it when it runs.</summary>
+        private void previewMenuItem_Click(object sender, EventArgs e) { project.Preview = !project.Preview; }
         #endregion
 
         #region Language
@@ -480,6 +484,23 @@ namespace TitleEditorCS
             }
         }
 
+        /// <summary>The selected object as a template file, as the export wizard sets it up.</summary>
+        private void treeForm_ExportObjectTemplateHandler(object sender, EventArgs e)
+        {
+            TitleObjectDesign title = project.GetSelectedTitleObject();
+            if (title == null)
+            {
+                return;
+            }
+            using (ExportTemplateWizard.ExportTemplateWizard wizard = new ExportTemplateWizard.ExportTemplateWizard(title))
+            {
+                if (wizard.ShowDialog(this) == DialogResult.OK)
+                {
+                    project.ExportTemplate(title, wizard.FileName, wizard.FullCertificate, wizard.SaveScriptProperty);
+                }
+            }
+        }
+
         private void treeForm_UpdateScriptHandler(object sender, EventArgs e)
         {
             string fileName = AskTemplateFile();
@@ -535,7 +556,15 @@ namespace TitleEditorCS
 
         private void ScreenControl_FramesChangedEvent(object sender, ScreenControl.FramesChangedArgs e)
         {
+            // The preview reports its frames from its render thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new ScreenControl.FramesChangedHandle(ScreenControl_FramesChangedEvent), sender, e);
+                return;
+            }
             statusLabel.Text = e.ToString();
+            previewMenuItem.Checked = previewButton.Checked = project.Preview;
+            previewButton.Image = previewMenuItem.Image = project.Preview ? Resources.StopPreview : Resources.StartPreview;
         }
 
         private void project_DraftChangedEvent(object sender, TitleProjectDesign.DraftChangedArgs e)

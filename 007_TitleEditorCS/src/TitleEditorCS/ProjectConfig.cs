@@ -565,6 +565,15 @@ namespace TitleEditorCS
     {
         public static readonly Guid _NoSoundGuid = Guid.Empty;
 
+        /// <summary>The sound devices of the machine, with the empty choice first.</summary>
+        private static System.Collections.Generic.List<SoftLab.DirectSound.DeviceInformation> Devices()
+        {
+            var devices = new System.Collections.Generic.List<SoftLab.DirectSound.DeviceInformation>();
+            devices.Add(new SoftLab.DirectSound.DeviceInformation { DriverGuid = _NoSoundGuid, Description = Properties.Resources.NoSound });
+            devices.AddRange(new SoftLab.DirectSound.DevicesCollection());
+            return devices;
+        }
+
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
             return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
@@ -580,7 +589,8 @@ namespace TitleEditorCS
             string text = value as string;
             if (text != null)
             {
-                return text == Properties.Resources.NoSound || text.Length == 0 ? _NoSoundGuid : new Guid(text);
+                var device = Devices().Find(d => d.Description == text);
+                return device != null ? device.DriverGuid : text.Length == 0 ? _NoSoundGuid : new Guid(text);
             }
             return base.ConvertFrom(context, culture, value);
         }
@@ -589,7 +599,8 @@ namespace TitleEditorCS
         {
             if (destinationType == typeof(string) && value is Guid)
             {
-                return (Guid)value == _NoSoundGuid ? Properties.Resources.NoSound : value.ToString();
+                var device = Devices().Find(d => d.DriverGuid == (Guid)value);
+                return device != null ? device.Description : value.ToString();
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
@@ -598,7 +609,7 @@ namespace TitleEditorCS
 
         public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
         {
-            return new StandardValuesCollection(new Guid[] { _NoSoundGuid });
+            return new StandardValuesCollection(Devices().ConvertAll(d => d.DriverGuid));
         }
     }
 }

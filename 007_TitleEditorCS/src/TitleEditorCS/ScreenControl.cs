@@ -975,7 +975,7 @@ namespace TitleEditorCS
 				_iScreenRegion.GetShotBuff(precedingCount, precedingCount, (IntPtr)(&dataBuffer), out bufferSize, 0);
 				if ((precedingCount == bufferSize) && (dataBuffer != IntPtr.Zero))
 				{
-					using (Bitmap im = new Bitmap(dx, dy, dx * 4, PixelFormat.Format32bppArgb, dataBuffer))
+					using (Bitmap im = new Bitmap(dx, dy, dx * 4, PixelFormat.Format32bppPArgb, dataBuffer))
 					{
 						using (Graphics memG = Graphics.FromImage(im))
 						{
@@ -1100,7 +1100,7 @@ namespace TitleEditorCS
 					if (_iScreenRegion != null)
 					{
 						_iScreenRegion.SetActive(0, 0, 0);
-						rf = Marshal.ReleaseComObject(_iScreenRegion);
+						if (Marshal.IsComObject(_iScreenRegion)) rf = Marshal.ReleaseComObject(_iScreenRegion);
 						_iScreenRegion = null;
 					}
 					ClearImagesFifo();
@@ -1117,17 +1117,17 @@ namespace TitleEditorCS
 					catch (Exception) {}
 					if (_iTitleTarget != null)
 					{
-						rf = Marshal.ReleaseComObject(_iTitleTarget);
+						if (Marshal.IsComObject(_iTitleTarget)) rf = Marshal.ReleaseComObject(_iTitleTarget);
 						_iTitleTarget = null;
 					}
 					if (_iTitleServerTarget != null)
 					{
-						rf = Marshal.ReleaseComObject(_iTitleServerTarget);
+						if (Marshal.IsComObject(_iTitleServerTarget)) rf = Marshal.ReleaseComObject(_iTitleServerTarget);
 						_iTitleServerTarget = null;
 					}
 					if (_resourceHolder != null)
 					{
-						rf = Marshal.ReleaseComObject(_resourceHolder);
+						if (Marshal.IsComObject(_resourceHolder)) rf = Marshal.ReleaseComObject(_resourceHolder);
 						_resourceHolder = null;
 					}
 				}
@@ -1395,7 +1395,7 @@ namespace TitleEditorCS
 			}
 
 			static readonly Guid CLSID_StreachImage = new Guid("31E38A3B-4457-4227-95B0-AC737DAC583E");
-			static IStretchImage streatchImage = Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID_StreachImage, true)) as IStretchImage;
+			static ICONVERTIMAGELib.IStretchImage streatchImage = ComRegistry.ClassRegistry.CreateInstance(CLSID_StreachImage) as ICONVERTIMAGELib.IStretchImage;
 			#endregion
 
 			private static long _blocks = 0;

@@ -19,16 +19,14 @@ namespace TitleEditorCS
 	{
 		/*--------------------- private ------------------------------------ */
 
-		/// <summary>Indices of the handles that Resize takes (the order of _clipRects).</summary>
+		/// <summary>The handles that Resize takes (ResizeMode, the order of _clipRects) under the screen's names.</summary>
 		public static class RESIZE_INDEX
 		{
-			public const int RIGHT = 5;
-			public const int BOTTOM = 6;
-			public const int MOVE = 8;
+			public const int RIGHT = (int)ExtendedInterface.Windows.Forms.ResizeMode.ClipMiddleRight;
+			public const int BOTTOM = (int)ExtendedInterface.Windows.Forms.ResizeMode.ClipBottomCenter;
+			public const int MOVE = (int)ExtendedInterface.Windows.Forms.ResizeMode.ClipCenter;
 		}
 
-		internal const int minX = 64;
-		internal const int minY = 20;
 		private Rectangle[] _clipRects = new Rectangle[9];
 		private static System.Windows.Forms.Cursor[] _cursors
 			= new System.Windows.Forms.Cursor[9];
@@ -519,87 +517,6 @@ namespace TitleEditorCS
 				borderWidth, borderWidth);
 			// extended box
 			_clipRects[8] = this.Rect;
-		}
-
-		/// <summary>
-		/// Resize TitleRegion.
-		/// </summary>
-		/// <param name="resizeIndex">resize index.</param>
-		/// <param name="pt">New point of location or size</param>
-		public void Resize(int resizeIndex, Point pt)
-		{
-			if (resizeIndex == -1)
-				return;
-
-			Point newLocation = new Point();
-			Size newSize = new Size();
-
-			Point location = this.Location;
-			Size size = this.Size;
-
-			switch(resizeIndex)
-			{
-				case  0:	// top left
-					newLocation = pt;
-					newSize = new Size(
-						size.Width + location.X - pt.X,
-						size.Height + location.Y - pt.Y);
-					this.Rect = new Rectangle(newLocation, newSize);
-					break;
-				case  1:	// top right
-					newLocation = new Point(location.X, pt.Y);
-					newSize = new Size(
-						pt.X - location.X,
-						size.Height + location.Y - pt.Y);
-					this.Rect = new Rectangle(newLocation, newSize);
-					break;
-				case  2:	// bottom right
-					this.Size = new Size(
-						pt.X - location.X,
-						pt.Y - location.Y);
-					break;
-				case  3:	// bottom left
-					newLocation = new Point(pt.X, location.Y);
-					newSize = new Size(
-						size.Width - pt.X + location.X,
-						pt.Y - location.Y);
-					this.Rect = new Rectangle(newLocation, newSize);
-					break;
-				case  4:	// top middle
-					newLocation = new Point(location.X, pt.Y);
-					newSize = new Size(
-						size.Width,
-						size.Height - pt.Y + location.Y);
-					this.Rect = new Rectangle(newLocation, newSize);
-					break;
-				case  5:	// right middle
-					this.Size = new Size(
-						pt.X - location.X,
-						size.Height);
-					break;
-				case  6:	// bottom middle
-					this.Size = new Size(
-						size.Width,
-						pt.Y - location.Y);
-					break;
-				case  7:	// left middle
-					newLocation = new Point(pt.X, location.Y);
-					newSize = new Size(
-						size.Width - pt.X + location.X,
-						size.Height);
-					this.Rect = new Rectangle(newLocation, newSize);
-					break;
-				case  8:
-					newLocation = location;
-					Point pt0 = this.AnchorPoint;
-
-					this.AnchorPoint = pt;
-					newLocation.Offset(
-						this.AnchorPoint.X - pt0.X, 
-						this.AnchorPoint.Y - pt0.Y);
-					this.Location = newLocation;
-					break;
-			}
 		}
 
 		/// <summary>

@@ -74,6 +74,15 @@ public partial class ExportTemplateWizard : global::ExtendedInterface.Windows.Fo
 																            new ExportTemplateFinishPage()});
     }
 
+    /// <summary>
+    /// The title object that is exported; the pages read its script state.
+    /// </summary>
+    public TitleObjectBase TitleObject
+    {
+        get;
+        set;
+    }
+
     public String FilePath
     {
         get
