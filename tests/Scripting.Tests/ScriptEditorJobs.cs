@@ -187,9 +187,18 @@ namespace Scripting.Tests
         Source(Ide(form)).Text = "function OnStart(tStart, tDuration) {\r\n  " + region.Name + "['Text'] = 'Scripted';\r\n}\r\n";
         Assert.True(Ide(form).Compile());
 
-        // What the screen's preview does once the engine runs: each object starts, here by its script alone.
-        form.Project.StartPreview();
-        Assert.Equal("Scripted", region.ScriptWrapper["Text"]);
+        // The screen's preview command: each object starts, here by its script alone.
+        Ui.Click(form, "previewMenuItem_Click");
+        try
+        {
+          for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end && (string)region.ScriptWrapper["Text"] != "Scripted"; )
+            Application.DoEvents();
+          Assert.Equal("Scripted", region.ScriptWrapper["Text"]);
+        }
+        finally
+        {
+          Ui.Click(form, "previewMenuItem_Click");
+        }
       }
     }
 
