@@ -30,11 +30,7 @@ namespace PritaRo.TitleProperties
 		{
 		}
 
-		public Size AreaSize
-		{
-			get { return Rectangle.Size; }
-			set { Rectangle = new Rectangle(Rectangle.Location, value); }
-		}
+		public Size AreaSize { get; set; }
 	}
 
 	public static class TitleForm
@@ -60,16 +56,9 @@ namespace PritaRo.TitleProperties
 
 	public static class ColorKeysConverter
 	{
-		/// <summary>Keys "x, y, width, height" separated by ';'.</summary>
 		public static List<ColorKey> ConvertFromString(string text)
 		{
-			List<ColorKey> keys = new List<ColorKey>();
-			foreach (string item in text.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				string[] v = item.Split(',');
-				keys.Add(new ColorKey { X = int.Parse(v[0]), Y = int.Parse(v[1]), Width = int.Parse(v[2]), Height = int.Parse(v[3]) });
-			}
-			return keys;
+			throw new NotSupportedException();
 		}
 	}
 }
