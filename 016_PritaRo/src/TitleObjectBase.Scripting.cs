@@ -139,7 +139,6 @@ namespace PritaRo
                 if (_scriptCode == null)
                     return false;
                 _engine = new VsaEngine();
-                _engine.RootMoniker = "pritaro://" + Name;
                 _engine.Site = this;
                 _engine.InitNew();
                 IJSVsaCodeItem code = (IJSVsaCodeItem)_engine.Items.CreateItem(Name + ".js", JSVsaItemType.Code, JSVsaItemFlag.None);

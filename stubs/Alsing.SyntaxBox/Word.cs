@@ -7,17 +7,6 @@ namespace Alsing.SourceCode
     {
         public Word(string text, int rowIndex, int column)
         {
-            Text = text;
-            RowIndex = rowIndex;
-            Column = column;
         }
-
-        public string Text { get; private set; }
-
-        /// <summary>The row (line) of the document, counted from 0.</summary>
-        public int RowIndex { get; private set; }
-
-        /// <summary>The column in the row, counted from 0.</summary>
-        public int Column { get; private set; }
     }
 }

@@ -50,11 +50,6 @@ namespace ExtendedInterface.Multimedia
     /// <summary>When set, Tick is raised on this object's thread (e.g. a control's UI thread).</summary>
     public ISynchronizeInvoke SynchronizingObject { get; set; }
 
-    public bool IsRunning
-    {
-      get { return _running; }
-    }
-
     public event EventHandler Tick;
 
     public void Start()

@@ -71,9 +71,7 @@ namespace ExtendedInterface.Windows.Forms
     public object Value { get; set; }
   }
 
-  public delegate void PropertySpecEventHandler(object sender, PropertySpecEventArgs e);
-
-  /// <summary>A set of properties shown by a PropertyGrid; values come from the GetValue / SetValue events or an override.</summary>
+  /// <summary>A set of properties shown by a PropertyGrid; values come from an override of OnGetValue / OnSetValue.</summary>
   public class PropertyBag : ICustomTypeDescriptor
   {
     /// <summary>The specs of a bag, found by index or by name.</summary>
@@ -110,23 +108,12 @@ namespace ExtendedInterface.Windows.Forms
       get { return _properties; }
     }
 
-    public event PropertySpecEventHandler GetValue;
-    public event PropertySpecEventHandler SetValue;
-
     protected virtual void OnGetValue(PropertySpecEventArgs e)
     {
-      if (GetValue != null)
-      {
-        GetValue(this, e);
-      }
     }
 
     protected virtual void OnSetValue(PropertySpecEventArgs e)
     {
-      if (SetValue != null)
-      {
-        SetValue(this, e);
-      }
     }
 
     /// <summary>A PropertyDescriptor that reads and writes one spec through its bag.</summary>

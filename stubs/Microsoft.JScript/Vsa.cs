@@ -17,16 +17,13 @@ namespace Microsoft.JScript.Vsa
 {
     public enum JSVsaItemType
     {
-        Reference,
         AppGlobal,
         Code
     }
 
     public enum JSVsaItemFlag
     {
-        None,
-        Module,
-        Class
+        None
     }
 
     /// <summary>The host's side of the engine: hears compile errors and hands over the global objects.</summary>
@@ -49,14 +46,8 @@ namespace Microsoft.JScript.Vsa
         string SourceText { get; set; }
     }
 
-    public interface IJSVsaGlobalItem : IJSVsaItem
-    {
-        string TypeString { get; set; }
-    }
-
     public interface IJSVsaItems : IEnumerable
     {
-        int Count { get; }
         IJSVsaItem this[string name] { get; }
         IJSVsaItem CreateItem(string name, JSVsaItemType itemType, JSVsaItemFlag itemFlag);
     }
@@ -73,20 +64,6 @@ namespace Microsoft.JScript.Vsa
         string Description { get; }
     }
 
-    public interface IJSVsaEngine
-    {
-        IJSVsaSite Site { get; set; }
-        string RootMoniker { get; set; }
-        IJSVsaItems Items { get; }
-        bool IsCompiled { get; }
-        bool IsRunning { get; }
-        void InitNew();
-        bool Compile();
-        void Run();
-        void Reset();
-        void Close();
-    }
-
     /// <summary>A failure of the engine, or an error the running script threw; Error tells where, when known.</summary>
     public class JSVsaException : Exception
     {
@@ -99,7 +76,7 @@ namespace Microsoft.JScript.Vsa
         public IJSVsaError Error { get; private set; }
     }
 
-    class VsaItem : IJSVsaCodeItem, IJSVsaGlobalItem
+    class VsaItem : IJSVsaCodeItem
     {
         public VsaItem(string name, JSVsaItemType itemType)
         {
@@ -110,17 +87,11 @@ namespace Microsoft.JScript.Vsa
         public string Name { get; private set; }
         public JSVsaItemType ItemType { get; private set; }
         public string SourceText { get; set; }
-        public string TypeString { get; set; }
     }
 
     class VsaItems : IJSVsaItems
     {
         internal readonly List<VsaItem> list = new List<VsaItem>();
-
-        public int Count
-        {
-            get { return list.Count; }
-        }
 
         public IJSVsaItem this[string name]
         {
@@ -165,16 +136,13 @@ namespace Microsoft.JScript.Vsa
     }
 
     /// <summary>The JScript engine: parses every code item on Compile, runs their global code on Run.</summary>
-    public class VsaEngine : IJSVsaEngine
+    public class VsaEngine
     {
         private readonly VsaItems _items = new VsaItems();
         private readonly List<KeyValuePair<VsaItem, Jint.Parser.Ast.Program>> _programs = new List<KeyValuePair<VsaItem, Jint.Parser.Ast.Program>>();
         private Engine _engine;
 
         public IJSVsaSite Site { get; set; }
-        public string RootMoniker { get; set; }
-        /// <summary>Debug information is always at hand: errors carry their lines.</summary>
-        public bool GenerateDebugInfo { get; set; }
 
         public IJSVsaItems Items
         {
@@ -288,7 +256,7 @@ namespace Microsoft.JScript.Vsa
             {
                 if (ex is JSVsaException)
                     throw;
-                throw new JSVsaException(ex.Message, null, ex);
+                throw new JSVsaException((ex is System.Reflection.TargetInvocationException ? ex.InnerException : ex).Message, null, ex);
             }
         }
 

@@ -80,10 +80,7 @@ namespace SoftLab.DirectSound
   {
     public Device(Guid deviceGuid)
     {
-      DeviceGuid = deviceGuid;
     }
-
-    public Guid DeviceGuid { get; private set; }
 
     public void SetCooperativeLevel(IntPtr owner, CooperativeLevel level) { }
 

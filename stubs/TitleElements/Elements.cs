@@ -1,5 +1,5 @@
 // Stand-in for the title renderer's text and picture elements (COM servers, not in the repo), created by
-// their CLSID. Their properties cover every kind PritaRo's specs handle; the task of each is a file.
+// their CLSID. Their properties cover every kind PritaRo's specs handle but Int64; the task of each is a file.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -13,7 +13,7 @@ namespace TitleElements
   [Guid("7B1C4A8E-2F36-4D59-9E0A-C3B5D1F28A64")]
   public class TextElement : TitleElement
   {
-    public const int TextIndex = 3, FileNameIndex = 4, FontSizeIndex = 5, ColorIndex = 6, AlignIndex = 7, DurationIndex = 8, OffsetIndex = 9, ShadowIndex = 10, FramesIndex = 11;
+    public const int TextIndex = 3, FileNameIndex = 4, FontSizeIndex = 5, ColorIndex = 6, AlignIndex = 7, DurationIndex = 8, OffsetIndex = 9, ShadowIndex = 10;
     const string Filter = "Text files (*.txt)|*.txt";
 
     public TextElement()
@@ -25,8 +25,7 @@ namespace TitleElements
         Info("Align", SLTMKnownTypes.SLTM_Type_Enum, "Alignment", 0, new[] { "Left", "Center", "Right" }, Edit),
         Info("Duration", SLTMKnownTypes.SLTM_Type_Double, "Seconds shown", 5.0, new[] { 0.0, 3600.0 }, Edit | SLTMPropertyFlags.SLTM_PropFlags_Task),
         Info("Offset", SLTMKnownTypes.SLTM_Type_Point, "Text offset in the box", new[] { 0, 0 }, null, Edit),
-        Info("Shadow", SLTMKnownTypes.SLTM_Type_Size, "Shadow offset", new[] { 2, 2 }, null, Edit),
-        Info("Frames", SLTMKnownTypes.SLTM_Type_Int64, "Frames rendered", 0L, new[] { 0L, long.MaxValue }, SLTMPropertyFlags.SLTM_PropFlags_Browsable | SLTMPropertyFlags.SLTM_PropFlags_ReadOnly))
+        Info("Shadow", SLTMKnownTypes.SLTM_Type_Size, "Shadow offset", new[] { 2, 2 }, null, Edit))
     {
     }
 

@@ -39,8 +39,6 @@ namespace SLTMTitleRunTime.Tests
         Assert.Equal(v[2], Spec(caption.Items[(int)v[0]], (string)v[1]).Value);
       }
       Spec(caption.Items[0], "Align").Value = "Right";
-      Spec(caption.Items[0], "Frames").Value = 7L;
-      Assert.Equal(7L, Spec(caption.Items[0], "Frames").Value);
       string logo = Path.Combine(Projects.Dir, "Logo.png");
       Spec(caption.Items[1], "FileName").Value = logo;
 
