@@ -5,15 +5,31 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
-/// <summary>Answers every modal window that opens while it lives, and keeps the texts it showed.</summary>
+/// <summary>
+/// Answers the modal windows that open while it lives: each with the next of its steps, or every one with one answer;
+/// keeps the texts they showed. A step that fails cancels its window, and Dispose throws its failure.
+/// </summary>
 sealed class ModalAnswer : IDisposable
 {
   readonly Timer _timer = new Timer { Interval = 50 };
   readonly HashSet<Form> _seen;
+  readonly Queue<Action<Form>> _steps;
+  readonly Action<Form> _answer;
+  Exception _error;
   public readonly List<string> Shown = new List<string>();
 
-  public ModalAnswer(DialogResult answer)
+  public ModalAnswer(DialogResult answer) : this() { _answer = form => form.DialogResult = answer; }
+
+  /// <summary>A file dialog: the file name and its Open or Save button.</summary>
+  public ModalAnswer(string fileName) : this(form =>
   {
+    form.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+    form.Controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+  }) { }
+
+  public ModalAnswer(params Action<Form>[] steps)
+  {
+    _steps = new Queue<Action<Form>>(steps);
     _seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
     _timer.Tick += delegate
     {
@@ -21,7 +37,9 @@ sealed class ModalAnswer : IDisposable
       {
         _seen.Add(form);
         Shown.Add(Describe(form));
-        form.DialogResult = answer;
+        Action<Form> step = _steps.Count > 0 ? _steps.Dequeue() : _answer;
+        try { if (step != null) step(form); }
+        catch (Exception e) { _error = _error ?? e; form.DialogResult = DialogResult.Cancel; }
       }
     };
     _timer.Start();
@@ -37,5 +55,12 @@ sealed class ModalAnswer : IDisposable
 
   public string All { get { return string.Join("\n", Shown); } }
 
-  public void Dispose() { _timer.Dispose(); }
+  /// <summary>The steps that found no window yet.</summary>
+  public int Left { get { return _steps.Count; } }
+
+  public void Dispose()
+  {
+    _timer.Dispose();
+    if (_error != null) throw _error;
+  }
 }

@@ -97,7 +97,7 @@ namespace SLTMTitleRunTime
         }
 
         /// <summary>Applies the changes to the regions and closes the window.</summary>
-        public void buttonOk_Click(object sender, EventArgs e)
+        internal void buttonOk_Click(object sender, EventArgs e)
         {
             try
             {

@@ -84,12 +84,6 @@ namespace ExtendedInterface.Windows.Forms
       }
     }
 
-    /// <summary>The page now shown.</summary>
-    public WizardPage CurrentPage
-    {
-      get { return _page; }
-    }
-
     private bool Activate(WizardPage page)
     {
       WizardPage old = _page;

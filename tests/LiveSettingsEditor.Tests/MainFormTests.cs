@@ -194,7 +194,7 @@ namespace LiveSettingsEditor.Tests
       using (MainForm form = Ui.NewForm())
       {
         LiveSettingsCtrl control = Ui.Control(form);
-        using (var dialog = new ExternalParamsDialog(control))
+        using (new ModalAnswer(dialog =>
         {
           Action<string, string> set = (box, text) => ((TextBox)Ui.Get(dialog, box)).Text = text;
           set("tbRegionWidth", "900");
@@ -221,13 +221,15 @@ namespace LiveSettingsEditor.Tests
           Assert.Equal(new Rectangle(100, 0, 400, 576), control.RegionRectangle);
           Assert.Equal(50.0, control.FrameRate);
           Assert.Equal(control.RegionRectangle, ((DrawingCtrl)Ui.Get(control, "drawingCtrl1")).DestinationRectangle);
-        }
-        using (var dialog = new ColorsDialog(control))
+        }))
+          Ui.Click(form, "parametersToolStripMenuItem_Click_1");
+        using (new ModalAnswer(dialog =>
         {
           Ui.Call(dialog, "SetColor", Ui.Get(dialog, "btRegion"), Color.Yellow);
           Ui.Click(dialog, "btOk_Click");
-          Assert.Equal(Color.Yellow, control.RegionColor);
-        }
+        }))
+          Ui.Click(form, "colorsToolStripMenuItem_Click");
+        Assert.Equal(Color.Yellow, control.RegionColor);
       }
     }
 

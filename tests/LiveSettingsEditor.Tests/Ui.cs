@@ -12,39 +12,9 @@ using LiveSettingsEditor;
 
 namespace LiveSettingsEditor.Tests
 {
-  /// <summary>Reflection and message-loop helpers: the jobs run through MainForm's own private handlers.</summary>
-  static class Ui
+  /// <summary>The editor's helpers: settings, main window, the property grid's rows, the message loop.</summary>
+  abstract class Ui : UiMembers
   {
-    const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-    public static object Get(object o, string name)
-    {
-      for (Type t = o.GetType(); t != null; t = t.BaseType)
-      {
-        FieldInfo f = t.GetField(name, All);
-        if (f != null) return f.GetValue(o);
-        PropertyInfo p = t.GetProperty(name, All);
-        if (p != null) return p.GetValue(o, null);
-      }
-      throw new MissingMemberException(o.GetType().Name, name);
-    }
-
-    public static object Call(object o, string name, params object[] args)
-    {
-      for (Type t = o.GetType(); t != null; t = t.BaseType)
-      {
-        MethodInfo m = t.GetMethods(All).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
-        if (m != null)
-        {
-          try { return m.Invoke(o, args); }
-          catch (TargetInvocationException e) { throw e.InnerException; }
-        }
-      }
-      throw new MissingMethodException(o.GetType().Name, name);
-    }
-
-    public static void Click(object o, string handler) { Call(o, handler, o, EventArgs.Empty); }
-
     /// <summary>Back to the default settings (user.config of the test runner), so each test starts alike.</summary>
     public static ApplicationSettingsBase Settings()
     {
@@ -110,9 +80,7 @@ namespace LiveSettingsEditor.Tests
 
     public static string TempFile(string name, string text)
     {
-      string dir = Path.Combine(Path.GetTempPath(), "LiveSettingsTests-" + Guid.NewGuid().ToString("N"));
-      Directory.CreateDirectory(dir);
-      string file = Path.Combine(dir, name);
+      string file = Path.Combine(TempDir(), name);
       if (text != null) File.WriteAllText(file, text);
       return file;
     }

@@ -157,16 +157,15 @@ namespace SLTMTitleRunTime.Tests
     {
       TitleProjectMgr mgr = Projects.Load(Projects.Project());
       TitleObject title = Projects.Title(mgr, 0);
-      using (PropertiesForm form = new PropertiesForm(title))
-      {
-        form.Show();
-        PropertyGrid grid = form.Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<PropertyGrid>().Single();
-        PropertyDescriptor text = TypeDescriptor.GetProperties(grid.SelectedObject)["Text"];
-        Assert.Equal("Hello", text.GetValue(grid.SelectedObject));
-        text.SetValue(grid.SelectedObject, "Changed");
-        Assert.Equal("Hello", title.Items[0].ScriptWrapper["Text"]);
-        form.buttonOk_Click(null, EventArgs.Empty);
-      }
+      ((ISLTMTitleObjectProperties)title).Show(0);   // as the host opens it, beside its own window
+      PropertiesForm form = Application.OpenForms.OfType<PropertiesForm>().Single();
+      PropertyGrid grid = form.Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<PropertyGrid>().Single();
+      PropertyDescriptor text = TypeDescriptor.GetProperties(grid.SelectedObject)["Text"];
+      Assert.Equal("Hello", text.GetValue(grid.SelectedObject));
+      text.SetValue(grid.SelectedObject, "Changed");
+      Assert.Equal("Hello", title.Items[0].ScriptWrapper["Text"]);
+      ((Button)form.AcceptButton).PerformClick();
+      Assert.True(form.IsDisposed);
       Assert.Equal("Changed", title.Items[0].ScriptWrapper["Text"]);
       mgr.Uninit();
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
@@ -33,33 +32,6 @@ namespace Scripting.Tests
       Registry.LocalMachine.CreateSubKey("SOFTWARE\\BelnoTia\\FDTitle").SetValue("ScriptEnable", value);
     }
 
-    /// <summary>Runs each step on the next modal window that opens, in order.</summary>
-    sealed class ModalSteps : IDisposable
-    {
-      readonly Timer _timer = new Timer { Interval = 50 };
-      readonly HashSet<Form> _seen;
-      readonly Queue<Action<Form>> _steps;
-
-      public ModalSteps(params Action<Form>[] steps)
-      {
-        _steps = new Queue<Action<Form>>(steps);
-        _seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-        _timer.Tick += delegate
-        {
-          foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !_seen.Contains(f)).ToList())
-          {
-            _seen.Add(form);
-            if (_steps.Count > 0) _steps.Dequeue()(form);
-          }
-        };
-        _timer.Start();
-      }
-
-      public int Left { get { return _steps.Count; } }
-
-      public void Dispose() { _timer.Dispose(); }
-    }
-
     /// <summary>The idle times in which the undo manager takes the project's state.</summary>
     static void Idle(MainForm form)
     {
@@ -91,7 +63,7 @@ namespace Scripting.Tests
       var button = (ToolStripButton)Ui.Get(Ui.Get(form, "treeForm"), "createScriptToolStripButton");
       Ui.Call(Ui.Get(form, "treeForm"), "UpdateUI");
       Assert.True(button.Available && button.Enabled);
-      using (var steps = new ModalSteps(question => question.DialogResult = fileBased, wizardSteps))
+      using (var steps = new ModalAnswer(question => question.DialogResult = fileBased, wizardSteps))
       {
         button.PerformClick();
         Assert.Equal(0, steps.Left);
@@ -162,7 +134,7 @@ namespace Scripting.Tests
         Assert.False(ide.Compile());
         Assert.Equal(1, title.ScriptCompileErrorCount);
 
-        ScriptOutputForm output = ((ScriptIDEsContainer)Ui.Get(form, "scriptIDEsContainer")).Output;
+        object output = Ui.Get(Ui.Get(form, "scriptIDEsContainer"), "output");
         var list = (ListBox)Ui.Get(output, "listBox1");
         Assert.Contains("(Line:2 ", list.Items.Cast<object>().Single().ToString());
         list.SelectedIndex = 0;

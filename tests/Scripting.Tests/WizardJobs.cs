@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using BririNix.ScriptWizard;
 using ExtendedInterface.Windows.Forms;
 using SLTMTitleRunTime;
+using TitleEditorCS.Tests;
 using Xunit;
 
 namespace Scripting.Tests
@@ -44,7 +45,7 @@ namespace Scripting.Tests
         wizard.Show();
         ((CommandLink)Page<SourcePage>(wizard).Controls["commandFromFile"]).PerformClick();
         FileFromFilePage page = Page<FileFromFilePage>(wizard);
-        Assert.Same(page, wizard.CurrentPage);
+        Assert.Same(page, Ui.Get(wizard, "_page"));
         page.Controls.OfType<TextBox>().Single(t => t.Name == "textBoxSourceFile").Text = source;
         page.Controls.OfType<CheckBox>().Single(c => c.Name == "checkBoxInplace").Checked = inplace;
         Button(wizard, "&Next >").PerformClick();

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using EStandard = ExtendedInterface.TV.EStandard;
 using ExtendedInterface.Windows.Forms.ProprtyGridCustomizer;
@@ -176,15 +177,21 @@ namespace TitleEditorCS.Tests
         project.SaveStateToClipboard();
       }
       ProjectConfig.NewProjectConfig(new ProjectConfig());   // the restarted editor is a new process
-      using (MainForm form = Ui.NewForm())
+      string[] args = Environment.GetCommandLineArgs();
+      mono_runtime_set_main_args(2, new[] { args[0], "-restart" });   // its command line, as MainForm.Restart gives it
+      try
       {
-        // What ParseCommandLine does with -restart in the new editor.
-        IDataObject data = Clipboard.GetDataObject();
-        string format = data.GetFormats().Single(f => f.Contains("Restart"));
-        form.Project.State = data.GetData(format);
-        Assert.Equal(2, form.Project.Items.Count);
-        Assert.Equal("Second", form.Project.Items[1].Name);
+        using (MainForm form = Ui.NewForm())   // its start reads the command line (ParseCommandLine)
+        {
+          Assert.Equal(2, form.Project.Items.Count);
+          Assert.Equal("Second", form.Project.Items[1].Name);
+        }
       }
+      finally { mono_runtime_set_main_args(args.Length, args); }
     }
+
+    /// <summary>Mono keeps the process's command line in the runtime, where Environment.GetCommandLineArgs reads it.</summary>
+    [DllImport("__Internal")]
+    static extern int mono_runtime_set_main_args(int argc, string[] argv);
   }
 }

@@ -9,11 +9,9 @@ using TitleEditorCS;
 
 namespace TitleEditorCS.Tests
 {
-  /// <summary>Helpers: the editor's settings in a folder of the test's own, private members, the message loop.</summary>
-  static class Ui
+  /// <summary>The editor's helpers: its settings in a folder of the test's own, a shown main window.</summary>
+  abstract class Ui : UiMembers
   {
-    const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
     /// <summary>The user's settings folder is a new temporary one; Config and ProjectConfig start afresh.</summary>
     public static string ResetSettings()
     {
@@ -35,34 +33,6 @@ namespace TitleEditorCS.Tests
       form.Show();
       Application.DoEvents();
       return form;
-    }
-
-    public static object Get(object o, string name)
-    {
-      for (Type t = o.GetType(); t != null; t = t.BaseType)
-      {
-        FieldInfo f = t.GetField(name, All);
-        if (f != null) return f.GetValue(o);
-        PropertyInfo p = t.GetProperty(name, All);
-        if (p != null) return p.GetValue(o, null);
-      }
-      throw new MissingMemberException(o.GetType().Name, name);
-    }
-
-    public static object Call(object o, string name, params object[] args)
-    {
-      MethodInfo m = o.GetType().GetMethods(All).First(x => x.Name == name && x.GetParameters().Length == args.Length);
-      try { return m.Invoke(o, args); }
-      catch (TargetInvocationException e) { throw e.InnerException; }
-    }
-
-    public static void Click(object o, string handler) { Call(o, handler, o, EventArgs.Empty); }
-
-    public static string TempDir()
-    {
-      string dir = Path.Combine(Path.GetTempPath(), "TitleEditorTests-" + Guid.NewGuid().ToString("N"));
-      Directory.CreateDirectory(dir);
-      return dir;
     }
   }
 }

@@ -328,7 +328,7 @@ namespace TitleEditorCS.Tests
         string dir = Ui.TempDir(), text = Path.Combine(dir, "news.txt");
         File.WriteAllText(text, "Evening news");
         Cursor.Position = screen.PointToScreen(new Point(60, 50));
-        using (new FileAnswer(text))
+        using (new ModalAnswer(text))
         {
           Ui.Call(screen, "ScreenControl_DoubleClick", screen, EventArgs.Empty);
         }
@@ -347,41 +347,18 @@ namespace TitleEditorCS.Tests
         Assert.True(((ToolStripItem)Ui.Get(treeForm, "treeLoadTaskToolStripButton")).Enabled);
 
         string task = Path.Combine(dir, title.GetTaskExtension());
-        using (new FileAnswer(task))
+        using (new ModalAnswer(task))
         {
           save.PerformClick();
         }
         Assert.True(File.Exists(task));
         TypeDescriptor.GetProperties(bag)["Text"].SetValue(bag, "Changed");
-        using (new FileAnswer(task))
+        using (new ModalAnswer(task))
         {
           ((ToolStripItem)Ui.Get(treeForm, "treeLoadTaskToolStripButton")).PerformClick();
         }
         Assert.Equal("Evening news", TypeDescriptor.GetProperties(bag)["Text"].GetValue(bag));
       }
     }
-  }
-
-  /// <summary>Answers the file dialog that opens while it lives with a file name and its Open or Save button.</summary>
-  sealed class FileAnswer : IDisposable
-  {
-    readonly Timer _timer = new Timer { Interval = 100 };
-
-    public FileAnswer(string fileName)
-    {
-      var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-      _timer.Tick += delegate
-      {
-        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !seen.Contains(f)).ToList())
-        {
-          seen.Add(form);
-          form.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
-          form.Controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
-        }
-      };
-      _timer.Start();
-    }
-
-    public void Dispose() { _timer.Dispose(); }
   }
 }

@@ -51,25 +51,17 @@ namespace TitleEditorTemplates.Tests
 
     static Button Button(WizardForm wizard, string name) { return (Button)Ui.Get(wizard, name); }
 
+    static Control Page(WizardForm wizard) { return (Control)Ui.Get(wizard, "_page"); }
+
     /// <summary>Runs the tree's export command; <paramref name="steps"/> works the wizard it shows, which is then closed.</summary>
     static void Export(MainForm form, Action<ExportTemplateWizard> steps)
     {
-      Exception error = null;
-      using (var timer = new Timer { Interval = 50 })
+      using (new ModalAnswer(wizard =>
       {
-        timer.Tick += delegate
-        {
-          ExportTemplateWizard wizard = Application.OpenForms.OfType<ExportTemplateWizard>().FirstOrDefault();
-          if (wizard == null || !wizard.Visible) return;
-          timer.Stop();
-          try { steps(wizard); }
-          catch (Exception e) { error = e; }
-          if (!wizard.IsDisposed && wizard.Visible) wizard.DialogResult = DialogResult.Cancel;
-        };
-        timer.Start();
+        steps((ExportTemplateWizard)wizard);
+        if (!wizard.IsDisposed && wizard.Visible) wizard.DialogResult = DialogResult.Cancel;
+      }))
         Ui.Click(form, "treeForm_ExportObjectTemplateHandler");
-      }
-      if (error != null) throw error;
     }
 
     [Fact]
@@ -81,10 +73,10 @@ namespace TitleEditorTemplates.Tests
         Caption(form);
         Export(form, wizard =>
         {
-          Find<TextBox>(wizard.CurrentPage, "tbFileName").Text = file;
-          Assert.False(Find<CheckBox>(wizard.CurrentPage, "cbEncrypted").Visible);
+          Find<TextBox>(Page(wizard), "tbFileName").Text = file;
+          Assert.False(Find<CheckBox>(Page(wizard), "cbEncrypted").Visible);
           Button(wizard, "m_nextButton").PerformClick();
-          Assert.IsType<ExportTemplateFinishPage>(wizard.CurrentPage);
+          Assert.IsType<ExportTemplateFinishPage>(Page(wizard));
           Button(wizard, "m_finishButton").PerformClick();
         });
         Assert.Contains("<Regions", File.ReadAllText(file));
@@ -111,16 +103,16 @@ namespace TitleEditorTemplates.Tests
         Caption(form).CreateScript(new ScriptCode(Script, "", false, false));
         Export(form, wizard =>
         {
-          Find<TextBox>(wizard.CurrentPage, "tbFileName").Text = file;
+          Find<TextBox>(Page(wizard), "tbFileName").Text = file;
           Button(wizard, "m_nextButton").PerformClick();
-          Control page = Assert.IsType<ExportTemplateInfoUser>(wizard.CurrentPage);
+          Control page = Assert.IsType<ExportTemplateInfoUser>(Page(wizard));
           object info = Find<PropertyGrid>(page, "propertyGridCert").SelectedObject;
           PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(info);
           Assert.Equal("Caption", properties["ScriptName"].GetValue(info));
           properties["Version"].SetValue(info, "1.2.0.0");
           properties["Developer"].SetValue(info, "Studio");
           Button(wizard, "m_nextButton").PerformClick();
-          Assert.Contains(file, Find<Label>(wizard.CurrentPage, "labelFinishText").Text);
+          Assert.Contains(file, Find<Label>(Page(wizard), "labelFinishText").Text);
           Button(wizard, "m_finishButton").PerformClick();
         });
         Config.Instance.Save();   // kept in the settings for the next export
@@ -152,7 +144,7 @@ namespace TitleEditorTemplates.Tests
         Caption(form).CreateScript(new ScriptCode(Script, "", false, false));
         Export(form, wizard =>
         {
-          Control page = wizard.CurrentPage;
+          Control page = Page(wizard);
           Button next = Button(wizard, "m_nextButton");
           Find<TextBox>(page, "tbFileName").Text = file;
           Find<CheckBox>(page, "cbEncrypted").Checked = true;
@@ -168,10 +160,10 @@ namespace TitleEditorTemplates.Tests
             next.PerformClick();
             Assert.Contains("Replace", answer.All);
           }
-          Assert.Same(page, wizard.CurrentPage);
+          Assert.Same(page, Page(wizard));
           using (new ModalAnswer(DialogResult.Yes))
             next.PerformClick();
-          Assert.IsType<ExportTemplateInfoUser>(wizard.CurrentPage);
+          Assert.IsType<ExportTemplateInfoUser>(Page(wizard));
         });
         Assert.Equal("old", File.ReadAllText(file));
       }

@@ -92,7 +92,6 @@ namespace TitleEditorCS
             treeForm.DeleteHandler += delegate { project.DeleteSelected(false); };
             treeForm.SelectAllHandler += delegate { project.SelectAll(); };
             treeForm.CreateScriptHandler += delegate { CreateScript(); };
-            treeForm.UpdateScriptHandler += delegate { UpdateScript(); };
             treeForm.LoadTaskHandler += new EventHandler(treeForm_LoadTaskHandler);
             treeForm.SaveTaskHandler += new EventHandler(treeForm_SaveTaskHandler);
             treeForm.ImportObjectTemplateHandler += new EventHandler(treeForm_ImportObjectTemplateHandler);
@@ -523,20 +522,6 @@ namespace TitleEditorCS
             using (var wizard = new BririNix.ScriptWizard.ScriptWizardForm(titleObject, fileBased.Value, folder))
             {
                 wizard.ShowDialog(this);
-            }
-        }
-
-        /// <summary>Replaces the script of the selected object by the one of an object template file.</summary>
-        private void UpdateScript()
-        {
-            using (OpenFileDialog dialog = new OpenFileDialog())
-            {
-                dialog.Filter = Resources.ObjectTemplateFiles + Resources.AllFilesFilter;
-                dialog.InitialDirectory = Config.Instance.InitialTemplateDirectory;
-                if (dialog.ShowDialog(this) == DialogResult.OK)
-                {
-                    project.UpdateScriptFromFile(dialog.FileName);
-                }
             }
         }
 

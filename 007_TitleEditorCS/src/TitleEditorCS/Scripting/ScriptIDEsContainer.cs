@@ -30,12 +30,6 @@ namespace TitleEditorCS.Scripting
             get { return tabs.TabPages.Count; }
         }
 
-        /// <summary>The window of the compile errors.</summary>
-        public ScriptOutputForm Output
-        {
-            get { return output; }
-        }
-
         /// <summary>The open IDEs by name and the selected one, as one comparable value.</summary>
         public object GetState()
         {
