@@ -21,7 +21,7 @@ namespace TitleEditorCS
         }
     }
 
-    public partial class TitleProjectDesign : TitleProjectBase, IUnDoManClient
+    public class TitleProjectDesign : TitleProjectBase, IUnDoManClient
     {
         private ScreenControl _screenControl = null;
         protected PropertyGrid _propertyGrid = null;

@@ -23,7 +23,7 @@ using TitleEditorCS.Scripting;
 
 namespace TitleEditorCS
 {
-	public partial class TitleObjectDesign : TitleObjectBase
+	public class TitleObjectDesign : TitleObjectBase
 	{
         public class PropertyWrapper
         {
