@@ -39,6 +39,7 @@ namespace TitleElements
     private ISLTitleRegion _region;
     private int _changes, _drawnChanges = -1;
     private tagSIZE _grid;
+    private int _runZOrder;
 
     /// <summary>Name, ZOrder and Position first (the indexes PritaRo's specs know), then the element's own.</summary>
     protected TitleElement(string name, string description, int durationIndex, params SLTMPropertyInfo[] own)
@@ -168,7 +169,7 @@ namespace TitleElements
     public void Init(object target, object resHolder, int zOrder, int frameRate)
     {
       _frameRate = frameRate > 0 ? frameRate : 25;
-      if (zOrder != 0) _values[ZOrderIndex] = zOrder;
+      _runZOrder = zOrder;
       ISLTitleSurface surface = target as ISLTitleSurface;
       if (surface != null)
       {
@@ -203,7 +204,7 @@ namespace TitleElements
       region.SetActive(shown ? 1 : 0, shown ? 1 : 0, 0);
       if (!shown) return;
       tagRECT r = Rect;
-      CRegionInfo info = new CRegionInfo { x0 = r.left, y0 = r.top, x1 = r.right, y1 = r.bottom, z = zOrder, alfa = Alpha, ShowLastHalfShot = 1 };
+      CRegionInfo info = new CRegionInfo { x0 = r.left, y0 = r.top, x1 = r.right, y1 = r.bottom, z = _runZOrder != 0 ? _runZOrder : zOrder, alfa = Alpha, ShowLastHalfShot = 1 };
       CSLTitleRegionPlacementFlds taken;
       region.SetParameters(CSLTitleRegionPlacementFlds.SLTRG_All, out taken, ref info);
       int changes = _changes;

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using LogotypeLib;
 using PritaRo;
 using PritaRo.TitleProperties;
@@ -84,8 +85,11 @@ namespace SLTMTitleRunTime.Tests
       TitleObject caption = Projects.Title(mgr, 0), clock = Projects.Title(mgr, 1);
       Assert.Equal(1000, caption.ZOrderBaseReal);
       Assert.Equal(1100, clock.ZOrderBaseReal);
-      Assert.Equal(1001, caption.Items[0].Design.zOrder);
-      Assert.Equal(1102, clock.Items[1].Design.zOrder);
+      // The z-orders given to the elements on Init; their own ZOrder stays as the project set it (0: automatic).
+      FieldInfo given = typeof(TitleElements.TitleElement).GetField("_runZOrder", BindingFlags.NonPublic | BindingFlags.Instance);
+      Assert.Equal(1001, given.GetValue(caption.Items[0].Design));
+      Assert.Equal(1102, given.GetValue(clock.Items[1].Design));
+      Assert.Equal(0, caption.Items[0].Design.zOrder);
 
       clock.ZOrderBase = 300;
       Assert.Throws<SLArgumentException>(() => caption.ZOrderBase = 340);

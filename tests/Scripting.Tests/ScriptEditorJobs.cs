@@ -107,6 +107,14 @@ namespace Scripting.Tests
       Press(wizard, "&Finish");
     }
 
+    /// <summary>A file-based script from the first template, in the folder the template page offers.</summary>
+    static void FileFromTemplate(Form wizard)
+    {
+      ((CommandLink)wizard.Controls.Find("commandFromTemplate", true).Single()).PerformClick();
+      Press(wizard, "&Next >");     // the template page, with the project's folder and the object's name
+      Press(wizard, "&Finish");
+    }
+
     /// <summary>A main window whose object has a text element and an embedded script of the second template.</summary>
     static MainForm FormWithScript(out TitleObjectDesign title, out TitleRegion region)
     {
@@ -229,6 +237,87 @@ namespace Scripting.Tests
     }
 
     [Fact]
+    public void TheGridShowsTheScriptCategoryOfAScriptedObject()
+    {
+      TitleRegion region;
+      TitleObjectDesign title;
+      using (MainForm form = FormWithScript(out title, out region))
+      {
+        ((TreeForm)Ui.Get(form, "treeForm")).TreeView.SelectedNodes = new System.Collections.ArrayList { title.TreeNode };
+        Ui.Call(form.Project, "_treeView_AfterSelect", null, null);     // the object picked in the tree
+        GridItem root = ((PropertyGrid)Ui.Get(form, "propertyGrid")).SelectedGridItem;
+        while (root.Parent != null) root = root.Parent;
+        GridItem script = root.GridItems.Cast<GridItem>().Single(c => c.Label == "Script");
+        Assert.Contains("Script info", script.GridItems.Cast<GridItem>().Select(i => i.Label));
+      }
+    }
+
+    [Fact]
+    public void UndoAndRedoInAScriptedProjectLeaveTheZOrdersAsSet()
+    {
+      TitleRegion region;
+      TitleObjectDesign title;
+      using (MainForm form = FormWithScript(out title, out region))
+      using (var answer = new ModalAnswer(DialogResult.OK))
+      {
+        Idle(form);
+        form.Project.CreateRegion(new Rectangle(64, 200, 320, 80));
+        Idle(form);
+        form.Project.OnUnDo();
+        Idle(form);
+        Assert.Single(form.Project.Items[0].Items);
+        form.Project.OnReDo();
+        Assert.Equal(new[] { 0, 0 }, form.Project.Items[0].Items.Cast<PritaRo.TitleRegionBase>().Select(r => r.Design.zOrder));
+        Assert.DoesNotContain("z-order", answer.All);
+      }
+    }
+
+    [Fact]
+    public void TheIdesShownAreThoseOfTheProjectsObjects()
+    {
+      using (MainForm form = Ui.NewForm())
+      {
+        TitleRegion region;
+        NewObject(form, out region);
+        Idle(form);
+        CreateScript(form, DialogResult.No, FromTemplate);
+        Idle(form);
+        var container = (ScriptIDEsContainer)Ui.Get(form, "scriptIDEsContainer");
+        form.Project.OnUnDo();
+        Assert.Equal(0, container.IdeCount);
+        form.Project.OnReDo();
+        Assert.Same(form.Project.Items[0], Ide(form).Host);
+
+        string file = Path.Combine(Ui.TempDir(), "Caption.tmpl");
+        Ui.Call(form.Project, "ExportTemplate", form.Project.Items[0], file, null, true);
+        using (new ModalAnswer(DialogResult.OK))
+        {
+          Assert.True((bool)Ui.Call(form.Project, "UpdateScriptFromFile", file));
+        }
+        Assert.Same(form.Project.Items[0], Ide(form).Host);
+        using (new ModalAnswer(DialogResult.No))
+        {
+          Ui.Click(form, "newMenuItem_Click");
+        }
+        Assert.Equal(0, container.IdeCount);
+      }
+    }
+
+    [Fact]
+    public void AFileBasedScriptOfANewProjectGoesToTheInitialFolder()
+    {
+      string dir = Ui.TempDir();
+      Config.Instance.InitialDirectory = dir;
+      using (MainForm form = Ui.NewForm())
+      {
+        TitleRegion region;
+        TitleObjectDesign title = NewObject(form, out region);
+        CreateScript(form, DialogResult.Yes, FileFromTemplate);
+        Assert.Equal(Path.Combine(dir, title.Name + ".js"), title.ScriptCode.FileName);
+      }
+    }
+
+    [Fact]
     public void UpdateScriptFromATemplateFileRefusesOtherNames()
     {
       TitleRegion region;
@@ -265,12 +354,7 @@ namespace Scripting.Tests
         TitleRegion region;
         TitleObjectDesign title = NewObject(form, out region);
         form.Project.FileName = file;
-        CreateScript(form, DialogResult.Yes, wizard =>
-        {
-          ((CommandLink)wizard.Controls.Find("commandFromTemplate", true).Single()).PerformClick();
-          Press(wizard, "&Next >");     // the template page, with the project's folder and the object's name
-          Press(wizard, "&Finish");
-        });
+        CreateScript(form, DialogResult.Yes, FileFromTemplate);
         string script = Path.Combine(dir, title.Name + ".js");
         Assert.Equal(script, title.ScriptCode.FileName);
         Assert.True(File.Exists(script));

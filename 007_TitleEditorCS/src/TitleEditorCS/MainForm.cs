@@ -519,7 +519,7 @@ namespace TitleEditorCS
             {
                 return;
             }
-            string folder = string.IsNullOrEmpty(project.FileName) ? Config.Instance.InitialDirectory : Path.GetDirectoryName(project.FileName);
+            string folder = IsUntitled ? Config.Instance.InitialDirectory : Path.GetDirectoryName(project.FileName);
             using (var wizard = new BririNix.ScriptWizard.ScriptWizardForm(titleObject, fileBased.Value, folder))
             {
                 wizard.ShowDialog(this);

@@ -592,6 +592,7 @@ namespace TitleEditorCS
                         if (Parent != null && Parent.TreeNode != null && Parent.TreeNode.Nodes != null)
                             Parent.TreeNode.Nodes.Remove(this.TreeNode);
                         this.TreeNode = null;
+                        Parent.CloseScriptIde(this);
                     }
                 }
             }

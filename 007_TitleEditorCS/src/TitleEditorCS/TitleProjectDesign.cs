@@ -2112,6 +2112,10 @@ namespace TitleEditorCS
 		{
 			_scriptIDEsContainer.CreateIde(scriptHost);
 		}
+		internal void CloseScriptIde(PritaRo.Scripting.IJSVsaScriptingHost scriptHost)
+		{
+			_scriptIDEsContainer.CloseIde(scriptHost);
+		}
 		public string GetLicenseList()
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();

@@ -106,6 +106,16 @@ namespace TitleEditorCS.Scripting
             }
         }
 
+        /// <summary>Closes the IDE of a script whose object is gone.</summary>
+        public void CloseIde(PritaRo.Scripting.IJSVsaScriptingHost scriptHost)
+        {
+            foreach (TabPage page in tabs.TabPages.Cast<TabPage>().Where(p => Ide(p).Host == scriptHost).ToList())
+            {
+                output.RemoveIde(Ide(page));
+                tabs.TabPages.Remove(page);
+            }
+        }
+
         private static ScriptIDEForm Ide(TabPage page)
         {
             return (ScriptIDEForm)page.Controls[0];
