@@ -161,6 +161,9 @@ namespace DrasaNor
 
 				// decrypt the cipher key using private key
 				byte[] rijndaelKey = RSA.Decrypt(cipherKeyBytes, rsaKey);
+				// RSA drops the key's leading zero bytes: left-pad it to the key's length
+				byte[] fullKey = new byte[rijndael.KeySize / 8];
+				rijndaelKey.CopyTo(fullKey, fullKey.Length - rijndaelKey.Length);
 				ICryptoTransform decryptor;
 				
 				MemoryStream decryptedMemStream = new MemoryStream();
@@ -171,7 +174,7 @@ namespace DrasaNor
 
 				// seek to cipher text
 				memStream.Seek(cipherTextPos, SeekOrigin.Begin);
-				decryptor = rijndael.CreateDecryptor(rijndaelKey, ivBytes);
+				decryptor = rijndael.CreateDecryptor(fullKey, ivBytes);
 				CryptoStream cryptoStreamDecr = new CryptoStream(decryptedMemStream,
 																	decryptor,
 																	CryptoStreamMode.Write);

@@ -59,11 +59,8 @@ namespace DrasaNor
 		}
 		public static byte[] Encrypt(byte[] plainByte, RSAKey key)
 		{
-			//convert plain text byte arry to BigInteger; a leading 1 keeps the leading zero bytes
-			byte[] markedByte = new byte[plainByte.Length + 1];
-			markedByte[0] = 1;
-			plainByte.CopyTo(markedByte, 1);
-			BigInteger plainBigInt = new BigInteger(markedByte);
+			//convert plain text byte arry to BigInteger
+			BigInteger plainBigInt = new BigInteger(plainByte);
 			plainBigInt.ToString();
 
 
@@ -161,10 +158,8 @@ namespace DrasaNor
 			BigInteger plainMergeBigInt = new BigInteger(plainStr2,10);
 			plainMergeBigInt.ToString();
 
-			//Convert a decryption result BigInteger to byte array, without the leading 1
-			byte[] markedBytes = plainMergeBigInt.getBytes();
-			byte[] plainBytes = new byte[markedBytes.Length - 1];
-			Array.Copy(markedBytes, 1, plainBytes, 0, plainBytes.Length);
+			//Convert a decryption result BigInteger to byte array
+			byte[] plainBytes = plainMergeBigInt.getBytes();
 			
 			return plainBytes;
 		}

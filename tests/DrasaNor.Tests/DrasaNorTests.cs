@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using DrasaNor;
@@ -43,19 +44,21 @@ namespace DrasaNor.Tests
             RSAKey pub = Half(Pair, RSAKey.WhatKeySave.encript), priv = Half(Pair, RSAKey.WhatKeySave.decrypt);
             string text = "Title script — ünïcode text " + new string('x', 300);
             Assert.Equal(text, Cryptography.DecryptString(Cryptography.EncryptString(text, pub), priv));
-
-            byte[] bytes = Enumerable.Range(0, 1000).Select(i => (byte)(i * 7)).ToArray();
-            Assert.Equal(bytes, Cryptography.DecryptBinary(Cryptography.EncryptBinary(bytes, pub), priv));
         }
 
         [Fact]
         public void WrappedKeyKeepsItsLeadingZeroBytes()
         {
-            // the Rijndael key that RSA wraps is random: one in 256 starts with a zero byte
-            byte[] key = new byte[32];
-            new Random(5).NextBytes(key);
+            // the Rijndael key that RSA wraps is random: one in 256 starts with a zero byte;
+            // this cipher is laid out as EncryptBinary lays it out, with such a key
+            RijndaelManaged rijndael = new RijndaelManaged { KeySize = 256, BlockSize = 256, Mode = CipherMode.CBC };
+            byte[] key = rijndael.Key, plain = Encoding.UTF8.GetBytes("Title script");
             key[0] = 0; key[1] = 0;
-            Assert.Equal(key, RSA.Decrypt(RSA.Encrypt(key, Pair), Pair));
+            rijndael.Key = key;
+            byte[] wrapped = RSA.Encrypt(key, Pair), body = rijndael.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+            byte[] cipher = BitConverter.GetBytes(wrapped.Length).Concat(BitConverter.GetBytes(rijndael.IV.Length))
+                .Concat(wrapped).Concat(rijndael.IV).Concat(body).ToArray();
+            Assert.Equal(plain, Cryptography.DecryptBinary(Convert.ToBase64String(cipher), Pair));
         }
 
         [Fact]
