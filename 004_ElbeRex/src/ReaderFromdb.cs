@@ -81,7 +81,7 @@ namespace ElbeRex
                                                     sa[i] = rdr.GetString(i);
                                             }
                                             // 將陣列放到清單中
-                                            _qu.Enqueue(sa);
+                                            lock (_qu) _qu.Enqueue(sa);
                                         }
                                         rdr.Close();
                                         // 若 queue 還沒收足指定的份量([TopCount])，
@@ -210,7 +210,7 @@ namespace ElbeRex
         /// <returns>傳回 true 表示已經讀到資料，false 則表示：記憶區域中已經沒有資料了，可能資料已經讀完，或是背景線程的讀取速度趕不上。</returns>
         public bool Read()
         {
-            if (_qu.Count == 0)
+            lock (_qu) if (_qu.Count == 0)
             {
                 if (_fldnm == null)
                     _crnt = null;
@@ -218,7 +218,7 @@ namespace ElbeRex
                     _crnt = new string[_fldnm.Length];
                 return false;
             }
-            _crnt = _qu.Dequeue();
+            lock (_qu) _crnt = _qu.Dequeue();
             return true;
         }
 

@@ -66,6 +66,22 @@ namespace ElbeRex.Tests
             finally { reader.Stop(); }
         }
 
+        [Fact]
+        public void ManyRowsReadWhileTheQueueFillsComeBackOnceEachInOrder()
+        {
+            ReaderFromSql reader = new ReaderFromSql(Dsn, "SELECT generate_series(1, 100000)::text AS n", 1);
+            reader.Start();
+            try
+            {
+                for (int i = 1; i <= 100000; i++)
+                {
+                    while (!reader.Read()) { }  // the caller empties the queue while the worker fills it
+                    Assert.Equal(i.ToString(), reader["n"]);
+                }
+            }
+            finally { reader.Stop(); }
+        }
+
         [Theory]
         [InlineData("DSN=ElbeRexNoSuchSource", "SELECT name FROM elberex_rows", ReaderFromSqlState.DBConnectError)]
         [InlineData(Dsn, "SELECT nosuch FROM elberex_rows", ReaderFromSqlState.DBReadError)]
