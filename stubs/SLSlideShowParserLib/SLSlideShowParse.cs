@@ -3,7 +3,8 @@
 // one line per entry, numbers in seconds with '.' as the decimal point, files relative to the slideshow's folder:
 //   PIC <seconds> <picture file>
 //   SND <mark in> <mark out> [<sound file>]     (no file: a silent block)
-// The duration is the sum of the pictures' seconds. Generate fails (rc 1) on a bad line or a missing file,
+// The duration is the sum of the pictures' seconds; where the pictures run past the sounds, a silent block is added
+// for that time. Generate fails (rc 1) on a bad line or a missing file,
 // and GetLastError tells which (type 0 picture, 1 sound), the block's index and the file (or the line).
 using System.Collections.Generic;
 using System.Globalization;
@@ -64,6 +65,8 @@ namespace SLSlideShowParserLib
                 }
                 (isPic ? pics : sounds).Add(e);
             }
+            double past = pics.Sum(e => e.A) - sounds.Sum(e => e.B - e.A);
+            if (past > 0) sounds.Add(new Entry { A = 0, B = past, File = "" });
             rc = 0;
         }
 

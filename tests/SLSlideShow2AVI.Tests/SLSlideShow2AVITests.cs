@@ -169,6 +169,16 @@ namespace SLSlideShow2AVI.Tests
         }
 
         [Theory]
+        [InlineData("past", "PIC 2 p1.png|PIC 1.2 p2.png|SND 0 2 a.wav")]
+        [InlineData("nosound", "PIC 2 p1.png|PIC 1.2 p2.png")]
+        public void PicturesThatRunPastTheSoundsAreAllWritten(string name, string lines)
+        {
+            show.Write(name + ".sshow", lines.Split('|'));
+            show.Run(name + ".sshow", "DX=32", "DY=24");
+            Assert.Equal("32,24,80", show.Probe(name + ".avi"));
+        }
+
+        [Theory]
         [InlineData("nofile", null, "file nofile.sshow not found")]
         [InlineData("sizes", "PIC 1 p1.png|PIC 1 odd.png|SND 0 2 a.wav", "Image sizes is not equal")]
         [InlineData("formats", "PIC 2 p1.png|SND 0 1 a.wav|SND 0 1|SND 0 1 c.wav", "Audio formats is not equal")]
