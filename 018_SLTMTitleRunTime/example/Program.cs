@@ -43,10 +43,18 @@ namespace TitleRunTimeHost
       ISLTMTitleRunTime title = (ISLTMTitleRunTime)mgr.GetRunTimeInterface(index);
       if (args.Length > 2)
       {
-        title.LoadTask(Path.GetFullPath(args[2]));
-        bool loop;
-        double duration = ((LogotypeLib.Extensions.ISLTMTitleRunTime2)title).GetTaskInfo(title.TaskFileName, out loop);
-        Console.WriteLine("task {0}: {1} s, loop {2}, mask {3}", title.TaskFileName, duration, loop, title.TaskFileMask);
+        try
+        {
+          title.LoadTask(Path.GetFullPath(args[2]));
+          bool loop;
+          double duration = ((LogotypeLib.Extensions.ISLTMTitleRunTime2)title).GetTaskInfo(title.TaskFileName, out loop);
+          Console.WriteLine("task {0}: {1} s, loop {2}, mask {3}", title.TaskFileName, duration, loop, title.TaskFileMask);
+        }
+        catch (Exception e)
+        {
+          Console.WriteLine("Task failed: " + e.Message);
+          return 1;
+        }
       }
       if (Array.IndexOf(options, "--properties") >= 0)
       {
