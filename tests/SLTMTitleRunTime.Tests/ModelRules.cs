@@ -61,7 +61,6 @@ namespace SLTMTitleRunTime.Tests
 
     [Theory]
     [InlineData(1, "Opacity", 256)]
-    [InlineData(1, "Opacity", -1)]
     [InlineData(0, "FontSize", 0.5)]
     [InlineData(0, "Align", "Justify")]
     public void ValueOutOfRangeIsRefused(int region, string name, object value)

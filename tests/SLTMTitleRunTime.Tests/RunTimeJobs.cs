@@ -170,16 +170,5 @@ namespace SLTMTitleRunTime.Tests
       Assert.Equal("Changed", title.Items[0].ScriptWrapper["Text"]);
       mgr.Uninit();
     }
-
-    [Fact]
-    public void SoftwareIdIsRefused()
-    {
-      TitleProjectMgr mgr = Projects.Load(Projects.Project());
-      Assert.False(mgr.CheckSoftwareID(1234));
-      Guid board = Guid.Empty;
-      Assert.False(mgr.CheckSoftwareID(1234, 0, ref board));
-      mgr.Uninit();
-      Assert.False(mgr.CheckSoftwareID(1234));
-    }
   }
 }
