@@ -4,21 +4,17 @@
  */
 using System.Globalization;
 
-namespace Common
-{
-  public class LanguageEntry
-  {
+namespace Common {
+  public class LanguageEntry {
     public bool Current;
     public string Native;
     public string English;
     public string Name;
 
-    public LanguageEntry(string name)
-    {
+    public LanguageEntry(string name) {
       Name = name;
       Native = English = name;
-      try
-      {
+      try {
         CultureInfo culture = new CultureInfo(name.Length == 0 ? "en" : name);
         Native = culture.NativeName;
         English = culture.EnglishName;

@@ -9,10 +9,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Threading;
 
-namespace Common
-{
-  public class MailSlotServer
-  {
+namespace Common {
+  public class MailSlotServer {
     [DllImport("kernel32.dll", SetLastError=true, CharSet=CharSet.Unicode)]
     static extern IntPtr CreateMailslot(string lpName, int nMaxMessageSize, int lReadTimeout, IntPtr lpSecurityAttributes);
 
@@ -30,8 +28,7 @@ namespace Common
 
     public event VoidStringDelegate Message;
 
-    public MailSlotServer(string name, int maxMessageSize)
-    {
+    public MailSlotServer(string name, int maxMessageSize) {
       _Name = name;
       Handle = CreateMailslot(@"\\.\mailslot\" + name, maxMessageSize, 0, IntPtr.Zero);
       if (Exist)
@@ -46,11 +43,9 @@ namespace Common
 
     public bool Exist { get { return Handle == new IntPtr(-1); } }
 
-    void Timer_Tick(object sender, EventArgs e)
-    {
+    void Timer_Tick(object sender, EventArgs e) {
       int size, count;
-      while (!Exist && GetMailslotInfo(Handle, IntPtr.Zero, out size, out count, IntPtr.Zero) && size != MAILSLOT_NO_MESSAGE)
-      {
+      while (!Exist && GetMailslotInfo(Handle, IntPtr.Zero, out size, out count, IntPtr.Zero) && size != MAILSLOT_NO_MESSAGE) {
         byte[] buffer = new byte[size];
         int read;
         if (!ReadFile(Handle, buffer, size, out read, IntPtr.Zero))
@@ -60,8 +55,7 @@ namespace Common
       }
     }
 
-    public void Close()
-    {
+    public void Close() {
       if (Timer != null)
         Timer.Stop();
       if (!Exist)

@@ -7,25 +7,21 @@ using System.Windows;
 using Drawing = System.Drawing;
 using WFScreen = System.Windows.Forms.Screen;
 
-namespace Common
-{
-  public class Screen
-  {
+namespace Common {
+  public class Screen {
     static readonly double Scale = GetScale();
     readonly WFScreen FormsScreen;
 
     Screen(WFScreen screen) { FormsScreen = screen; }
 
-    static double GetScale()
-    {
+    static double GetScale() {
       using (Drawing.Graphics g = Drawing.Graphics.FromHwnd(IntPtr.Zero))
         return g.DpiX / 96.0;
     }
 
     static Rect ToRect(Drawing.Rectangle r) { return new Rect(r.X / Scale, r.Y / Scale, r.Width / Scale, r.Height / Scale); }
 
-    public static Screen FromRect(Rect rect)
-    {
+    public static Screen FromRect(Rect rect) {
       return new Screen(WFScreen.FromRectangle(new Drawing.Rectangle((int)(rect.X * Scale), (int)(rect.Y * Scale), (int)(rect.Width * Scale), (int)(rect.Height * Scale))));
     }
 

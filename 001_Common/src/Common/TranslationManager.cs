@@ -9,10 +9,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
-namespace Common
-{
-  public class TranslationManager
-  {
+namespace Common {
+  public class TranslationManager {
     string Folder, FileName;
     bool Subfolders;
 
@@ -20,16 +18,14 @@ namespace Common
     public List<LanguageEntry> Translations;
     public string CurrentTranslation = "";
 
-    public TranslationManager(string file, bool subfolders, string translation)
-    {
+    public TranslationManager(string file, bool subfolders, string translation) {
       file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
       Folder = Path.GetDirectoryName(file);
       FileName = Path.GetFileName(file);
       Subfolders = subfolders;
       DefaultLanguageEntry = new LanguageEntry("");
       BuildTranslations();
-      if (translation == "*")
-      {
+      if (translation == "*") {
         CultureInfo ui = CultureInfo.CurrentUICulture;
         translation = "";
         foreach (LanguageEntry le in Translations)
@@ -39,28 +35,23 @@ namespace Common
       SetTranslation(translation);
     }
 
-    string DictionaryFile(string name)
-    {
+    string DictionaryFile(string name) {
       if (Subfolders)
         return Path.Combine(Path.Combine(Folder, name), FileName);
       return Path.Combine(Folder, Path.GetFileNameWithoutExtension(FileName) + "." + name + Path.GetExtension(FileName));
     }
 
-    public void BuildTranslations()
-    {
+    public void BuildTranslations() {
       Translations = new List<LanguageEntry>();
       Translations.Add(DefaultLanguageEntry);
-      if (Subfolders)
-      {
+      if (Subfolders) {
         foreach (string dir in Directory.GetDirectories(Folder))
           if (File.Exists(Path.Combine(dir, FileName)))
             Translations.Add(new LanguageEntry(Path.GetFileName(dir)));
       }
-      else
-      {
+      else {
         string first = Path.GetFileNameWithoutExtension(FileName) + ".", last = Path.GetExtension(FileName);
-        foreach (string file in Directory.GetFiles(Folder, first + "*" + last))
-        {
+        foreach (string file in Directory.GetFiles(Folder, first + "*" + last)) {
           string name = Path.GetFileName(file);
           if (name.Length > first.Length + last.Length && name.EndsWith(last, StringComparison.OrdinalIgnoreCase))
             Translations.Add(new LanguageEntry(name.Substring(first.Length, name.Length - first.Length - last.Length)));
@@ -73,11 +64,9 @@ namespace Common
     /// <summary>
     /// "" or a null name brings back the program's own texts; a dictionary that can't be read does too.
     /// </summary>
-    public void SetTranslation(string name)
-    {
+    public void SetTranslation(string name) {
       Exception error = null;
-      if (name.IsEmpty() || !Translation.ReadFromXml(DictionaryFile(name), out error))
-      {
+      if (name.IsEmpty() || !Translation.ReadFromXml(DictionaryFile(name), out error)) {
         name = "";
         Translation.Reset();
       }

@@ -11,10 +11,8 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 using Common;
 
-namespace ElnoLia
-{
-  public partial class MainWindow : Window
-  {
+namespace ElnoLia {
+  public partial class MainWindow : Window {
     WpfTranslation Texts;
     OnlyMany Only;
     MainSettings Settings;
@@ -23,8 +21,7 @@ namespace ElnoLia
     FolderWindow FolderDialog;
     DispatcherTimer ScanTimer;
 
-    public MainWindow()
-    {
+    public MainWindow() {
       InitializeComponent();
       // Before MainSettings writes the "#N: ..." title, which would read as a '#' text.
       Texts = new WpfTranslation(this);
@@ -58,8 +55,7 @@ namespace ElnoLia
       Working_Click(null, null);
     }
 
-    void Scan()
-    {
+    void Scan() {
       bool changed = false;
       Settings.Folders.Check(AviFile.FccList(Settings.TypesIn.Val.ToLowerInvariant()), AviFile.Fcc(Settings.TypeOut.Val), ref changed);
       Settings.LastScan.Val = DateTime.Now;
@@ -69,23 +65,20 @@ namespace ElnoLia
 
     void Scan_Click(object sender, RoutedEventArgs e) { Scan(); }
 
-    void Working_Click(object sender, RoutedEventArgs e)
-    {
+    void Working_Click(object sender, RoutedEventArgs e) {
       ScanTimer.IsEnabled = menuWorking.IsChecked;
       if (ScanTimer.IsEnabled)
         Scan();
     }
 
-    FolderWindow Dialog()
-    {
+    FolderWindow Dialog() {
       if (FolderDialog == null)
         FolderDialog = new FolderWindow();
       FolderDialog.LastPath = Settings.FolderPath.Val;
       return FolderDialog;
     }
 
-    void Add_Click(object sender, RoutedEventArgs e)
-    {
+    void Add_Click(object sender, RoutedEventArgs e) {
       FolderSettings folder = new FolderSettings("", false);
       bool ok = Dialog().Show(folder, true);
       Settings.FolderPath.Val = FolderDialog.LastPath;
@@ -95,8 +88,7 @@ namespace ElnoLia
       Settings.SaveSettings();
     }
 
-    void Edit_Click(object sender, RoutedEventArgs e)
-    {
+    void Edit_Click(object sender, RoutedEventArgs e) {
       FolderSettings folder = listViewFolders.SelectedItem as FolderSettings;
       if (folder == null || !Dialog().Show(folder, false))
         return;
@@ -104,8 +96,7 @@ namespace ElnoLia
       Settings.SaveSettings();
     }
 
-    void Remove_Click(object sender, RoutedEventArgs e)
-    {
+    void Remove_Click(object sender, RoutedEventArgs e) {
       FolderSettings folder = listViewFolders.SelectedItem as FolderSettings;
       if (folder == null)
         return;
@@ -117,16 +108,14 @@ namespace ElnoLia
 
     void TypeOut_TextChanged(object sender, TextChangedEventArgs e) { Settings.TypeOut.Val = textBoxTypeOut.Text; }
 
-    void Settings_Click(object sender, RoutedEventArgs e)
-    {
+    void Settings_Click(object sender, RoutedEventArgs e) {
       Settings.StartWorking.Val = menuStartWorking.IsChecked;
       Settings.StartInTray.Val = menuStartInTray.IsChecked;
       Settings.StartWithSystem.Val = menuStartWithSystem.IsChecked;
       Settings.SaveSettings();
     }
 
-    void Open_Click(object sender, EventArgs e)
-    {
+    void Open_Click(object sender, EventArgs e) {
       Show();
       if (WindowState == WindowState.Minimized)
         Settings.MainPos.Restore();
@@ -137,8 +126,7 @@ namespace ElnoLia
 
     void Exit_Click(object sender, RoutedEventArgs e) { Close(); }
 
-    void Window_Closing(object sender, CancelEventArgs e)
-    {
+    void Window_Closing(object sender, CancelEventArgs e) {
       ScanTimer.Stop();
       Settings.CurrTranslation.Val = Languages.CurrentTranslation;
       Settings.SaveColumns.GetColumns();
