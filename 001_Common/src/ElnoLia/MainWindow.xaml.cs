@@ -113,6 +113,13 @@ namespace ElnoLia {
       Settings.StartInTray.Val = menuStartInTray.IsChecked;
       Settings.StartWithSystem.Val = menuStartWithSystem.IsChecked;
       Settings.SaveSettings();
+      // Each instance starts again with its own number, so with its own settings.
+      string name = ProgramInfo.Product + " #" + Only.Number;
+      using (RegistryKey run = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+        if (Settings.StartWithSystem.Val)
+          run.SetValue(name, "\"" + ProgramInfo.Location + "\" #" + Only.Number);
+        else
+          run.DeleteValue(name, false);
     }
 
     void Open_Click(object sender, EventArgs e) {
