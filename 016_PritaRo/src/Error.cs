@@ -36,9 +36,6 @@ namespace PritaRo
 		/// <param name="buttons">Buttons to display</param>
 		public static DialogResult Show(string message, string caption, MessageBoxButtons buttons)
 		{
-			if (WarningBox.Suppress) //the host suppresses message boxes; the exceptions have logged the error
-				return DialogResult.OK;
-
 			// A null or empty caption becomes "Error".
 			caption = (caption != null && caption != String.Empty) ? caption : "Error";
 

@@ -46,7 +46,8 @@ namespace SLTMTitleRunTime.Tests
     {
       TitleProjectMgr mgr = new TitleProjectMgr();
       mgr.SuppressWarningBoxes(true, false);
-      Assert.ThrowsAny<ExternalException>(() => mgr.Init(Projects.Write("Bad.tpj", Projects.Project(count, clsid, fontSize)), 0));
+      using (new ModalAnswer(DialogResult.OK))   // suppressed are the warning boxes, not the error's
+        Assert.ThrowsAny<ExternalException>(() => mgr.Init(Projects.Write("Bad.tpj", Projects.Project(count, clsid, fontSize)), 0));
       Assert.Equal(0, mgr.NumObjects);
     }
 
@@ -55,7 +56,8 @@ namespace SLTMTitleRunTime.Tests
     {
       TitleProjectMgr mgr = new TitleProjectMgr();
       mgr.SuppressWarningBoxes(true, false);
-      Assert.ThrowsAny<ExternalException>(() => mgr.Init(Projects.Write("Test.tpj", Projects.Project()), 3));
+      using (new ModalAnswer(DialogResult.OK))
+        Assert.ThrowsAny<ExternalException>(() => mgr.Init(Projects.Write("Test.tpj", Projects.Project()), 3));
     }
 
     [Fact]
@@ -131,7 +133,8 @@ namespace SLTMTitleRunTime.Tests
       Assert.False(loop);
 
       Assert.EndsWith("*.tsk|" + clock.Items[0].IRunTime.GetFileMask(), clock.TaskFileMask);   // and the chief's mask
-      clock.LoadTask(task);
+      using (new ModalAnswer(DialogResult.OK))
+        clock.LoadTask(task);
       Assert.Equal("", clock.TaskFileName);
       mgr.Uninit();
     }
