@@ -427,8 +427,8 @@ namespace BelleVio
             ProgramVersion = Application.ProductVersion;
 
             attribs = callingAssembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), true);
-            // If a non-empty Copyright attribute exists, use it for the label text.
-            if (attribs != null && attribs.Length > 0 && attribs[0] is AssemblyCopyrightAttribute && ((AssemblyCopyrightAttribute)attribs[0]).Copyright != "")
+            // If the Copyright attribute exists, use it for the label text.
+            if (attribs != null && attribs.Length > 0 && attribs[0] is AssemblyCopyrightAttribute)
             {
                 // Get copyright attribute.
                 AssemblyCopyrightAttribute aCopyrightAttribute = (AssemblyCopyrightAttribute)attribs[0];

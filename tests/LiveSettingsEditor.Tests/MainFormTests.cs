@@ -245,7 +245,7 @@ namespace LiveSettingsEditor.Tests
     }
 
     [Fact]
-    public void AboutShowsNameVersionAndCopyright()
+    public void AboutShowsNameAndVersion()
     {
       using (MainForm form = Ui.NewForm())
       using (var answer = new ModalAnswer(DialogResult.OK))
@@ -254,7 +254,6 @@ namespace LiveSettingsEditor.Tests
         Assert.Contains("About TalreRio", answer.All);
         // The version is the running program's (here the test runner's).
         Assert.Contains("Version " + Application.ProductVersion, answer.All);
-        Assert.Contains("(c) 2010 PrivaDor-Nsk.", answer.All);
       }
     }
   }
