@@ -32,13 +32,6 @@ namespace Scripting.Tests
       Registry.LocalMachine.CreateSubKey("SOFTWARE\\BelnoTia\\FDTitle").SetValue("ScriptEnable", value);
     }
 
-    /// <summary>The idle times in which the undo manager takes the project's state.</summary>
-    static void Idle(MainForm form)
-    {
-      object undo = Ui.Get(form.Project, "_UnDoMan");
-      for (int i = 0; i < 6; i++) Ui.Call(undo, "OnIdle", form, EventArgs.Empty);
-    }
-
     static void Press(Form wizard, string text)
     {
       wizard.Controls.OfType<Button>().Single(b => b.Text == text && b.Enabled).PerformClick();
@@ -189,13 +182,13 @@ namespace Scripting.Tests
       TitleObjectDesign title;
       using (MainForm form = FormWithScript(out title, out region))
       {
-        Idle(form);
+        Ui.Idle(form);
         object wrapper = title.propertyWrapper;     // what the grid shows for the object
         var bag = (ScriptPropertyBag)TypeDescriptor.GetProperties(wrapper)["ScriptProperties"].GetValue(wrapper);
         PropertyDescriptor enabled = TypeDescriptor.GetProperties(bag)["enabled"];
         Assert.Equal(true, enabled.GetValue(bag));
         enabled.SetValue(bag, false);
-        Idle(form);
+        Ui.Idle(form);
 
         form.Project.OnUnDo();
         var undone = (TitleObjectDesign)form.Project.Items[0];
@@ -232,11 +225,11 @@ namespace Scripting.Tests
       using (MainForm form = FormWithScript(out title, out region))
       using (var answer = new ModalAnswer(DialogResult.OK))
       {
-        Idle(form);
+        Ui.Idle(form);
         form.Project.CreateRegion(new Rectangle(64, 200, 320, 80));
-        Idle(form);
+        Ui.Idle(form);
         form.Project.OnUnDo();
-        Idle(form);
+        Ui.Idle(form);
         Assert.Single(form.Project.Items[0].Items);
         form.Project.OnReDo();
         Assert.Equal(new[] { 0, 0 }, form.Project.Items[0].Items.Cast<PritaRo.TitleRegionBase>().Select(r => r.Design.zOrder));
@@ -251,9 +244,9 @@ namespace Scripting.Tests
       {
         TitleRegion region;
         NewObject(form, out region);
-        Idle(form);
+        Ui.Idle(form);
         CreateScript(form, DialogResult.No, FromTemplate);
-        Idle(form);
+        Ui.Idle(form);
         var container = (ScriptIDEsContainer)Ui.Get(form, "scriptIDEsContainer");
         form.Project.OnUnDo();
         Assert.Equal(0, container.IdeCount);

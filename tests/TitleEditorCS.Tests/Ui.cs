@@ -34,5 +34,12 @@ namespace TitleEditorCS.Tests
       Application.DoEvents();
       return form;
     }
+
+    /// <summary>What the editor does when it is idle: the undo manager compares the project with its last state.</summary>
+    public static void Idle(MainForm form)
+    {
+      object undo = Get(form.Project, "_UnDoMan");
+      for (int i = 0; i < 6; i++) Call(undo, "OnIdle", form, EventArgs.Empty);
+    }
   }
 }

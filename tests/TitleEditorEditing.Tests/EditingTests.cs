@@ -269,13 +269,6 @@ namespace TitleEditorCS.Tests
       }
     }
 
-    /// <summary>What the editor does when it is idle: the undo manager compares the project with its last state.</summary>
-    static void Idle(MainForm form)
-    {
-      object undo = Ui.Get(form.Project, "_UnDoMan");
-      for (int i = 0; i < 6; i++) Ui.Call(undo, "OnIdle", form, EventArgs.Empty);
-    }
-
     [Fact]
     public void UndoAndRedoGoThroughTheChangesUpToTheConfiguredCapacity()
     {
@@ -283,18 +276,18 @@ namespace TitleEditorCS.Tests
       using (MainForm form = Ui.NewForm())
       {
         TitleProjectDesign project = form.Project;
-        Idle(form);
+        Ui.Idle(form);
         Assert.Equal(MainForm.UIFlags.none, project.UIFlags & (MainForm.UIFlags.canBwd | MainForm.UIFlags.canFwd));
         TitleRegion a = Draw(form, 0, new Rectangle(16, 24, 136, 64));
-        Idle(form);
+        Ui.Idle(form);
         Assert.True(project.Draft);
         Key(form, Keys.Right);
-        Idle(form);
+        Ui.Idle(form);
         Ui.Click(form, "copyMenuItem_Click");
         Ui.Click(form, "pasteMenuItem_Click");
-        Idle(form);
+        Ui.Idle(form);
         Ui.Click(form, "deleteMenuItem_Click");
-        Idle(form);
+        Ui.Idle(form);
         Assert.Single(project.Items[0].Items);
 
         Ui.Click(form, "undoMenuItem_Click");
