@@ -190,6 +190,82 @@ namespace TitleEditorCS.Tests
       finally { mono_runtime_set_main_args(args.Length, args); }
     }
 
+    [Fact]
+    public void ARestartWithNothingOnTheClipboardStartsAnEmptyProject()
+    {
+      Clipboard.Clear();
+      string[] args = Environment.GetCommandLineArgs();
+      mono_runtime_set_main_args(2, new[] { args[0], "-restart" });
+      try
+      {
+        using (MainForm form = Ui.NewForm())
+        {
+          Assert.Single(form.Project.Items);
+        }
+      }
+      finally { mono_runtime_set_main_args(args.Length, args); }
+    }
+
+    [Fact]
+    public void TheHelpsOkEndsTheProgram()
+    {
+      string[] args = Environment.GetCommandLineArgs();
+      mono_runtime_set_main_args(2, new[] { args[0], "/?" });
+      bool ended = true;
+      var main = new System.Threading.Thread(() =>
+      {
+        var guard = new Timer { Interval = 20000 };
+        guard.Tick += delegate { ended = false; System.Threading.Thread.CurrentThread.Abort(); };   // a main loop that runs on
+        guard.Start();
+        try
+        {
+          using (new ModalAnswer(help => ((Button)help.Controls.Find("bnOk", true)[0]).PerformClick()))
+          {
+            typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
+          }
+        }
+        catch (Exception) { if (!ended) System.Threading.Thread.ResetAbort(); }
+        guard.Dispose();
+      });
+      main.Start();
+      main.Join();
+      mono_runtime_set_main_args(args.Length, args);
+      Assert.True(ended, "the editor runs on after the help's OK");
+    }
+
+    [Fact]
+    public void TheToolBarsUndoFollowsTheProjectWhenTheEditMenuIsClosed()
+    {
+      using (MainForm form = Ui.NewForm())
+      {
+        Ui.Idle(form);
+        var editMenu = (ToolStripMenuItem)Ui.Get(form, "editMenu");
+        editMenu.ShowDropDown();
+        Application.DoEvents();
+        editMenu.HideDropDown();
+        Assert.False(((ToolStripItem)Ui.Get(form, "undoMenuItem")).Enabled);
+
+        AddRegion(form.Project, new Rectangle(64, 48, 200, 80));
+        Ui.Idle(form);
+        Application.RaiseIdle(EventArgs.Empty);
+        ((ToolStrip)Ui.Get(form, "toolStrip")).Items.Cast<ToolStripItem>().Single(b => b.Text == "Undo").PerformClick();
+        Assert.Empty(form.Project.Items[0].Items);
+      }
+    }
+
+    [Fact]
+    public void TheScreenStartsAtTheKeptZoomAndSize()
+    {
+      ProjectConfig.Instance.Standard = EStandard.NTSC720x480;
+      ProjectConfig.Instance.ScreenZoom = ProjectConfig.EScreenZoom.Zoom1x2;
+      Config.Instance.Save();
+      Config.Reload();
+      using (MainForm form = Ui.NewForm())
+      {
+        Assert.Equal(new Size(360, 240), form.Project.ScreenControl.Size);
+      }
+    }
+
     /// <summary>Mono keeps the process's command line in the runtime, where Environment.GetCommandLineArgs reads it.</summary>
     [DllImport("__Internal")]
     static extern int mono_runtime_set_main_args(int argc, string[] argv);

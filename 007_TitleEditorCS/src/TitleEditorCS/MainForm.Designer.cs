@@ -26,7 +26,6 @@ namespace TitleEditorCS
         private System.Windows.Forms.ToolStripMenuItem russianMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpMenu;
         private System.Windows.Forms.ToolStripMenuItem aboutMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem commandLineHelpMenuItem;
         private System.Windows.Forms.ToolStrip toolStrip;
         private System.Windows.Forms.StatusStrip statusStrip;
         private System.Windows.Forms.ToolStripStatusLabel statusLabel;
@@ -40,6 +39,7 @@ namespace TitleEditorCS
 
         protected override void Dispose(bool disposing)
         {
+            System.Windows.Forms.Application.Idle -= new System.EventHandler(Application_Idle);
             if (disposing && (components != null))
             {
                 components.Dispose();
@@ -105,9 +105,8 @@ namespace TitleEditorCS
             this.languageMenu.DropDownOpening += new System.EventHandler(this.languageMenu_DropDownOpening);
 
             this.aboutMenuItem = MenuItem("&About...", Properties.Resources.About, System.Windows.Forms.Keys.None, this.aboutMenuItem_Click);
-            this.commandLineHelpMenuItem = MenuItem("&Command line...", Properties.Resources.HELP, System.Windows.Forms.Keys.None, this.commandLineHelpMenuItem_Click);
             this.helpMenu = new System.Windows.Forms.ToolStripMenuItem("&Help");
-            this.helpMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { this.commandLineHelpMenuItem, this.aboutMenuItem });
+            this.helpMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { this.aboutMenuItem });
 
             this.menuStrip = new System.Windows.Forms.MenuStrip();
             this.menuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.fileMenu, this.editMenu, this.languageMenu, this.helpMenu });

@@ -101,6 +101,7 @@ namespace TitleEditorCS
             screenForm.ScreenControl.CoordChangedEvent += new ScreenControl.CoordChangedHandle(ScreenControl_CoordChangedEvent);
             screenForm.ScreenControl.FramesChangedEvent += new ScreenControl.FramesChangedHandle(ScreenControl_FramesChangedEvent);
             project.DraftChangedEvent += new TitleProjectDesign.DraftChangedHandle(project_DraftChangedEvent);
+            Application.Idle += new EventHandler(Application_Idle);
 
             Config config = Config.Instance;
             if (config.MainFormSize.Width > 0 && config.MainFormSize.Height > 0)
@@ -141,7 +142,10 @@ namespace TitleEditorCS
             }
             if (!project.ParseCommandLine())
             {
-                BeginInvoke(new MethodInvoker(Close));
+                if (IsHandleCreated)   // else the help's OK has closed every window (Application.Exit)
+                {
+                    BeginInvoke(new MethodInvoker(Close));
+                }
                 return;
             }
             UpdateTitle();
@@ -337,6 +341,12 @@ namespace TitleEditorCS
         #endregion
 
         #region Edit
+        /// <summary>The Edit items, and the tool bar buttons and shortcuts that go through them, follow what the project allows now.</summary>
+        private void Application_Idle(object sender, EventArgs e)
+        {
+            editMenu_DropDownOpening(sender, e);
+        }
+
         private void editMenu_DropDownOpening(object sender, EventArgs e)
         {
             UIFlags flags = project.UIFlags;
@@ -408,14 +418,6 @@ namespace TitleEditorCS
             using (About about = new About())
             {
                 about.ShowDialog(this);
-            }
-        }
-
-        private void commandLineHelpMenuItem_Click(object sender, EventArgs e)
-        {
-            using (CommandLineHelp help = new CommandLineHelp())
-            {
-                help.ShowDialog(this);
             }
         }
         #endregion

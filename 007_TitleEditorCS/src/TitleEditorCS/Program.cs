@@ -18,7 +18,12 @@ namespace TitleEditorCS
             Application.SetCompatibleTextRenderingDefault(false);
             Config config = Config.Instance;
             Thread.CurrentThread.CurrentUICulture = new CultureInfo((int)config.UILanguage);
-            Application.Run(new MainForm());
+            MainForm form = new MainForm();
+            form.Show();   // its start reads the command line; the help (/?) ends the program there
+            if (!form.IsDisposed)
+            {
+                Application.Run(form);
+            }
         }
     }
 }

@@ -24,6 +24,7 @@ namespace TitleEditorCS
             // Scroll extent follows the zoomed screen, so scrollbars are only needed once the
             // panel is smaller than it.
             panel1.AutoScrollMinSize = screenControl1.ZoomedSize;
+            screenControl1.Size = screenControl1.ZoomedSize;   // the kept display settings
 
             ProjectConfig.ScreenSizeChangedEvent += new ProjectConfig.ScreenSizeChangedHandle(ProjectConfig_ScreenSizeChangedEvent);
         }

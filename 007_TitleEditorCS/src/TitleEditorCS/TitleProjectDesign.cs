@@ -2049,7 +2049,7 @@ namespace TitleEditorCS
 			if (strBool == "-restart" || strBool == "/restart")
 			{
 				IDataObject data = Clipboard.GetDataObject();
-				if (data.GetDataPresent(clipboardRestartFormat.Name))
+				if (data != null && data.GetDataPresent(clipboardRestartFormat.Name))
 				{
 					try
 					{
