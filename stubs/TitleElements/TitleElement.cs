@@ -1,7 +1,7 @@
 // Stand-in for the title renderer's elements (COM servers, not in the repo; a renderer is not rebuilt): the
 // design, runtime, alpha, chief, icon and log interfaces that PritaRo, the editor and the runtime call, over a
 // list of typed properties (a changed one is reported to the host's ISLTMTitleCallback; with AlignToGrid the top
-// left corner and the size snap to the grid). Playing is a clock in frames from Start to the end of Duration; while it plays, an
+// left corner and the size snap to the grid; a size with a side below 1 is refused). Playing is a clock in frames from Start to the end of Duration; while it plays, an
 // element given a target with a surface shows its picture (Draw) in a region there, at its rectangle and alpha.
 using System;
 using System.Diagnostics;
@@ -100,7 +100,13 @@ namespace TitleElements
     public tagSIZE Size
     {
       get { tagRECT r = Rect; return new tagSIZE { cx = r.right - r.left, cy = r.bottom - r.top }; }
-      set { tagRECT r = Rect; Rect = new tagRECT { left = r.left, top = r.top, right = r.left + Snap(value.cx, _grid.cx), bottom = r.top + Snap(value.cy, _grid.cy) }; }
+      set
+      {
+        int cx = Snap(value.cx, _grid.cx), cy = Snap(value.cy, _grid.cy);
+        if (cx < 1 || cy < 1) throw new ArgumentException("Size below 1", "Size");
+        tagRECT r = Rect;
+        Rect = new tagRECT { left = r.left, top = r.top, right = r.left + cx, bottom = r.top + cy };
+      }
     }
 
     public SLTMPropertyInfo GetPropertyInfo(int index)

@@ -118,6 +118,19 @@ namespace LiveCustomEditor.Tests
         }
 
         [Fact]
+        public void AFileThatCannotBeOpenedIsReportedAndLeavesAnUntitledDocument()
+        {
+            string path = Path.Combine(_dir, "missing.xlcd");
+            using (ModalAnswer answer = new ModalAnswer(DialogResult.OK))
+            {
+                Open(path);
+                Assert.Contains(path, answer.All);
+            }
+            Pump(() => _form.Text == "Live settings - Untitled");
+            Assert.Equal("Live settings - Untitled", _form.Text);
+        }
+
+        [Fact]
         public void LinesWithErrorsAreReportedWithTheirNumberAndMessage()
         {
             LiveSettingsCtrl editor = Open(null);
