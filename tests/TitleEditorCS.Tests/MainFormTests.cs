@@ -167,7 +167,7 @@ namespace TitleEditorCS.Tests
     }
 
     [Fact]
-    public void TheStateSavedForARestartComesBackFromTheClipboard()
+    public void TheStateSavedForARestartComesBackFromTheClipboardOrAnEmptyProjectStarts()
     {
       using (MainForm form = Ui.NewForm())
       {
@@ -186,18 +186,7 @@ namespace TitleEditorCS.Tests
           Assert.Equal(2, form.Project.Items.Count);
           Assert.Equal("Second", form.Project.Items[1].Name);
         }
-      }
-      finally { mono_runtime_set_main_args(args.Length, args); }
-    }
-
-    [Fact]
-    public void ARestartWithNothingOnTheClipboardStartsAnEmptyProject()
-    {
-      Clipboard.Clear();
-      string[] args = Environment.GetCommandLineArgs();
-      mono_runtime_set_main_args(2, new[] { args[0], "-restart" });
-      try
-      {
+        Clipboard.Clear();   // nothing kept: an empty project
         using (MainForm form = Ui.NewForm())
         {
           Assert.Single(form.Project.Items);
@@ -212,6 +201,7 @@ namespace TitleEditorCS.Tests
       string[] args = Environment.GetCommandLineArgs();
       mono_runtime_set_main_args(2, new[] { args[0], "/?" });
       bool ended = true;
+      Exception error = null;
       var main = new System.Threading.Thread(() =>
       {
         var guard = new Timer { Interval = 20000 };
@@ -224,13 +214,18 @@ namespace TitleEditorCS.Tests
             typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
           }
         }
-        catch (Exception) { if (!ended) System.Threading.Thread.ResetAbort(); }
+        catch (Exception e)
+        {
+          if (ended) error = e;
+          else System.Threading.Thread.ResetAbort();
+        }
         guard.Dispose();
       });
       main.Start();
       main.Join();
       mono_runtime_set_main_args(args.Length, args);
       Assert.True(ended, "the editor runs on after the help's OK");
+      Assert.Null(error);
     }
 
     [Fact]
