@@ -12,12 +12,13 @@ fi
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
-rc=0
 for n in "$@"; do   # each test assembly in a process of its own
   xvfb-run -a mono "$runner" "tests/$n.Tests/bin/Release/net48/$n.Tests.dll" -noappdomain -parallel none | tee -a "$log"
-  [ "${PIPESTATUS[0]}" = 0 ] || rc=1
 done
-awk '/Total: [0-9]+, Errors/ { gsub(",", ""); t += $3; e += $5; f += $7; s += $9 }
-     END { printf "%d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s }' "$log"
+# The summaries decide, not the exit codes: Mono may end a process whose tests all passed with an error of a thread
+# that it aborts at exit. An assembly without a summary fails.
+awk -v assemblies=$# '/Total: [0-9]+, Errors/ { gsub(",", ""); t += $3; e += $5; f += $7; s += $9; done++ }
+     END { printf "%d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s; exit (e + f > 0 || done < assemblies) }' "$log"
+rc=$?
 rm -f "$log"
 exit $rc
