@@ -37,19 +37,19 @@ namespace LiveCustomEditorExample
             Editor.SetLayout(project.ScreenSize, region.Rect);
             Editor.TitleRegion = region;
             Editor.PropertyIndex = PictureElement.FileNameIndex;
-            try
-            {
-                if (string.IsNullOrEmpty(fileName))
-                    Editor.NewFile(true);
-                else
-                    Editor.Value = Path.GetFullPath(fileName);
-            }
-            catch (Exception ex)
-            {
-                // A failed open is the host's to report: the message, then an untitled document.
-                MessageBox.Show(ex.Message, Text);
+            if (string.IsNullOrEmpty(fileName))
                 Editor.NewFile(true);
-            }
+            else
+                try
+                {
+                    Editor.Value = Path.GetFullPath(fileName);
+                }
+                catch (Exception ex)
+                {
+                    // A failed open is the host's to report: the message, then an untitled document.
+                    MessageBox.Show(ex.Message, Text);
+                    Editor.NewFile(true);
+                }
             FormClosing += (s, e) => e.Cancel = !Editor.EnsureCanContinue();
         }
 
