@@ -36,6 +36,7 @@ namespace Scripting.Tests
     {
       string dir = Path.Combine(Path.GetTempPath(), "Scripting.Tests");
       string source = Path.Combine(dir, "Source.js"), copy = Path.Combine(dir, "Caption.js");
+      Directory.CreateDirectory(dir);
       File.WriteAllText(source, "function OnStart(a, b) { return false; }");
       File.Delete(copy);
       TitleProjectMgr mgr;

@@ -86,8 +86,8 @@ namespace TitleEditorCS.Tests
       Wait("frames", () => _screen.Preview && Status.StartsWith("Frames: "));
     }
 
-    /// <summary>The newest frame the screen holds for painting (what it blits to the window).</summary>
-    Bitmap NewestFrame()
+    /// <summary>The newest frame the screen holds for painting (what it blits to the window), and its shot number.</summary>
+    Bitmap NewestFrame(out int shot)
     {
       Application.DoEvents();
       Queue fifo = (Queue)Ui.Get(_screen, "ImagesFifo");
@@ -95,6 +95,7 @@ namespace TitleEditorCS.Tests
       {
         object holder = fifo.Cast<object>().Concat(((Queue)Ui.Get(_screen, "ImagesFifoFree")).Cast<object>())
           .OrderBy(h => (int)Ui.Get(h, "Shot")).Last();
+        shot = (int)Ui.Get(holder, "Shot");
         int dx = (int)Ui.Get(holder, "DX"), dy = (int)Ui.Get(holder, "DY");
         byte[] pixels = new byte[dx * dy * 4];
         Marshal.Copy((IntPtr)Ui.Get(holder, "Image"), pixels, 0, pixels.Length);
@@ -106,11 +107,19 @@ namespace TitleEditorCS.Tests
       }
     }
 
-    /// <summary>A frame rendered after now.</summary>
+    /// <summary>A frame whose rendering began after now: the frame in progress may be older, and a frame of two fields has two shots.</summary>
     Bitmap NextFrame()
     {
-      Thread.Sleep(400);
-      return NewestFrame();
+      int now, shot = 0;
+      NewestFrame(out now).Dispose();
+      Bitmap frame = null;
+      Wait("a new frame", () =>
+      {
+        if (frame != null) frame.Dispose();
+        frame = NewestFrame(out shot);
+        return shot > now + 2;
+      });
+      return frame;
     }
 
     static bool IsRed(Color c) { return c.R > 200 && c.G < 50 && c.B < 50; }
