@@ -26,7 +26,7 @@ namespace TitleEditorCS.Tests
     readonly ScreenControl _screen;
     readonly TitleRegion _text, _picture;
 
-    /// <summary>A project of a text region and a red picture region; the preview draws no grid or invisible area.</summary>
+    /// <summary>A project of a text region and a red picture region, each shown for an hour; the preview draws no grid or invisible area.</summary>
     public PreviewTests()
     {
       _dir = Ui.ResetSettings();
@@ -57,7 +57,9 @@ namespace TitleEditorCS.Tests
     {
       _form.Project.RegionGuid = clsid;
       _form.Project.CreateRegion(rect);
-      return (TitleRegion)_form.Project.SelectedRegions[_form.Project.SelectedRegions.Count - 1];
+      TitleRegion region = (TitleRegion)_form.Project.SelectedRegions[_form.Project.SelectedRegions.Count - 1];
+      ((PritaRo.TitleProperties.TitlePropertySpec)region.PropertyBag.Properties[region.PropertyBag.Properties.IndexOf("Duration")]).Value = 3600.0;
+      return region;
     }
 
     string Write(string name, string text)
