@@ -112,13 +112,13 @@ namespace TitleEditorCS.Tests
     /// <summary>A frame whose rendering began after now: the frame in progress may be older, and a frame of two fields has two shots.</summary>
     Bitmap NextFrame()
     {
-      int now, shot = 0;
+      int now;
       NewestFrame(out now).Dispose();
       Bitmap frame = null;
       Wait("a new frame", () =>
       {
         if (frame != null) frame.Dispose();
-        frame = NewestFrame(out shot);
+        frame = NewestFrame(out int shot);
         return shot > now + 2;
       });
       return frame;
