@@ -27,6 +27,12 @@ namespace TitleEditorCS.Tests
       return dir;
     }
 
+    /// <summary>The spec of a region's property of that name, as the property grid shows it.</summary>
+    public static PritaRo.TitleProperties.TitlePropertySpec Spec(PritaRo.TitleRegionBase region, string name)
+    {
+      return (PritaRo.TitleProperties.TitlePropertySpec)region.PropertyBag.Properties[region.PropertyBag.Properties.IndexOf(name)];
+    }
+
     public static MainForm NewForm()
     {
       var form = new MainForm();

@@ -58,7 +58,7 @@ namespace TitleEditorCS.Tests
       _form.Project.RegionGuid = clsid;
       _form.Project.CreateRegion(rect);
       TitleRegion region = (TitleRegion)_form.Project.SelectedRegions[_form.Project.SelectedRegions.Count - 1];
-      ((PritaRo.TitleProperties.TitlePropertySpec)region.PropertyBag.Properties[region.PropertyBag.Properties.IndexOf("Duration")]).Value = 3600.0;
+      Ui.Spec(region, "Duration").Value = 3600.0;
       return region;
     }
 

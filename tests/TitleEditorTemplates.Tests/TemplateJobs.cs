@@ -34,14 +34,9 @@ namespace TitleEditorTemplates.Tests
       title.Name = "Caption";
       project.RegionGuid = TextElement;
       project.CreateRegion(new Rectangle(64, 48, 200, 80));
-      Spec((TitleRegionBase)title.Items[0], "Text").Value = "Hello";
+      Ui.Spec((TitleRegionBase)title.Items[0], "Text").Value = "Hello";
       ((TreeForm)Ui.Get(form, "treeForm")).TreeView.SelectedNodes = new ArrayList { title.TreeNode };
       return title;
-    }
-
-    static TitlePropertySpec Spec(TitleRegionBase region, string name)
-    {
-      return (TitlePropertySpec)region.PropertyBag.Properties[region.PropertyBag.Properties.IndexOf(name)];
     }
 
     static T Find<T>(Control page, string name) where T : Control
@@ -89,7 +84,7 @@ namespace TitleEditorTemplates.Tests
         Assert.Equal("Caption", imported.Name);
         TitleRegion region = (TitleRegion)imported.Items.Cast<TitleRegionBase>().Single();
         Assert.Equal(new Rectangle(64, 48, 200, 80), region.Rect);
-        Assert.Equal("Hello", Spec(region, "Text").Value);
+        Assert.Equal("Hello", Ui.Spec(region, "Text").Value);
         Assert.False(imported.ScriptPresent);
       }
     }
