@@ -386,7 +386,7 @@ namespace Common
         /// fraction and ParseExact still accepts them.
         /// </summary>
         public static string DateTimeFormat() { return "yyyy-MM-dd HH:mm:ss.FFFFFFF"; }
-        public override string ValueToString(DateTime value) { return value.ToString(DateTimeFormat()); }
+        public override string ValueToString(DateTime value) { return value.ToString(DateTimeFormat(), CultureInfo.InvariantCulture); }
         public override DateTime StringToValue(string value)
         {
             DateTime val = DateTime.MinValue;
