@@ -71,7 +71,7 @@ namespace LiveCustomEditor
                     throw new ArgumentOutOfRangeException("VideoLines");
                 return names[index];
             }
-            return null;
+            return base.ConvertTo(context, culture, value, destinationType);
         }
 
 
