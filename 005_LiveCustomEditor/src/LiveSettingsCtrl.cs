@@ -795,6 +795,10 @@ namespace LiveCustomEditor
 		{
 			if ( disposing )
 			{
+				Application.Idle -= new EventHandler( Application_Idle );
+				LiveSettings.NewRectangleEvent -= new NewRectangleHandler( OnNewRectangle );
+				timer.Stop();
+				timer.Dispose();
 				if ( components != null )
 					components.Dispose();
 			}
@@ -1159,10 +1163,10 @@ namespace LiveCustomEditor
 
 		private void slider_ValueChanged( object sender, EventArgs e )
 		{
-			// Acts only when the value differs from CurrentFrame, so slider updates made by
-			// ShowCurrentFrame don't loop back. Dragging while editing switches to paused to show
-			// the interpolated rectangle.
-			if ( CurrentFrame != slider.Value )
+			// Acts only outside a run and when the value differs from CurrentFrame, so slider updates
+			// made by ShowCurrentFrame, such as frame -1 shown as 0, don't loop back. Dragging while
+			// editing switches to paused to show the interpolated rectangle.
+			if ( CurrentState != LSState.RUNNING && CurrentFrame != slider.Value )
 			{
 				if ( CurrentState == LSState.EDITING )
 				{
@@ -1218,10 +1222,11 @@ namespace LiveCustomEditor
 		public bool Open( string fileName )
 		{
 			StreamReader reader = new StreamReader( fileName );
-			// LoadText writes straight into _modifiedInOpen, so even a refused load sets it to
-			// false.
-			if ( LoadText( reader, out _modifiedInOpen ) )
+			// LoadText reports into a local, so a refused load leaves _modifiedInOpen as it was.
+			bool modified;
+			if ( LoadText( reader, out modified ) )
 			{
+				_modifiedInOpen = modified;
 				reader.Close();
 				CurrentFile = fileName;
 				// Flag load as _not_ being a draft.
