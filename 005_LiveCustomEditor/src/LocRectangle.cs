@@ -102,7 +102,7 @@ namespace LiveCustomEditor
         // Can convert to the destination type
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            return destinationType == typeof(LocRectangle);
+            return (destinationType == typeof(string)) || base.CanConvertTo(context, destinationType);
         }
 
         // Convert from the source, if it's a string
