@@ -382,6 +382,8 @@ namespace LiveSettingsControl
         /// </summary>
         private short GetHoverPointIndex(Point pt)
         {
+            if (points == null)
+                return -1;
             for (short i = 0; i < numPoints; ++i)
                 if (points[i].Contains(pt)) 
                     return i;
@@ -545,7 +547,7 @@ namespace LiveSettingsControl
                                 // events.
                                 anchorPoint = newLoc;
                                
-                                newRectangleHandler(this, new NewRectangleEventArgs(rect));
+                                newRectangleHandler?.Invoke(this, new NewRectangleEventArgs(rect));
                               
                                 break;
                         }
@@ -555,7 +557,7 @@ namespace LiveSettingsControl
                         {
                             sz.Width  = Math.Max(sz.Width , minWidth);
                             sz.Height = Math.Max(sz.Height, minHeight);
-                            newRectangleHandler(this, new NewRectangleEventArgs(loc, sz));
+                            newRectangleHandler?.Invoke(this, new NewRectangleEventArgs(loc, sz));
                         }
 
 
@@ -576,7 +578,7 @@ namespace LiveSettingsControl
             if (currentState == State.NewRectDrawing)
             {
                 // A second XOR draw at the same corners erases the frame left on screen.
-                if(e.X >= RegionRectangle.Left && e.X <= RegionRectangle.Right && e.Y >= RegionRectangle.Top && e.Y <= RegionRectangle.Bottom)
+                if(ptPrev.X >= RegionRectangle.Left && ptPrev.X <= RegionRectangle.Right && ptPrev.Y >= RegionRectangle.Top && ptPrev.Y <= RegionRectangle.Bottom)
                 {
                   DrawFrame(ptStart, ptPrev);
                 }
@@ -631,12 +633,15 @@ namespace LiveSettingsControl
                 base.OnPaintBackground(e);
                 return;  
             }
-			Region clipRegion = new Region(e.ClipRectangle);
+			using (Region clipRegion = new Region(e.ClipRectangle))
+			using (SolidBrush screenBrush = new SolidBrush(this.ScreenColor))
+			{
 			if ((RegionRectangle.Width != 0) && (RegionRectangle.Height != 0))
             {
                 clipRegion.Exclude(RegionRectangle);
             }
-            e.Graphics.FillRegion(new SolidBrush(this.ScreenColor), clipRegion);
+            e.Graphics.FillRegion(screenBrush, clipRegion);
+			}
         }
 		
 		/// <summary>
@@ -735,20 +740,24 @@ namespace LiveSettingsControl
 				Rectangle temp = new Rectangle(Point.Empty, RegionRectangle.Size);
 				Rectangle recTrans = ControlToImage(rect);
 			
-                Region outterRegion = new Region(temp);
+                using (Region outterRegion = new Region(temp))
+                {
 				outterRegion.Exclude(recTrans);
 				
 				if(!Preview) 
 				{
-					_mGraphics.FillRegion(new SolidBrush(RegionColor), outterRegion);
+					using (SolidBrush outerBrush = new SolidBrush(RegionColor))
+						_mGraphics.FillRegion(outerBrush, outterRegion);
 		
 				} else 
 				{
-					_mGraphics.FillRegion(new SolidBrush(PreviewRegionColor), outterRegion);
+					using (SolidBrush outerBrush = new SolidBrush(PreviewRegionColor))
+						_mGraphics.FillRegion(outerBrush, outterRegion);
 				}
+                }
 
-				SolidBrush innerBrush = new SolidBrush(color);
-				_mGraphics.FillRectangle(innerBrush, recTrans);
+				using (SolidBrush innerBrush = new SolidBrush(color))
+					_mGraphics.FillRectangle(innerBrush, recTrans);
 			}
 		}
 
@@ -863,12 +872,22 @@ namespace LiveSettingsControl
         /// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			// Only the designer component container is disposed here.
+			// The designer component container and the off-screen bitmap are disposed here.
 			if( disposing )
 			{
 				if(components != null)
 				{
 					components.Dispose();
+				}
+				if(_mGraphics != null)
+				{
+					_mGraphics.Dispose();
+					_mGraphics = null;
+				}
+				if(_mImage != null)
+				{
+					_mImage.Dispose();
+					_mImage = null;
 				}
 			}
 			base.Dispose( disposing );
