@@ -797,6 +797,8 @@ namespace LiveSettingsControl
             // Errors are collected rather than thrown. Every line is attempted, and the message
             // lists all failures separated by newlines.
             string errMsg = "";
+            // A 0 audio line is not written by SaveToText, so a missing AudioLine key means 0.
+            settings[(byte)SettingsType.AudioLine].Init(SettingsType.AudioLine);
             for (string row = null; (row = reader.ReadLine()) != null; )
             {
                 try
