@@ -1026,10 +1026,10 @@ namespace LiveSettingsControl
         /// </summary>
         private void slider_ValueChanged(object sender, EventArgs e)
         {
-            // Changes caused by ShowCurrentFrame match CurrentFrame and are skipped. A user move
-            // while editing switches to paused, so OnPaint draws the interpolated rectangle for
-            // that frame.
-            if (CurrentFrame != slider.Value)
+            // Changes caused by ShowCurrentFrame match CurrentFrame, or come during a run, and are
+            // skipped. A user move while editing switches to paused, so OnPaint draws the
+            // interpolated rectangle for that frame.
+            if (CurrentState != LSState.RUNNING && CurrentFrame != slider.Value)
             {
                 if (CurrentState == LSState.EDITING)
                     CurrentState = LSState.PAUSED;
@@ -1042,10 +1042,13 @@ namespace LiveSettingsControl
         /// </summary>
         protected override void Dispose( bool disposing )
         {
-            // Only the designer container is disposed here; child controls are released by the
-            // base class.
+            // The static event handler, the preview timer and the designer container are released
+            // here; child controls are released by the base class.
             if( disposing )
             {
+                LiveSettings.NewRectangleEvent -= new NewRectangleHandler(this.OnNewRectangle);
+                timer.Stop();
+                timer.Dispose();
                 if (components != null) 
                 {
                     components.Dispose();
