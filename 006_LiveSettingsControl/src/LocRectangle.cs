@@ -125,9 +125,9 @@ namespace LiveSettingsControl
         /// <param name="context">A formatter context. This object can be used to get additional information about the environment from which this converter is being invoked. This may be null, so you should always check. Also, properties on the context object may also return null. </param><param name="destinationType">A <see cref="T:System.Type"/> that represents the type you want to convert to. </param>
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            // Only LocRectangle is reported as a target, yet ConvertTo still produces strings
-            // through the Rectangle converter.
-            return (destinationType == typeof(LocRectangle));
+            // Strings are reported as a target, matching what ConvertTo produces through the
+            // Rectangle converter.
+            return (destinationType == typeof(string));
         }
 
         /// <summary>
