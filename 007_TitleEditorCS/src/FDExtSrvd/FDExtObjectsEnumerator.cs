@@ -79,8 +79,7 @@ namespace FDExtSrvd
 
 			/// <summary>
 			/// Left out of both binary and XML serialization, so a deserialized instance holds a
-			/// default record here, while GetFullDeviceName(FDObjectInfo) and
-			/// CreateObject(FDObjectInfo) read this field.
+			/// default record here, while GetFullDeviceName(FDObjectInfo) reads this field.
 			/// </summary>
 			[NonSerialized]
 			[System.Xml.Serialization.XmlIgnore]
@@ -473,9 +472,9 @@ namespace FDExtSrvd
 		public static object CreateObject(FDObjectInfo info)
 		{
 			// get_FDObjectByName
-			object obj = FDExtMgr.FDObjectByName[GetFullDeviceName(info), info.FDObjType];
-			// The lookup name is rebuilt from NativeInfo instead of being taken from FullName, and
-			// the object comes straight from the manager's FDObjectByName indexer.
+			object obj = FDExtMgr.FDObjectByName[info.FullName, info.FDObjType];
+			// The lookup name is taken from FullName, and the object comes straight from the
+			// manager's FDObjectByName indexer.
 			return obj;
 		}
 		public static object CreateObject(string name, CFDObjType type)
