@@ -221,7 +221,7 @@ namespace TitleEditorCS
             attributes = assembly.GetCustomAttributes(typeof(AssemblyDescriptionAttribute), true);
             // Only the first attribute found is used; its text replaces the placeholder behind the
             // same bullet prefix the designer text uses.
-            if (attributes != null && attributes[0] is AssemblyDescriptionAttribute)
+            if (attributes != null && attributes.Length > 0 && attributes[0] is AssemblyDescriptionAttribute)
             {
                 AssemblyDescriptionAttribute description = (AssemblyDescriptionAttribute)attributes[0];
                 labelDescription.Text = "● " + description.Description;
@@ -235,7 +235,7 @@ namespace TitleEditorCS
             // the same name fills labelName.
             this.Text += " ";
             attributes = assembly.GetCustomAttributes(typeof(AssemblyTitleAttribute), true);
-            if (attributes != null && attributes[0] is AssemblyTitleAttribute)
+            if (attributes != null && attributes.Length > 0 && attributes[0] is AssemblyTitleAttribute)
             {
                 AssemblyTitleAttribute title = (AssemblyTitleAttribute)attributes[0];
                 this.Text += title.Title;
@@ -253,7 +253,7 @@ namespace TitleEditorCS
             labelVersion.Text = Properties.Resources.AboutVersion + version;
 
             attributes = assembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), true);
-            if (attributes != null && attributes[0] is AssemblyCopyrightAttribute)
+            if (attributes != null && attributes.Length > 0 && attributes[0] is AssemblyCopyrightAttribute)
             {
                 AssemblyCopyrightAttribute copyright = (AssemblyCopyrightAttribute)attributes[0];
                 labelCopyright.Text = "● " + copyright.Copyright;
@@ -270,16 +270,16 @@ namespace TitleEditorCS
             {
                 string setupTitle = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PrivaDor-NSK\\ForwardTSoftware\\strFTSetup_Params",
                                                            "Setup_Title",
-                                                           "ForwardT Software.");
+                                                           "ForwardT Software.") ?? "ForwardT Software.";
                 string setupVersion = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PrivaDor-NSK\\ForwardTSoftware\\strFTSetup_Params",
                                                            "Setup_Version",
-                                                           "0.0.0.0");
+                                                           "0.0.0.0") ?? "0.0.0.0";
                 labelProduct.Text = String.Format("{0} {1}", setupTitle, setupVersion);
             }
             catch
             {
                 attributes = assembly.GetCustomAttributes(typeof(AssemblyProductAttribute), true);
-                AssemblyProductAttribute productName = attributes[0] as AssemblyProductAttribute;
+                AssemblyProductAttribute productName = attributes.Length > 0 ? attributes[0] as AssemblyProductAttribute : null;
                 if (productName != null)
                 {
                     labelProduct.Text = productName.Product;
@@ -294,10 +294,10 @@ namespace TitleEditorCS
             {
                 string setupWebLink = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PrivaDor-NSK\\ForwardTSoftware\\strFTSetup_Params",
                                                            "Setup_WebLink",
-                                                           "www.vendor.example/rus/forward/index.html");
+                                                           "www.vendor.example/rus/forward/index.html") ?? "www.vendor.example/rus/forward/index.html";
                 string setupWebName = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PrivaDor-NSK\\ForwardTSoftware\\strFTSetup_Params",
                                                            "Setup_WebName",
-                                                           "www.vendor.example");
+                                                           "www.vendor.example") ?? "www.vendor.example";
                 linkLabelWeb.Text = setupWebName;
                 linkLabelWeb.Links[0].LinkData = setupWebLink;
 
@@ -456,7 +456,7 @@ namespace TitleEditorCS
         {
             e.Link.Visited = true;
             string target = e.Link.LinkData as string;
-            Process.Start("mailto://" + target);
+            Process.Start("mailto:" + target);
         }
 
         private void linkLabelWeb_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
