@@ -206,7 +206,7 @@ namespace TitleEditorCS
 			// found.
 			string titleText = "FDTitleDesigner";
 			object[] attrs = executingAssembly.GetCustomAttributes(typeof(AssemblyTitleAttribute), true);
-			if(attrs != null && attrs[0] is AssemblyTitleAttribute)
+			if(attrs != null && attrs.Length > 0 && attrs[0] is AssemblyTitleAttribute)
 			{
 				AssemblyTitleAttribute assemblyTitle = (AssemblyTitleAttribute)attrs[0];
 				titleText = assemblyTitle.Title;
@@ -217,7 +217,7 @@ namespace TitleEditorCS
 			this.Text = String.Format(Properties.Resources.CommandLineSwitches, titleText);
 
 			attrs = executingAssembly.GetCustomAttributes(typeof(AssemblyDescriptionAttribute), true);
-			if(attrs != null && attrs[0] is AssemblyDescriptionAttribute)
+			if(attrs != null && attrs.Length > 0 && attrs[0] is AssemblyDescriptionAttribute)
 			{
 				AssemblyDescriptionAttribute assemblyDescription = (AssemblyDescriptionAttribute)attrs[0];
 				labelName.Text = assemblyDescription.Description;
@@ -237,7 +237,7 @@ namespace TitleEditorCS
             labelVersion.Text = "Version: " + ProductVersion;
 
 			attrs = executingAssembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), true);
-			if(attrs != null && attrs[0] is AssemblyCopyrightAttribute)
+			if(attrs != null && attrs.Length > 0 && attrs[0] is AssemblyCopyrightAttribute)
 			{
 				AssemblyCopyrightAttribute assemblyCopyright = (AssemblyCopyrightAttribute)attrs[0];
 				labelCopyright.Text = assemblyCopyright.Copyright;
