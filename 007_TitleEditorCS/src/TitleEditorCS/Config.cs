@@ -667,7 +667,7 @@ namespace TitleEditorCS
                 MemoryStream mStream = new MemoryStream();
                 // Writes the shared instance, not this object, so saving a clone stores nothing of
                 // the clone until NewConfig makes it the instance.
-                Serializer.Serialize(mStream, instance);
+                Serializer.Serialize(mStream, Instance);
                 mStream.Flush();
                 // GetBuffer returns the whole internal buffer, which can be longer than the data,
                 // so only Length bytes are written.
