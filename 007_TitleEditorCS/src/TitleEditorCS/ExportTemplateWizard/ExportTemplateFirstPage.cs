@@ -416,7 +416,16 @@ namespace TitleEditorCS.ExportTemplateWizard
 			//reset to default referenced file version in project
 			compatibleEngineVersion = engineVersion;
 
-			UpdateVersionText();
+			// Guarded so that spinner range changes do not rebuild the version from old values.
+			fromUpdateUI = true;
+			try
+			{
+				UpdateVersionText();
+			}
+			finally
+			{
+				fromUpdateUI = false;
+			}
 
 			UpdateUI(false);
 		}
