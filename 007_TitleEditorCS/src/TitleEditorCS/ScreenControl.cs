@@ -249,6 +249,8 @@ namespace TitleEditorCS
 				_disposed = true;
 				if (disposing)
 				{
+					ProjectConfig.ProjectChange -= new EventHandler(ProjectConfig_ProjectChange);
+					ProjectConfig.ScreenSizeChangedEvent -= new ProjectConfig.ScreenSizeChangedHandle(this.ProjectConfig_ScreenSizeChangedEvent);
 					StopPreview(true);
 					_project = null;
 					timerWorker.Dispose();
@@ -864,6 +866,7 @@ namespace TitleEditorCS
 			catch (Exception)
 			{
 				if (_DXDevice != null) _DXDevice.Dispose();
+				_DXDevice = null;
 				_DXDeviceGuid = DirectSoundNameTypeConverter._NoSoundGuid;
 				ProjectConfig.Instance.DirectSoundDevice = DirectSoundNameTypeConverter._NoSoundGuid;
 			}
@@ -1780,7 +1783,9 @@ namespace TitleEditorCS
 			RedrawPicture = true;
 			if (!DesignMode)
 			{
-				float dpiX = CreateGraphics().DpiX;
+				float dpiX;
+				using (Graphics g = CreateGraphics())
+					dpiX = g.DpiX;
 				if (dpiX != 96)
 				{
 					float wScale = 1;
