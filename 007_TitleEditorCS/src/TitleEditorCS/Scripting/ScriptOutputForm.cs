@@ -119,6 +119,7 @@ namespace TitleEditorCS.Scripting
                     numPixels = Math.Max(temp,numPixels) ;
                 }
 
+                g.Dispose();
                 listBox1.HorizontalExtent = numPixels;
             }
         }
