@@ -52,6 +52,7 @@ namespace TitleEditorCS
                                     width = (int)Math.Ceiling(sizeF.Width);
                                 height += (int)Math.Ceiling(sizeF.Height);
                             }
+                            gr.Dispose();
                             listBox.Size = new Size(width, height);
                             listBox.Items.AddRange(propertyWrapper.ChiefNames);
                             if (value != null && value is int)
@@ -95,6 +96,7 @@ namespace TitleEditorCS
                         SizeF sizeF = gr.MeasureString(name, listBox.Font);
                         height += (int)Math.Ceiling(sizeF.Height);
                     }
+                    gr.Dispose();
                     listBox.Size = new Size(width, height);
                 }
             }
