@@ -396,6 +396,7 @@ namespace TitleEditorCS
                                 maxHeight += (int)Math.Ceiling(stringSize.Height);
                             }
 
+                            g.Dispose();
                             listBox.Size = new Size(maxWidth, maxHeight);
                             listBox.Items.AddRange(pw.ChiefNames); ;
 
@@ -452,6 +453,7 @@ namespace TitleEditorCS
                         SizeF stringSize = g.MeasureString(chiefName, lb.Font);
                         maxHeight += (int)Math.Ceiling(stringSize.Height);
                     }
+                    g.Dispose();
                     lb.Size = new Size(newWidth, maxHeight);
                 }
             }
