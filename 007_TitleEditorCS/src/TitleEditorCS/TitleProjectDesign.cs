@@ -263,6 +263,9 @@ namespace TitleEditorCS
 				{
 					if (disposing)
 					{
+						ProjectConfig.ScreenSizeChangedEvent -= ProjectConfig_ScreenSizeChangedEvent;
+						ProjectConfig.CheckScreenSizeEvent -= ProjectConfig_CheckScreenSizeEvent;
+						ProjectConfig.DebugScriptChanged -= new EventHandler(ProjectConfig_ScriptDebugChanged);
 						if (_propertyGrid != null)
 							_propertyGrid.SelectedObject = null;
                     }
@@ -1255,8 +1258,11 @@ namespace TitleEditorCS
 			return obRO;
 		}
 
+		private bool _copyFailed;
+
 		public void OnCopy()
 		{
+			_copyFailed = false;
 			try
 			{
 				MemoryStream o1 = new MemoryStream();
@@ -1288,6 +1294,7 @@ namespace TitleEditorCS
 			}
 			catch (Exception ex)
 			{
+				_copyFailed = true;
 				Error.Show(ex, "Serialization Error");
 			}
 		}
@@ -1295,7 +1302,8 @@ namespace TitleEditorCS
 		public void OnCut()
 		{
 			OnCopy();
-			DeleteSelected(true);
+			if (!_copyFailed)
+				DeleteSelected(true);
 		}
 
 		public void OnPaste()
