@@ -176,6 +176,8 @@ namespace TitleEditorCS
 			{
 				int alpha = 60;
 				_backColor = Color.FromArgb(alpha, value);
+				if (_backBrush != null)
+					_backBrush.Dispose();
 				_backBrush = new SolidBrush(_backColor);
 				// Changes the title text.
 				this.Parent.Parent.OnRefreshInfo(this.Rect);
@@ -187,6 +189,8 @@ namespace TitleEditorCS
 			set
 			{
 				_foreColor = value;
+				if (_foreBrush != null)
+					_foreBrush.Dispose();
 				_foreBrush = new SolidBrush(value);
 				// Changes the title text.
 				this.Parent.Parent.OnRefreshInfo(this.Rect);
@@ -864,6 +868,7 @@ namespace TitleEditorCS
 			finally
 			{
 				Parent.Parent.ScreenControl.Focus();
+				dlg.Dispose();
 			}
 		}
         #endregion
