@@ -266,6 +266,7 @@ namespace TitleEditorCS
 						ProjectConfig.ScreenSizeChangedEvent -= ProjectConfig_ScreenSizeChangedEvent;
 						ProjectConfig.CheckScreenSizeEvent -= ProjectConfig_CheckScreenSizeEvent;
 						ProjectConfig.DebugScriptChanged -= new EventHandler(ProjectConfig_ScriptDebugChanged);
+						_UnDoMan.Dispose();
 						if (_propertyGrid != null)
 							_propertyGrid.SelectedObject = null;
                     }

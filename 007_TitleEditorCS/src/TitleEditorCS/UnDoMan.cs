@@ -37,6 +37,14 @@ namespace TitleEditorCS
         }
 
         /// <summary>
+        /// Снимает обработчик Application.Idle, когда объект редактирования закрывается
+        /// </summary>
+        public void Dispose()
+        {
+            Application.Idle -= new EventHandler(OnIdle);
+        }
+
+        /// <summary>
         /// Откат состояния объекта назад
         /// </summary>
         public void Backward()
