@@ -614,33 +614,35 @@ namespace BelleVio
         /// </summary>
         private void GetSetups(object[] attribs)
         {
+            // Any of these three keys can be null; a null regUninstall makes each entry fail
+            // inside its own try, which leaves the list empty.
+            RegistryKey regUninstall = RegOpenKeyEx(strUninstallKey);
+            RegistryKey regProductIcon = RegOpenKeyEx(strCommonIconKey);
+            RegistryKey regSetupParams = RegOpenKeyEx(strFTSetup_ParamsKey);
             try
             {
                 #region Get ForwardTS setups info
-                // Any of these three keys can be null; a null regUninstall makes each entry fail
-                // inside its own try, which leaves the list empty.
-                RegistryKey regUninstall = RegOpenKeyEx(strUninstallKey);
-                RegistryKey regProductIcon = RegOpenKeyEx(strCommonIconKey);
-                RegistryKey regSetupParams = RegOpenKeyEx(strFTSetup_ParamsKey);
 
                 foreach (string strProductSetup in productSetupList)
                 {
                     try
                     {
-                        RegistryKey productSetuKey = regUninstall.OpenSubKey(strProductSetup);
-                        // Products that are not installed have no Uninstall subkey and are
-                        // skipped.
-                        if (productSetuKey == null) continue;
-                        Setup setup = new Setup();
-                        setup.ProductSetup = productSetuKey.GetValue(strProductDisplayNameValue) as string;
-                        // Entries without a DisplayName are skipped, so the row text is never
-                        // empty.
-                        if (string.IsNullOrEmpty(setup.ProductSetup)) continue;
+                        using (RegistryKey productSetuKey = regUninstall.OpenSubKey(strProductSetup))
+                        {
+                            // Products that are not installed have no Uninstall subkey and are
+                            // skipped.
+                            if (productSetuKey == null) continue;
+                            Setup setup = new Setup();
+                            setup.ProductSetup = productSetuKey.GetValue(strProductDisplayNameValue) as string;
+                            // Entries without a DisplayName are skipped, so the row text is never
+                            // empty.
+                            if (string.IsNullOrEmpty(setup.ProductSetup)) continue;
 
-                        setup.ProductIcon = GetProductIcon(productSetuKey, strProductDisplayIconValue);
-                        if (setup.ProductIcon == null)
-                            setup.ProductIcon = GetProductIcon(regProductIcon, strProductSetup);
-                        SetupsList.Add(setup);
+                            setup.ProductIcon = GetProductIcon(productSetuKey, strProductDisplayIconValue);
+                            if (setup.ProductIcon == null)
+                                setup.ProductIcon = GetProductIcon(regProductIcon, strProductSetup);
+                            SetupsList.Add(setup);
+                        }
                     }
                     catch
                     {
@@ -669,6 +671,12 @@ namespace BelleVio
                     setup.ProductSetup = (attribs[0] as AssemblyProductAttribute).Product;
                     SetupsList.Add(setup);
                 }
+            }
+            finally
+            {
+                if (regUninstall != null) regUninstall.Close();
+                if (regProductIcon != null) regProductIcon.Close();
+                if (regSetupParams != null) regSetupParams.Close();
             }
         }
 
@@ -801,7 +809,7 @@ namespace BelleVio
             {
                 // Hands the target to the shell with a mail prefix; a launch error is shown in a
                 // warning box instead of propagating.
-                System.Diagnostics.Process.Start("mailto://" + target);
+                System.Diagnostics.Process.Start("mailto:" + target);
             }
             catch (Exception ex)
             {
