@@ -83,6 +83,14 @@ namespace SLFolderScaner
 		{
 			return 0 == CompareTo (other);
 		}
+		public override bool Equals (object obj)
+		{
+			return obj is FSPath && Equals ((FSPath)obj);
+		}
+		public override int GetHashCode ()
+		{
+			return _value == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode (_value);
+		}
 		public int CompareTo (FSPath other)
 		{
 			return String.Compare (_value, other._value, true);
