@@ -596,18 +596,18 @@ namespace SLFolderScaner
         {
             lock (_foldersList)
             {
-                // uint.MaxValue marks both "no folder seen yet" and "previous folder had no
-                // priority".
+                // uint.MaxValue marks "previous folder had no priority"; first marks "no folder
+                // seen yet".
                 uint currentPriority = uint.MaxValue;
+                bool first = true;
                 foreach (var pf in _foldersList)
                 {
                     // Traces: 2,2,2 gives true; 2,3 gives false; 2,null gives false; null,2 gives
-                    // true, because the first null leaves the marker in place and the comparison
-                    // is skipped; an empty or single-entry list gives true.
-                    if (currentPriority != uint.MaxValue &&
-                        (currentPriority != (pf.Settings.Priority ?? 0) ||
-                        !pf.Settings.Priority.HasValue))
+                    // false; null,null gives true; an empty or single-entry list gives true.
+                    if (!first &&
+                        currentPriority != (uint)(pf.Settings.Priority ?? uint.MaxValue))
                         return false;
+                    first = false;
                     currentPriority = (uint)(pf.Settings.Priority ?? uint.MaxValue);
                 }
                 return true;
@@ -730,6 +730,9 @@ namespace SLFolderScaner
                 int index = 0;
                 while (true)
                 {
+                    // Cleared at the start of each pass, before looking for work, so only a Set
+                    // made after this point ends the wait below early.
+                    _continueEvent.Reset();
                     FSTask task;
                     if (dequeueScanTask(out task))
                     {
@@ -798,9 +801,6 @@ namespace SLFolderScaner
                         }
                     }
 
-                    // Cleared each time the loop goes idle, so only a Set made after this point
-                    // ends the wait below early.
-                    _continueEvent.Reset();
                     // Shown as the current file while the worker waits, and cleared once the wait
                     // ends without a stop.
                     CurrentFileName = "...";
@@ -861,8 +861,8 @@ namespace SLFolderScaner
         /// </summary>
         public void StartProcessing()
         {
-            // Set before the thread exists; a failed start below only puts ScanProcessState back
-            // to Inactive.
+            // Set before the thread exists; a failed start below puts it back to false and
+            // ScanProcessState back to Inactive.
             ProcessingStarted = true;
             try
             {
@@ -882,6 +882,7 @@ namespace SLFolderScaner
             catch (Exception ex)
             {
                 ScanProcessState = ProcessingState.Inactive;
+                ProcessingStarted = false;
 
                 var msg = Substitute(key_StartingMonitorFailure);
                 Logger.LogOperation(msg);
