@@ -253,12 +253,22 @@ namespace SLFolderScaner
             set
             {
                 // Comparisons with a null nullable are false, so null passes this check and is
-                // stored. The error text left by PriorityString is not cleared here.
+                // stored. The text is rebuilt from the number and any parse error is cleared.
                 if (value < MinPriority || value > MaxPriority) { throw new ArgumentOutOfRangeException(); }//null < min
                 if (_priority == value) { return; }
 
                 _priority = value;
+
+                var oldPS = _priorityString;
+                _priorityString = _priority.ToString();
+                _priorityError = null;
+
                 OnPropertyChanged(_pcea_Priority);
+
+                if (oldPS != _priorityString)
+                {
+                    OnPropertyChanged(_pcea_PriorityString);
+                }
 
                 checkValidChanged();
             }
