@@ -484,7 +484,10 @@ namespace SLFolderScaner
 						{
 							bool newEntry;
 							FSFolder folder = appendSubfolder( scannedFile.FullName, true, out newEntry );
-							_scanQueue.Enqueue( new FSTask( folder, task.mode ) );
+							lock ( synchronizationLock )
+							{
+								_scanQueue.Enqueue( new FSTask( folder, task.mode ) );
+							}
 						}
 					}
 					else
