@@ -350,17 +350,21 @@ namespace LiveSettingsEditor
 
     /// <summary>
     /// The snapshot is taken after loading, so an opened file counts as unchanged unless the loader
-    /// set _modifiedInOpen; a failed load keeps the previous file name and snapshot.
+    /// set _modifiedInOpen; a failed load keeps the previous file name, snapshot and flag.
     /// </summary>
     private void Open(string fileName)
     {
-      StreamReader reader = new StreamReader(fileName);
-      if (lsControl.LoadText(reader, out _modifiedInOpen))
+      using (StreamReader reader = new StreamReader(fileName))
       {
-        reader.Close();
-        CurrentFile = fileName;
-        SettingsTools.WriteLiveSettingsToString(lsControl, out _initState);
-        AddToRecentFiles(fileName);
+        bool modified;
+        if (lsControl.LoadText(reader, out modified))
+        {
+          _modifiedInOpen = modified;
+          reader.Close();
+          CurrentFile = fileName;
+          SettingsTools.WriteLiveSettingsToString(lsControl, out _initState);
+          AddToRecentFiles(fileName);
+        }
       }
     }
 
@@ -399,11 +403,13 @@ namespace LiveSettingsEditor
 
     private void SaveTo(string fileName)
     {
-      StreamWriter writer = new StreamWriter(fileName);
       string text;
-      SettingsTools.WriteLiveSettingsToString(lsControl, out text);
-      writer.Write(text);
-      writer.Close();
+      using (StreamWriter writer = new StreamWriter(fileName))
+      {
+        SettingsTools.WriteLiveSettingsToString(lsControl, out text);
+        writer.Write(text);
+        writer.Close();
+      }
 
       // The written text becomes the new baseline, which clears the changed state.
       _initState = text;
