@@ -205,10 +205,14 @@ namespace SLSlideShow2AVI
             public void FreeBuf()
             {
                 try {
-                    object o = ipUncompressedBuf;
-                    Marshal.FreeCoTaskMem(ipUncompressedBuf);
-                    o = ipCompressedBuf;
-                    Marshal.FreeCoTaskMem(ipCompressedBuf);
+                    foreach (clBuf clB in Bufs)
+                    {
+                        Marshal.FreeCoTaskMem(clB.ipUncompressedBuf);
+                        Marshal.FreeCoTaskMem(clB.ipCompressedBuf);
+                        Marshal.FreeCoTaskMem(clB.ipScaledBuf);
+                    }
+                    Bufs.Clear();
+                    _CurBuf = null;
                 }
                 catch { };
             }
@@ -330,7 +334,7 @@ namespace SLSlideShow2AVI
                 if (_fi_OutFile.Extension == "") _fi_OutFile = new FileInfo(Args[1]+".avi");
             }
             else
-                _fi_OutFile = new FileInfo(fi_InFile.FullName.Substring(0, fi_InFile.FullName.LastIndexOf('.')) + ".avi");
+                _fi_OutFile = new FileInfo(Path.ChangeExtension(fi_InFile.FullName, ".avi"));
             //try to create output file to use it later
             try
             {
@@ -368,7 +372,7 @@ namespace SLSlideShow2AVI
                 FillSoundWFe(spTmp);
                 if (InData.FirstSound != null && (!IsWFEsEqual(InData.FirstSound.WFe, spTmp.WFe)))
                 {
-                    ShowStatus("Audio formats is not equal: "+InData.Sounds[0].sFileName+" and "+spTmp.sFileName, true, true);
+                    ShowStatus("Audio formats is not equal: "+InData.FirstSound.sFileName+" and "+spTmp.sFileName, true, true);
                     Exit(true);
                     return;
                 }
@@ -395,9 +399,9 @@ namespace SLSlideShow2AVI
                     int iLenOld = iLen;
 
                     int iChunks; string sLastOp="";
+                    FileStream fs = null;
                     try
                     {
-                        FileStream fs = null;
                         if (spTmp.IsEmpty)
                         {
                             spTmp.MakeBlankChunks();
@@ -463,6 +467,10 @@ namespace SLSlideShow2AVI
                         ShowStatus(string.Format("Main().{0}: {1}", sLastOp, e.Message), true, true);
                         Exit(true);
                         return;
+                    }
+                    finally
+                    {
+                        if (fs != null) fs.Close();
                     }
                 }
             }
