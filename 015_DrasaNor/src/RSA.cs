@@ -87,7 +87,8 @@ namespace DrasaNor
 					plainString2 = plainString.Substring(j * n, n);
 				}
 
-                plainBigIntList.Add(new BigInteger(plainString2, 10));
+				if (!String.IsNullOrEmpty(plainString2))
+					plainBigIntList.Add(new BigInteger(plainString2, 10));
 			}
 
 			for (int i = 0; i < plainBigIntList.Count; i++)
@@ -95,7 +96,7 @@ namespace DrasaNor
 				//Encrypt plain text using public key(modPow, )
 				BigInteger cipherBigInt = plainBigIntList[i].modPow(key.KeyE, key.KeyN);
 				cipherBigIntList.Add(cipherBigInt);
-				cipherStr2 += cipherBigInt.ToString();
+				cipherStr2 += cipherBigInt.ToString().PadLeft(digitCount, '0');
 			}
 
 			BigInteger cipherMergeBigInt = new BigInteger(cipherStr2,10);
@@ -123,6 +124,7 @@ namespace DrasaNor
             int digitCount = key.KeyN.ToString().Length;
 
 			string cipherString = cipherBigInt.ToString();
+			cipherString = cipherString.PadLeft((cipherString.Length + digitCount - 1) / digitCount * digitCount, '0');
 			string cipherString2;
 
 			int n = digitCount;
@@ -152,7 +154,7 @@ namespace DrasaNor
 				//Decrypt cipher text using private key(modPow, )
 				BigInteger plainBigInt = cipherBigIntList[i].modPow(key.KeyD, key.KeyN);
 				plainBigIntList.Add(plainBigInt);
-				plainStr2 += plainBigInt.ToString();
+				plainStr2 += (i < cipherBigIntList.Count - 1) ? plainBigInt.ToString().PadLeft(digitCount - 1, '0') : plainBigInt.ToString();
 			}
 
 			BigInteger plainMergeBigInt = new BigInteger(plainStr2,10);
