@@ -471,6 +471,7 @@ namespace PritaRo
                 item.Dispose();
             }
             base.Clear();
+            _chiefElement = 0;
         }
 
         protected virtual int GetZOrderBase()
@@ -1215,6 +1216,7 @@ namespace PritaRo
             catch (Exception exLoc)
             {
                 Error.Show(exLoc);
+                throw new ProcessedException(exLoc);
             }
             finally
             {
