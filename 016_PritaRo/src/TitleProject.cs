@@ -521,10 +521,10 @@ namespace PritaRo
 
 		public virtual Object Clone()
 		{
-			TitleObjectsCollection tc = new TitleObjectsCollection( m_count );
+			TitleObjectsCollection tc = new TitleObjectsCollection( Count );
 			
-			Array.Copy( m_array, 0, tc.m_array, 0, m_count );
-			tc.m_count = m_count;
+			CopyTo( tc.m_array, 0 );
+			tc.m_count = tc.m_array.Length;
 			tc.m_version = m_version;
 
 			return tc;
@@ -618,7 +618,9 @@ namespace PritaRo
 		#region ICollection Members
 		void ICollection.CopyTo( Array array, int start )
 		{
-			Array.Copy( m_array, 0, array, start, m_count );
+			TitleObjectBase[] items = new TitleObjectBase[Count];
+			CopyTo( items, 0 );
+			Array.Copy( items, 0, array, start, items.Length );
 		}
 		#endregion ICollection
 
@@ -707,7 +709,7 @@ namespace PritaRo
 			if( m_count + x.Count >= m_array.Length )
 				EnsureCapacity( m_count + x.Count );
 
-			Array.Copy( x.m_array, 0, m_array, m_count, x.Count );
+			x.CopyTo( m_array, m_count );
 			m_count += x.Count;
 			m_version ++;
 
