@@ -803,7 +803,7 @@ namespace PritaRo.TitleProperties
 
                             if (parent != null)
                             {
-                                for (int i = 0; i < regSize.Width; i += 2)
+                                for (int i = 0, w = regSize.Width; i < w; i += 2)
                                 {
                                     if (!parent.ClipRect.Contains(keyRect))
                                     {
@@ -817,7 +817,7 @@ namespace PritaRo.TitleProperties
                             }
                             else
                             {
-                                for (int i = 0; i < regSize.Width; i += 2)
+                                for (int i = 0, w = regSize.Width; i < w; i += 2)
                                 {
                                     if (keyRect.Right > TitleForm._rootRegion.ClipRect.Right || keyRect.Bottom > TitleForm._rootRegion.ClipRect.Bottom)
                                     {
