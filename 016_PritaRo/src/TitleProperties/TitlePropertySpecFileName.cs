@@ -193,8 +193,8 @@ namespace PritaRo.TitleProperties
 				switch (result)
 				{
 					case DialogResult.Retry:
+					using (OpenFileDialog openFileDialog = new OpenFileDialog())
 					{
-						OpenFileDialog openFileDialog = new OpenFileDialog();
 						openFileDialog.CheckFileExists = true;
 						openFileDialog.DereferenceLinks = true;
 						openFileDialog.FileName = str;
