@@ -36,6 +36,7 @@ namespace PritaRo.TitleProperties
 		public TrackBarExDouble()
 		{
 			InitializeComponent();
+			RefreshRange();
 		}
 
 		/// <summary>
@@ -151,6 +152,8 @@ namespace PritaRo.TitleProperties
 				// Rounds to Precision decimals before mapping; with Precision 1, FractionalPart is
 				// 10, so 3.27 becomes 3.3 and trackbar position 33.
 				_value=Math.Round(value,(int)Precision);
+				if(_initState)
+					return;
 				trackBar1.Value=(int)(_value*FractionalPart);
 				valStrEdit.Text = _value.ToString();
 				this.Refresh();
@@ -211,7 +214,7 @@ namespace PritaRo.TitleProperties
 		{
 			get
 			{
-				return Precision==0 ? 1 : Precision * 10;
+				return Math.Pow(10, Precision);
 			}
 		}
 
