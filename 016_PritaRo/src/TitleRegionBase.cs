@@ -178,11 +178,14 @@ namespace PritaRo
 
             SetLogObjectInternal(ParentBase.TitleLog.ISLLogging, name);
 
-            Guid clsid = new Guid(reader[strClsidXMLAttr]);
+            Guid clsid = reader[strClsidXMLAttr] != null ? new Guid(reader[strClsidXMLAttr]) : Guid.Empty;
 
             if (clsid == Guid.Empty)
             {
                 string strErr = LocalizationManager.Inst.Format(typeof(TitleRegionBase), "XMLAttributeIsMissing", strClsidXMLAttr, strRootNode);
+                int skipDepth = reader.Depth;
+                while (reader.Read() && reader.Depth != skipDepth)
+                    ;
                 throw new SLXmlException(TitleLog, strErr, null, reader.LineNumber, reader.LinePosition);
             }
 
@@ -826,7 +829,8 @@ namespace PritaRo
         {
             if (StatusChangedMethodCall != null)
             {  
-                StatusChangedMethodCall.BeginInvoke(new StatusChangedEventArgs(this, oldStatus, newStatus), null, null);
+                foreach (StatusChangedHandle handler in StatusChangedMethodCall.GetInvocationList())
+                    handler.BeginInvoke(new StatusChangedEventArgs(this, oldStatus, newStatus), null, null);
             }
         }
 
@@ -834,7 +838,8 @@ namespace PritaRo
         {
             if (StopTimeChangedMethodCall != null)
             {  
-                StopTimeChangedMethodCall.BeginInvoke(new StopTimeChangedEventArgs(this, newStopTime), null, null);
+                foreach (StopTimeChangedHandle handler in StopTimeChangedMethodCall.GetInvocationList())
+                    handler.BeginInvoke(new StopTimeChangedEventArgs(this, newStopTime), null, null);
             }
         }
         #endregion
