@@ -265,11 +265,12 @@ namespace PritaRo
 		// Clone
 		public virtual object Clone() 
 		{
-			TitleRegionsCollection newColl = new TitleRegionsCollection(m_count);
+			int count = Count;
+			TitleRegionsCollection newColl = new TitleRegionsCollection(count);
 			// Shallow copy: the new list holds the same region objects, its array is sized to the
 			// count, and it carries over the version.
-			Array.Copy(m_array, 0, newColl.m_array, 0, m_count);
-			newColl.m_count = m_count;
+			CopyTo(newColl.m_array, 0);
+			newColl.m_count = count;
 			newColl.m_version = m_version;
 			return newColl;
 		}
@@ -280,7 +281,7 @@ namespace PritaRo
 			{
 				// Linear search that uses each stored element's Equals and stops at the first
 				// match.
-				if ( m_array[ix].Equals ( item ) ) 
+				if ( object.Equals ( m_array[ix], item ) ) 
 				{
 					return true;
 				}
@@ -293,7 +294,7 @@ namespace PritaRo
 			// Returns the first match, so later duplicates are never found here.
 			for (int ix = 0; ix != m_count; ++ix) 
 			{
-				if ( m_array[ix].Equals ( item ) ) 
+				if ( object.Equals ( m_array[ix], item ) ) 
 				{
 					return ix;
 				}
@@ -440,7 +441,9 @@ namespace PritaRo
 		{
 			// Has no length check of its own, so Array.Copy rejects a destination that is too
 			// short or of an incompatible element type.
-			Array.Copy(m_array, 0, array, start, m_count);
+			TitleRegionBase[] items = new TitleRegionBase[Count];
+			CopyTo(items, 0);
+			Array.Copy(items, 0, array, start, items.Length);
 		}
 
 		object IList.this[int i] 
