@@ -73,9 +73,9 @@ namespace SLTMTitleRunTime
                         }
                     }
 
-                    DisposeTitlingEngine(disposing);
                 }
                 catch { }
+                DisposeTitlingEngine(disposing);
             }
             base.Dispose(disposing);
         }
@@ -720,6 +720,7 @@ namespace SLTMTitleRunTime
    
         protected void Show(IntPtr hwnd)
         {
+            PropertiesForm form = null;
             lock (this)
             {
                 if (this._form == null)
@@ -746,11 +747,19 @@ namespace SLTMTitleRunTime
                 }
                 else
                 {
-                    this._form.Invoke((Action)delegate()
+                    form = this._form;
+                }
+            }
+            if (form != null)
+            {
+                try
+                {
+                    form.Invoke((Action)delegate()
                     {
-                        this._form.SuperActivate();
+                        form.SuperActivate();
                     });
                 }
+                catch (InvalidOperationException) { }
             }
         }
 
