@@ -272,7 +272,15 @@ namespace SLTMTitleRunTime
 
         public object GetRunTimeInterface(int index)
         {
-            return Marshal.GetObjectForIUnknown(Marshal.GetIUnknownForObject(Items[index] as TitleObject));
+            IntPtr pUnknown = Marshal.GetIUnknownForObject(Items[index] as TitleObject);
+            try
+            {
+                return Marshal.GetObjectForIUnknown(pUnknown);
+            }
+            finally
+            {
+                Marshal.Release(pUnknown);
+            }
         }
 
         protected override TitleObjectBase DeserializeTitleObject(XmlTextReader reader)
