@@ -188,7 +188,8 @@ namespace SLTMTitleRunTime
         {
             PropertyChangedHandle a = d;
             if (a != null)
-                a.BeginInvoke(new PropertyChangedEventArgs(this, index), null, null);
+                foreach (PropertyChangedHandle h in a.GetInvocationList())
+                    h.BeginInvoke(new PropertyChangedEventArgs(this, index), null, null);
         }
 
         public override void OnPropertyInfoChanged(int index)
@@ -207,7 +208,8 @@ namespace SLTMTitleRunTime
 
             PropertyInfoChangedHandle a = f;
             if (a != null)
-                a.BeginInvoke(new PropertyChangedEventArgs(this, index), null, null);
+                foreach (PropertyInfoChangedHandle h in a.GetInvocationList())
+                    h.BeginInvoke(new PropertyChangedEventArgs(this, index), null, null);
         }
         #endregion
     }
