@@ -240,6 +240,9 @@ namespace LiveCustomEditor.Tests
             Assert.True(slider.Enabled);
             slider.Value = 4;
             Assert.Equal("4", frame.Text);
+            // A run from a moved slider still begins before frame 0, so that frame is painted too.
+            Find<Button>(editor, b => b.Text == "Run").PerformClick();
+            Assert.Equal(-1, typeof(LiveSettingsCtrl).GetProperty("CurrentFrame", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
             Find<Button>(editor, b => b.Text == "Stop").PerformClick();
             Assert.Equal("0", frame.Text);
             Assert.True(Find<PropertyGrid>(editor).Enabled);

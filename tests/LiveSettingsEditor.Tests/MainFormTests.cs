@@ -156,6 +156,13 @@ namespace LiveSettingsEditor.Tests
         Assert.Equal("bad.ses - LiveSettingsEditor", form.Text);
         Assert.True((bool)Ui.Get(form, "_modifiedInOpen"));
         Assert.StartsWith("BoardNumber = 1\nIsOutput = 0\n", Normal(Ui.Text(Ui.Control(form))));
+
+        // Refusing the next faulty file keeps those settings, and so their change.
+        using (new ModalAnswer(DialogResult.No))
+        {
+          Ui.Call(form, "Open", file);
+        }
+        Assert.True((bool)Ui.Get(form, "_modifiedInOpen"));
         Ui.Call(form, "NewFile", true);
       }
     }
@@ -184,6 +191,11 @@ namespace LiveSettingsEditor.Tests
         slider.Value = 4;
         Assert.Equal(4, (int)Ui.Get(control, "CurrentFrame"));
         Assert.Equal("PAUSED", Ui.Get(control, "CurrentState").ToString());
+
+        // A run from a moved slider still begins before frame 0, so that frame is painted too.
+        Ui.Click(control, "btRunPreview_Click");
+        Assert.Equal(-1, (int)Ui.Get(control, "CurrentFrame"));
+        Ui.Click(control, "btStopPreview_Click");
         Ui.Call(form, "NewFile", true);
       }
     }

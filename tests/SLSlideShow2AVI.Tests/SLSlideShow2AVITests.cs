@@ -158,6 +158,10 @@ namespace SLSlideShow2AVI.Tests
         {
             show.Run("in.sshow");
             Assert.Equal("720,576,125", show.Probe("in.avi"));
+            // An input without an extension gets .avi added.
+            File.Copy(show.PathOf("in.sshow"), show.PathOf("plain"), true);
+            show.Run("plain");
+            Assert.Equal("720,576,125", show.Probe("plain.avi"));
         }
 
         [Fact]
