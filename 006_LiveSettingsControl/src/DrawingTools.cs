@@ -1,4 +1,4 @@
-// DrawingTools, missing from the first commit: the layout checks DrawingCtrl uses.
+// DrawingTools: the layout checks DrawingCtrl uses.
 using System;
 using System.Drawing;
 

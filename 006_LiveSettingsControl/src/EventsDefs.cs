@@ -1,4 +1,4 @@
-// Types of LiveSettingsControl missing from the first commit: the region event (as 005's EventsDefs.cs has it),
+// Types of LiveSettingsControl: the region event (as 005's EventsDefs.cs has it),
 // the rectangle event's arguments and the choices the property grid offers.
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// FourInts, missing from the first commit: the four edge values (offsets or crops) that the property grid edits.
+// FourInts: the four edge values (offsets or crops) that the property grid edits.
 using System.ComponentModel;
 using ExtendedInterface.Localization;
 

@@ -1,5 +1,5 @@
 // Dialog's text slots, numbered as eBeltaDexInfoType's slots of the same names, and the resource id of the exe's
-// application icon (32512, the compiler's id for the icon of <ApplicationIcon>): the first commit lacks both.
+// application icon (32512, the compiler's id for the icon of <ApplicationIcon>).
 namespace BeltaDex
 {
 	public enum SetStrings

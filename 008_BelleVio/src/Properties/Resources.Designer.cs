@@ -1,5 +1,5 @@
-// BelleVio.Properties.Resources: the strongly typed resource class of About (missing from the first commit),
-// in the form the resource generator writes; the texts are in Resources.resx.
+// BelleVio.Properties.Resources: the strongly typed resource class of About, in the
+// form the resource generator writes; the texts are in Resources.resx.
 namespace BelleVio.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -1,4 +1,4 @@
-// Tools > Colors, missing from the first commit: the screen, region and destination colours of the settings control.
+// Tools > Colors: the screen, region and destination colours of the settings control.
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-// Tools > Parameters, missing from the first commit: screen size, region and frame rate of the settings control.
+// Tools > Parameters: screen size, region and frame rate of the settings control.
 using System;
 using System.Drawing;
 using System.Globalization;

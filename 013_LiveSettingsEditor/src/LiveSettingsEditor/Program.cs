@@ -1,4 +1,4 @@
-// Entry point of LiveSettingsEditor, missing from the first commit: MainForm reads the command line itself.
+// Entry point of LiveSettingsEditor: MainForm reads the command line itself.
 using System;
 using System.Windows.Forms;
 

@@ -1,5 +1,5 @@
-// BririNix.Properties.Resources: the strongly typed resource class of the script wizard (missing from the first
-// commit), in the form Visual Studio generates; the images are blank placeholders.
+// BririNix.Properties.Resources: the strongly typed resource class of the script wizard, in the
+// form Visual Studio generates; the images are blank placeholders.
 namespace BririNix.Properties
 {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
