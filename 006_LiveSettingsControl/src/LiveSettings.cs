@@ -297,10 +297,10 @@ namespace LiveSettingsControl
         [LocDescription("BoardNumberDescription", typeof(LiveSettings))]
         public BoardNumbers BoardNumber
         {
-            // Index 1 is SettingsType.BoardNumber. The enum value is stored as its integer, so the
-            // BoardNumbers values must line up with the 1 to 4 range checked in Validate.
-            get { return (BoardNumbers)settings[1].IntValue; }
-            set { settings[1].IntValue = (int)value; }
+            // The enum value is stored as its integer, so the BoardNumbers values must line up with
+            // the 1 to 4 range checked in Validate.
+            get { return (BoardNumbers)settings[(byte)SettingsType.BoardNumber].IntValue; }
+            set { settings[(byte)SettingsType.BoardNumber].IntValue = (int)value; }
         }
 
         /// <summary>
@@ -363,8 +363,8 @@ namespace LiveSettingsControl
         [Browsable(false)]
         public int IsOutput
         {
-            get { return settings[2].IntValue; }
-            set { settings[2].IntValue = value; }
+            get { return settings[(byte)SettingsType.IsOutput].IntValue; }
+            set { settings[(byte)SettingsType.IsOutput].IntValue = value; }
         }
 
         /// <summary>
@@ -373,8 +373,8 @@ namespace LiveSettingsControl
         [Browsable(false)]
         public int InputLine
         {
-            get { return settings[3].IntValue; }
-            set { settings[3].IntValue = value; }
+            get { return settings[(byte)SettingsType.InputLine].IntValue; }
+            set { settings[(byte)SettingsType.InputLine].IntValue = value; }
         }
 
         /// <summary>
@@ -407,7 +407,7 @@ namespace LiveSettingsControl
         [Browsable(false)]
         public int AudioLine
         {
-            get { return settings[4].IntValue; }
+            get { return settings[(byte)SettingsType.AudioLine].IntValue; }
             set
             {
                 // Direct writes are range-checked with an exception, while values loaded from text
@@ -416,7 +416,7 @@ namespace LiveSettingsControl
                 {
                     throw new ArgumentOutOfRangeException("AudioLine");
                 }
-                settings[4].IntValue = value;
+                settings[(byte)SettingsType.AudioLine].IntValue = value;
             }
         }
 
@@ -429,14 +429,14 @@ namespace LiveSettingsControl
         [ExtendedInterface.Windows.Forms.ProprtyGridCustomizer.SortIndex(4)]//Index for shorting properties to show
         public int TransitionTime
         {
-            get { return settings[5].IntValue; }
+            get { return settings[(byte)SettingsType.TransitionTime].IntValue; }
             set
             {
                 // Clamped to 0 to 30000 milliseconds, so for example -5 becomes 0 and 45000
                 // becomes 30000.
                 int val = Math.Max(value, 0);
                 val = Math.Min(val, 30000);
-                settings[5].IntValue = val;
+                settings[(byte)SettingsType.TransitionTime].IntValue = val;
                 // The parent is only pushed the new duration while the control is enabled. When it
                 // is enabled later, the Enabled setter resynchronises it.
                 if(Enabled && parent != null)
@@ -478,10 +478,10 @@ namespace LiveSettingsControl
                     && val.Left + val.Right <= parent.RegionRectangle.Width
                     && val.Top + val.Bottom <= parent.RegionRectangle.Height)
                 {
-                    settings[6].IntValue = val.Left;
-                    settings[7].IntValue = val.Top;
-                    settings[8].IntValue = val.Right;
-                    settings[9].IntValue = val.Bottom;
+                    settings[(byte)SettingsType.LeftOffset].IntValue = val.Left;
+                    settings[(byte)SettingsType.TopOffset].IntValue = val.Top;
+                    settings[(byte)SettingsType.RightOffset].IntValue = val.Right;
+                    settings[(byte)SettingsType.BottomOffset].IntValue = val.Bottom;
                     // The view is only refreshed while enabled. Otherwise the values are stored
                     // and applied when Enabled is set.
                     if(Enabled)
@@ -504,7 +504,7 @@ namespace LiveSettingsControl
         public int LeftOffset
         {
             // Read-only. Offsets can only change through Offsets or through loading text.
-            get { return settings[6].IntValue; }
+            get { return settings[(byte)SettingsType.LeftOffset].IntValue; }
             
         }
 
@@ -514,7 +514,7 @@ namespace LiveSettingsControl
         [Browsable(false)]
         public int TopOffset
         {
-            get { return settings[7].IntValue; }
+            get { return settings[(byte)SettingsType.TopOffset].IntValue; }
             
         }
 
@@ -524,7 +524,7 @@ namespace LiveSettingsControl
         [Browsable(false)]
         public int RightOffset
         {
-            get { return settings[8].IntValue; }
+            get { return settings[(byte)SettingsType.RightOffset].IntValue; }
             
         }
 
@@ -534,7 +534,7 @@ namespace LiveSettingsControl
         [Browsable(false)]
         public int BottomOffset
         {
-            get { return settings[9].IntValue; }
+            get { return settings[(byte)SettingsType.BottomOffset].IntValue; }
             
         }
 
@@ -575,11 +575,11 @@ namespace LiveSettingsControl
         {
             get
             {
-                return settings[10].IntValue;
+                return settings[(byte)SettingsType.LeftCrop].IntValue;
             }
             set
             {
-                settings[10].IntValue = value;
+                settings[(byte)SettingsType.LeftCrop].IntValue = value;
                 
             }
         }
@@ -592,11 +592,11 @@ namespace LiveSettingsControl
         {
             get
             {
-                return settings[11].IntValue;
+                return settings[(byte)SettingsType.TopCrop].IntValue;
             }
             set
             {
-                settings[11].IntValue = value;
+                settings[(byte)SettingsType.TopCrop].IntValue = value;
                 
             }
         }
@@ -609,11 +609,11 @@ namespace LiveSettingsControl
         {
             get
             {
-                return settings[12].IntValue;
+                return settings[(byte)SettingsType.RightCrop].IntValue;
             }
             set
             {
-                settings[12].IntValue = value;
+                settings[(byte)SettingsType.RightCrop].IntValue = value;
                 
             }
             
@@ -627,11 +627,11 @@ namespace LiveSettingsControl
         {
             get
             {
-                return settings[13].IntValue;
+                return settings[(byte)SettingsType.BottomCrop].IntValue;
             }
             set
             {
-                settings[13].IntValue = value;
+                settings[(byte)SettingsType.BottomCrop].IntValue = value;
                 
             }
         }

@@ -793,7 +793,7 @@ namespace SLFolderScaner
 				int calcPointPos = durationStr.IndexOf( '.' );
 				if ( calcPointPos > 0 )
 					durationStr = durationStr.Remove( calcPointPos + 3 );
-				logWriter.WriteLine( "{0}: {1}", FolderScaner.Substitute( "ElapsedTime" ), durationStr );
+				logWriter.WriteLine( "{0}: {1}", FolderScaner.Substitute( FolderScaner.key_ElapsedTime ), durationStr );
 
 				// Only the progress is cleared here; the file name stays until
 				// OnProcessFileComplete.

@@ -17,7 +17,7 @@ namespace PritaRo
 			{
 				// Positive codes and this one negative code are logged as warnings; zero and every
 				// other negative code are logged as errors.
-				if (ErrorCode > 0 || ErrorCode == unchecked((int)0x80042000) )
+				if (ErrorCode > 0 || ErrorCode == WarningBox.HWarningResult)
 				{
 					titleLog.TraceWarning(Message);
 				}

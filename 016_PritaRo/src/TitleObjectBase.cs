@@ -36,7 +36,7 @@ namespace PritaRo
 
         TitleProjectBase _parent;
         protected bool disposed;
-        int _chiefElement = 0;
+        int _chiefElement = NoChiefConst;
         string[] _names = null;
         #endregion
 
@@ -471,7 +471,7 @@ namespace PritaRo
                 item.Dispose();
             }
             base.Clear();
-            _chiefElement = 0;
+            _chiefElement = NoChiefConst;
         }
 
         protected virtual int GetZOrderBase()
@@ -594,7 +594,7 @@ namespace PritaRo
             }
 
             if (!taskOnly)
-                ChiefElementIndex = chief > count ? 0 : chief;
+                ChiefElementIndex = chief > count ? NoChiefConst : chief;
             
             if (taskOnly)
             {
@@ -1038,7 +1038,7 @@ namespace PritaRo
                 throw new SLXmlException(this.TitleLog, strCountXMLAttrMessage, null, reader.LineNumber, reader.LinePosition);
             }
 
-            ChiefElementIndex = chief > count ? 0 : chief;
+            ChiefElementIndex = chief > count ? NoChiefConst : chief;
             if (ScriptCode != null)
                 SetupScripting(ScriptCode);
             
