@@ -49,7 +49,7 @@ namespace LiveCustomEditor
                         for (int index = 0; index < names.Length; ++index)
                         {
                             if (names[index] == text)
-                                return (int)index;
+                                return index;
                         }
                     }
                 }

@@ -52,7 +52,7 @@ namespace LiveCustomEditor
         {
             if (value is FourIntsNameWrapper)
             {
-                return fic.ConvertTo(context, culture, (FourInts)((FourIntsNameWrapper)value).Unwrap, destinationType);
+                return fic.ConvertTo(context, culture, ((FourIntsNameWrapper)value).Unwrap, destinationType);
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

@@ -488,7 +488,7 @@ namespace LiveSettingsControl
             timer.Mode = TimerMode.Periodic;
             _frameTime = 0.04;
             timer.Resolution = 1;
-            timer.Period = (int)(40);
+            timer.Period = 40;
 
             // Ticks are delivered through this control, which timerTick relies on when it touches
             // the slider, textboxes and drawingCtrl1.

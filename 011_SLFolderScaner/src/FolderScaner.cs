@@ -605,10 +605,10 @@ namespace SLFolderScaner
                     // Traces: 2,2,2 gives true; 2,3 gives false; 2,null gives false; null,2 gives
                     // false; null,null gives true; an empty or single-entry list gives true.
                     if (!first &&
-                        currentPriority != (uint)(pf.Settings.Priority ?? uint.MaxValue))
+                        currentPriority != (pf.Settings.Priority ?? uint.MaxValue))
                         return false;
                     first = false;
-                    currentPriority = (uint)(pf.Settings.Priority ?? uint.MaxValue);
+                    currentPriority = pf.Settings.Priority ?? uint.MaxValue;
                 }
                 return true;
             }
@@ -625,13 +625,13 @@ namespace SLFolderScaner
                 // nothing is restarted.
                 if (!isSamePriority())
                 {
-                    var priority = (uint)(_sortedFolders[index].Settings.Priority ?? 0);
+                    var priority = _sortedFolders[index].Settings.Priority ?? 0;
                     // FindLastIndex searches backward from index toward 0, and the list is in
                     // descending order, so this finds the last folder with strictly higher
                     // priority. For example, with sorted priorities 5,5,3,1 and index 3, it
                     // returns 2 and folders 2, 1 and 0 are restarted; when none is higher, it
                     // returns -1 and the loop does nothing.
-                    index = _sortedFolders.FindLastIndex(index, pf => (uint)(pf.Settings.Priority ?? 0) > priority);
+                    index = _sortedFolders.FindLastIndex(index, pf => (pf.Settings.Priority ?? 0) > priority);
                     for (int i = index; i >= 0; i--)
                         _sortedFolders[i].RestartProcessing(false);
                 }

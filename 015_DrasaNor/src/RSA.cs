@@ -61,7 +61,6 @@ namespace DrasaNor
 		{
 			//convert plain text byte arry to BigInteger
 			BigInteger plainBigInt = new BigInteger(plainByte);
-			plainBigInt.ToString();
 
 
             int digitCount = key.KeyN.ToString().Length;
@@ -100,7 +99,6 @@ namespace DrasaNor
 			}
 
 			BigInteger cipherMergeBigInt = new BigInteger(cipherStr2,10);
-			cipherMergeBigInt.ToString();
 
 			//Convert an encryption result BigInteger to byte array
 			byte[] cipherBytes = cipherMergeBigInt.getBytes();
@@ -158,7 +156,6 @@ namespace DrasaNor
 			}
 
 			BigInteger plainMergeBigInt = new BigInteger(plainStr2,10);
-			plainMergeBigInt.ToString();
 
 			//Convert a decryption result BigInteger to byte array
 			byte[] plainBytes = plainMergeBigInt.getBytes();

@@ -248,7 +248,7 @@ namespace PritaRo
             {
                 if (Items.Count == 1)
                 {
-                    TitleRegionBase region = Items[0] as TitleRegionBase;
+                    TitleRegionBase region = Items[0];
                     if (region != null)
                         return region.IRunTime.TaskName;
                 }
@@ -936,7 +936,7 @@ namespace PritaRo
         {
             if (Items.Count == 1)
             {
-                TitleRegionBase region = Items[0] as TitleRegionBase;
+                TitleRegionBase region = Items[0];
                 if (region != null)
                     return region.IRunTime.GetFileMask();
             }

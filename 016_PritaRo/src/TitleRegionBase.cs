@@ -351,9 +351,9 @@ namespace PritaRo
                 {
                     if (Design != null)
                     {
-                        int ourIndex = (int)Design.zOrder;
-                        if (ourIndex != 0)
-                            ZOrderCollection.Remove(ourIndex);
+                        int zOrder = Design.zOrder;
+                        if (zOrder != 0)
+                            ZOrderCollection.Remove(zOrder);
                     }
 
                     _properties.Properties.Clear();
