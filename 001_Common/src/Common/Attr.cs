@@ -111,8 +111,8 @@ namespace Common
         {
             if (List == null || List.Length == 0)
                 return value;
-            foreach (string Val in List)
-                if (Val == value)
+            foreach (string item in List)
+                if (item == value)
                     return value;
             return List[0];
         }
@@ -167,8 +167,8 @@ namespace Common
         {
             if (List == null || List.Length == 0)
                 return value;
-            foreach (int Val in List)
-                if (Val == value)
+            foreach (int item in List)
+                if (item == value)
                     return value;
             return List[0];
         }
@@ -228,8 +228,8 @@ namespace Common
         {
             if (List == null || List.Length == 0)
                 return value;
-            foreach (long Val in List)
-                if (Val == value)
+            foreach (long item in List)
+                if (item == value)
                     return value;
             return List[0];
         }
@@ -284,12 +284,11 @@ namespace Common
         {
             if (List == null || List.Length == 0)
                 return value;
-            foreach (double vValue in List)
+            foreach (double item in List)
             {
-                double Val = vValue; 
                 // Matching uses exact equality, so a computed value must equal a list entry
                 // exactly to be kept.
-                if (Val == value)
+                if (item == value)
                     return value;
             }
             return List[0];

@@ -72,9 +72,9 @@ namespace Common
       Valid.Val = true;
     }
     
-    static double bnd(double v, double mn, double mx)
+    static double Clamp(double value, double min, double max)
     {
-      return v < mn ? mn : v > mx ? mx : v;
+      return value < min ? min : value > max ? max : value;
     }
     
     public void SetPosition()
@@ -115,8 +115,8 @@ namespace Common
         Wnd.Height = rect.Height;
       }
       
-      Wnd.Left = bnd(rect.Left, screen.WorkingArea.Left - Wnd.Width + margin, screen.WorkingArea.Right - margin);
-      Wnd.Top = bnd(rect.Top, screen.WorkingArea.Top, screen.WorkingArea.Bottom - margin);
+      Wnd.Left = Clamp(rect.Left, screen.WorkingArea.Left - Wnd.Width + margin, screen.WorkingArea.Right - margin);
+      Wnd.Top = Clamp(rect.Top, screen.WorkingArea.Top, screen.WorkingArea.Bottom - margin);
 
       if (Maximized.Val)
         Wnd.WindowState = WindowState.Maximized;

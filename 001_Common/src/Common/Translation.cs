@@ -8,26 +8,26 @@ namespace Common {
     public delegate void ChangedDelegate();
     public static event ChangedDelegate Changed {
     add {
-      ChangedDelegate Xchg=f;
-      ChangedDelegate ZChg;
+      ChangedDelegate observed=_changed;
+      ChangedDelegate expected;
       do {
-        ZChg=Xchg;
-        ChangedDelegate NChg=(ChangedDelegate)Delegate.Combine(ZChg, value);
-        Xchg=System.Threading.Interlocked.CompareExchange<ChangedDelegate>(ref f, NChg, ZChg);
-      } while (Xchg!=ZChg);
+        expected=observed;
+        ChangedDelegate updated=(ChangedDelegate)Delegate.Combine(expected, value);
+        observed=System.Threading.Interlocked.CompareExchange<ChangedDelegate>(ref _changed, updated, expected);
+      } while (observed!=expected);
     }
     remove {
-      ChangedDelegate Xchg=f;
-      ChangedDelegate ZChg;
+      ChangedDelegate observed=_changed;
+      ChangedDelegate expected;
       do {
-        ZChg=Xchg;
-        ChangedDelegate NChg=(ChangedDelegate)Delegate.Remove(ZChg, value);
-        Xchg=System.Threading.Interlocked.CompareExchange<ChangedDelegate>(ref f, NChg, ZChg);
-      } while (Xchg!=ZChg);
+        expected=observed;
+        ChangedDelegate updated=(ChangedDelegate)Delegate.Remove(expected, value);
+        observed=System.Threading.Interlocked.CompareExchange<ChangedDelegate>(ref _changed, updated, expected);
+      } while (observed!=expected);
     }
     }
 
-    private static ChangedDelegate f=new ChangedDelegate(Nothing);
+    private static ChangedDelegate _changed=new ChangedDelegate(Nothing);
 
     public static Dictionary<string, Entry> Index=new Dictionary<string, Entry>();
 
@@ -108,29 +108,29 @@ namespace Common {
         e.Translation=e.Key;
         e.UpdateTranslation();
       }
-      f();
+      _changed();
     }
 
     public static void CopyToClipboard(bool all) {     
         XElement xRoot=new XElement(nroot);
                 
-        List<XElement> x=new List<XElement>();
+        List<XElement> untranslatedEntries=new List<XElement>();
         
         foreach (Entry e in Index.Values) {
-            bool so=e.Key==e.Translation;
-            if (all || so) {
+            bool untranslated=e.Key==e.Translation;
+            if (all || untranslated) {
               XElement xEntry=new XElement(nentry);
               xEntry.Add(new XAttribute(nuse, e.Strings.Count.ToString()));
               xEntry.Add(new XAttribute(ndef, e.Key));
               xEntry.Add(new XAttribute(ntra, e.Translation));
-              if (so) {
-                  x.Add(xEntry);
+              if (untranslated) {
+                  untranslatedEntries.Add(xEntry);
                   continue;
               }
               xRoot.Add(xEntry);
           }
         }
-        foreach (XElement xe in x)
+        foreach (XElement xe in untranslatedEntries)
           xRoot.Add(xe);
         
         Clipboard.SetText(xRoot.ToString());
@@ -179,7 +179,7 @@ namespace Common {
       foreach (Entry e in Index.Values)
         e.UpdateTranslation();
 
-      f();
+      _changed();
       return err==null;
     }
   } // class Translation

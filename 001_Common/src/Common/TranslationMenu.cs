@@ -61,8 +61,8 @@ namespace Common {
 
     private void Item_SubmenuOpened(object sender, RoutedEventArgs e) {
       BuildTranslations();
-      const int VHODA=1;
-      int start=System.Math.Min(Index+VHODA, Item.Items.Count);
+      const int DefaultItemCount=1;
+      int start=System.Math.Min(Index+DefaultItemCount, Item.Items.Count);
       int need=System.Math.Max(0, Item.Items.Count-start-Tail);
       DefaultItem.IsChecked = CurrentTranslation == "";
       int index = start;
