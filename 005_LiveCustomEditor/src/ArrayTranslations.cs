@@ -86,13 +86,13 @@ namespace LiveCustomEditor
             string[] names = GetStrings(context);
             if (names != null)
             {
-                ArrayList names1 = new ArrayList();
+                ArrayList indexes = new ArrayList();
                 for (int index = 0; index < names.Length; ++index)
                 {
                     if (!string.IsNullOrEmpty(names[index]))
-                        names1.Add((int)index);
+                        indexes.Add(index);
                 }
-                return new StandardValuesCollection(names1);
+                return new StandardValuesCollection(indexes);
             }
             return base.GetStandardValues(context);
         }

@@ -340,10 +340,10 @@ namespace LiveCustomEditor
                 {
                     try
                     {
-                        ISLTMTitleCustomUIEditor2 sla = parent.TitleRegion.TitleComObject as ISLTMTitleCustomUIEditor2;
-                        if (sla != null)
+                        ISLTMTitleCustomUIEditor2 customEditor = parent.TitleRegion.TitleComObject as ISLTMTitleCustomUIEditor2;
+                        if (customEditor != null)
                         {
-                            boardFamily = sla.GetCustomParams(parent.PropertyIndex, (uint)ECustomParamCommands.GetBoardFamily);
+                            boardFamily = customEditor.GetCustomParams(parent.PropertyIndex, (uint)ECustomParamCommands.GetBoardFamily);
 
                             // для обратной совместимости
                             if (string.IsNullOrEmpty(boardFamily))

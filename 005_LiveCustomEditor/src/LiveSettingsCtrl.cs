@@ -1282,13 +1282,13 @@ namespace LiveCustomEditor
 		public void SaveTo( string fileName )
 		{
 			StreamWriter writer = new StreamWriter( fileName );
-			string xmlStr;
+			string text;
 			// One serialization is used both for the file and as the new baseline, so the caption
 			// loses " *" on the next idle pass.
-			SettingsTools.WriteLiveSettingsToString( this, out xmlStr );
-			writer.Write( xmlStr );
+			SettingsTools.WriteLiveSettingsToString( this, out text );
+			writer.Write( text );
 			writer.Close();
-			_initState = xmlStr;
+			_initState = text;
 			_modifiedInOpen = false;
 		}
 

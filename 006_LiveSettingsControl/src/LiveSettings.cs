@@ -965,12 +965,12 @@ namespace LiveSettingsControl
         /// </returns>
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
         {
-            FourInts ape = value as FourInts;
-            if (ape != null && destinationType == typeof(string))
+            FourInts fourInts = value as FourInts;
+            if (fourInts != null && destinationType == typeof(string))
             {
                 // Writes the same order that ConvertFrom reads, so the text round-trips.
-                return String.Format("{0}, {1}, {2}, {3}", ape.Left, ape.Top, ape.Right,
-                    ape.Bottom);
+                return String.Format("{0}, {1}, {2}, {3}", fourInts.Left, fourInts.Top, fourInts.Right,
+                    fourInts.Bottom);
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
@@ -1026,10 +1026,10 @@ namespace LiveSettingsControl
             // Non-FourInts results, such as those from the base conversion of non-string input,
             // are returned unwrapped.
             object val = fic.ConvertFrom(context, culture, value);
-            FourInts ape = val as FourInts;
-            if (ape != null)
+            FourInts fourInts = val as FourInts;
+            if (fourInts != null)
             {
-                return new FourIntsNameWrapper(ape);
+                return new FourIntsNameWrapper(fourInts);
             }
             return val;
         }

@@ -542,13 +542,13 @@ namespace LiveSettingsControl
                 case DestinationUpdateMode.KeepPosition:
                     try
                     {
-                        Rectangle theirs = drawingCtrl1.RegionRectangle;
-                        Rectangle mine = drawingCtrl1.DestinationRectangle;
+                        Rectangle region = drawingCtrl1.RegionRectangle;
+                        Rectangle destination = drawingCtrl1.DestinationRectangle;
                         CurrentSettings.Offsets = new FourInts(
-                            mine.Left - theirs.Left,
-                            mine.Top - theirs.Top,
-                            theirs.Right - mine.Right,
-                            theirs.Bottom - mine.Bottom);
+                            destination.Left - region.Left,
+                            destination.Top - region.Top,
+                            region.Right - destination.Right,
+                            region.Bottom - destination.Bottom);
                     }
                     catch (System.ArgumentException)
                     {
