@@ -181,41 +181,41 @@ namespace BelleVio
         #endregion
 
         /// <summary>
-        /// Inserts '\n' after the first '.' or ' ' found at least p characters past the start of
-        /// each line, keeping the separator at the line end. Example with p = 5 and "Alpha beta
+        /// Inserts '\n' after the first '.' or ' ' found at least minLineLength characters past the
+        /// start of each line, keeping the separator at the line end. Example with 5 and "Alpha beta
         /// gamma.": the search from index 5 finds the space, giving "Alpha \n"; the search from 11
         /// finds '.' at 16, giving "beta gamma.\n"; then 17 + 5 ≥ 17 appends the empty tail. Null
         /// or empty input returns an empty string.
         /// </summary>
-        private string SplitString(string value, int p)
+        private string SplitString(string value, int minLineLength)
         {
-            int ix = 0;
+            int lineStart = 0;
             if (string.IsNullOrEmpty(value))
                 return string.Empty;
             StringBuilder sb = new StringBuilder();
             char[] splitChars = new char[] { '.', ' ' };
             while (true)
             {
-                // Fewer than p characters remain, so the rest is appended unbroken and the loop
-                // ends.
-                if (ix + p >= value.Length)
+                // Fewer than minLineLength characters remain, so the rest is appended unbroken and
+                // the loop ends.
+                if (lineStart + minLineLength >= value.Length)
                 {
-                    sb.Append(value.Substring(ix));
+                    sb.Append(value.Substring(lineStart));
                     break;
                 }
-                int lenC = value.IndexOfAny(splitChars, ix + p);
+                int lineEnd = value.IndexOfAny(splitChars, lineStart + minLineLength);
                 // No separator after the minimum length, so the remainder stays on one line even
                 // if it is long.
-                if (lenC == -1)
+                if (lineEnd == -1)
                 {
-                    sb.Append(value.Substring(ix));
+                    sb.Append(value.Substring(lineStart));
                     break;
                 }
                 // Moves past the separator so that it ends the current line and the next line
                 // starts after it.
-                lenC++;
-                sb.AppendFormat("{0}\n", value.Substring(ix, lenC - ix));
-                ix = lenC;
+                lineEnd++;
+                sb.AppendFormat("{0}\n", value.Substring(lineStart, lineEnd - lineStart));
+                lineStart = lineEnd;
             }
 
             return sb.ToString();

@@ -20,9 +20,9 @@ namespace TitleEditorCS.PerfCounters
 
 		private static double QueryFreq()
 		{
-			long temp = 0;
-			PerfCounter.QueryPerformanceFrequency(ref temp);
-			return (double)temp;
+			long frequency = 0;
+			PerfCounter.QueryPerformanceFrequency(ref frequency);
+			return (double)frequency;
 		}
 
 		public double LastDelta

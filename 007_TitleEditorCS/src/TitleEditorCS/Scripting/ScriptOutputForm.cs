@@ -115,8 +115,8 @@ namespace TitleEditorCS.Scripting
                 foreach (VsaErrorEx vsaErrorEx in list)
                 {
                     listBox1.Items.Add(vsaErrorEx);
-                    int temp = (int)g.MeasureString(vsaErrorEx.ToString(), listBox1.Font).Width;
-                    numPixels = Math.Max(temp,numPixels) ;
+                    int width = (int)g.MeasureString(vsaErrorEx.ToString(), listBox1.Font).Width;
+                    numPixels = Math.Max(width,numPixels) ;
                 }
 
                 g.Dispose();
