@@ -50,28 +50,28 @@ namespace SLFolderScaner.Audio
         /// *********************************************************************
         /// Статические свойства экземпляра обработчика
         /// *********************************************************************
-        public static NormalizationMode Mode { get { lock (_lock2) return _instance._mode; } set { lock (_lock2) _instance._mode = value; } }
+        public static NormalizationMode Mode { get { lock (_settingsLock) return _instance._mode; } set { lock (_settingsLock) _instance._mode = value; } }
 
         /// *********************************************************************
         /// Уровень при нормализации максимальных пиков (в дБ)
         /// *********************************************************************
-        public static double LevelForMax { get { lock (_lock2) return _instance._levelMax; } set { value = truncateLevel(value); lock (_lock2) _instance._levelMax = value; } }
+        public static double LevelForMax { get { lock (_settingsLock) return _instance._levelMax; } set { value = truncateLevel(value); lock (_settingsLock) _instance._levelMax = value; } }
 
         /// *********************************************************************
         /// Уровень при нормализации эффективных значений (в дБ)
         /// *********************************************************************
-        public static double LevelForRms { get { lock (_lock2) return _instance._levelRms; } set { value = truncateLevel(value);  lock (_lock2) _instance._levelRms = value; } }
+        public static double LevelForRms { get { lock (_settingsLock) return _instance._levelRms; } set { value = truncateLevel(value);  lock (_settingsLock) _instance._levelRms = value; } }
 
         /// *********************************************************************
         /// Текущие уровни при режимах обработки
         /// *********************************************************************
-        public static double CurrentLevel { get { lock (_lock2) return _instance._mode == NormalizationMode.Max ? _instance._levelMax : _instance._levelRms; } set { value = truncateLevel(value);  lock (_lock2) { if (_instance._mode == NormalizationMode.Max) _instance._levelMax = value; else _instance._levelRms = value; } } }
+        public static double CurrentLevel { get { lock (_settingsLock) return _instance._mode == NormalizationMode.Max ? _instance._levelMax : _instance._levelRms; } set { value = truncateLevel(value);  lock (_settingsLock) { if (_instance._mode == NormalizationMode.Max) _instance._levelMax = value; else _instance._levelRms = value; } } }
 
         /// *********************************************************************
         /// Оптимизировать ли для данной скорости передачи данных в канале
         /// *********************************************************************
         public static uint? DataRateLimit 
-        { get { lock (_lock2) return _instance._dataRateLimit; } 
+        { get { lock (_settingsLock) return _instance._dataRateLimit; } 
             // A null value means no limit and is stored as null; only a non-null value is clamped.
             set {
                 // Если ограничение включено, но есть выход за диапазон, то отсекаем до границ
@@ -86,7 +86,7 @@ namespace SLFolderScaner.Audio
 
                 // Clamping runs outside the lock; only the final store is synchronised with
                 // readers.
-                lock (_lock2) _instance._dataRateLimit = value; 
+                lock (_settingsLock) _instance._dataRateLimit = value; 
             } 
         }
 
@@ -97,7 +97,7 @@ namespace SLFolderScaner.Audio
         public static void InitializeProcessor()
         {
             // Обработка требует последовательного доступа, так как используется нативная библиотека
-            lock (_lock1)
+            lock (_nativeLock)
             {
                 // The int returned by Module1.alg is passed straight to Module1.aiv inside one
                 // lock, so no other InitializeProcessor or FinalizeProcessor call can run between
@@ -113,10 +113,10 @@ namespace SLFolderScaner.Audio
         public static void FinalizeProcessor()
         {
             // Обработка требует последовательного доступа, так как используется нативная библиотека
-            lock (_lock1)
+            lock (_nativeLock)
             {
-                // This takes the same _lock1 as InitializeProcessor, while the settings use
-                // _lock2, so reading or changing parameters never waits for the native calls.
+                // This takes the same _nativeLock as InitializeProcessor, while the settings use
+                // _settingsLock, so reading or changing parameters never waits for the native calls.
                 Module1.alf();
             }
         }
@@ -129,10 +129,10 @@ namespace SLFolderScaner.Audio
         private static readonly SoundLevelNormalizer _instance;
 
         // Объект лок для обработки экземпляра обработчика
-        private static readonly Object _lock1;
+        private static readonly Object _nativeLock;
 
         // Объект лок для синхронизации обращений к параметрам класса 
-        private static readonly Object _lock2;
+        private static readonly Object _settingsLock;
         #endregion //Статические поля 
 
 
@@ -181,8 +181,7 @@ namespace SLFolderScaner.Audio
             // Уровни в метрике dB LUFS
             dBSoundLevelBS1770Min = -36;
             dBSoundLevelBS1770Max = -6;
-            // This default lies inside the LUFS range above, but the shown code never assigns it
-            // to a level.
+            // The default level inside that range; new FolderSettings start with it.
             dBSoundLevelBS1770Default = -23;
 
 
@@ -191,8 +190,8 @@ namespace SLFolderScaner.Audio
             // property or method needs them.
             _instance = new SoundLevelNormalizer();
 
-            _lock1 = new Object();
-            _lock2 = new Object();
+            _nativeLock = new Object();
+            _settingsLock = new Object();
         }
         #endregion //Инициализация 
 

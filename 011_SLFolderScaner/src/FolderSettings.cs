@@ -41,10 +41,10 @@ namespace SLFolderScaner
         /// default constructor passes a null path, GetPropertyError reports "Directory path is
         /// undefined.", and IsValid stays false.
         /// </summary>
-        private FolderSettings(ProcessingFolder owner, string folderPath, bool scanDeep, bool limitDataRate, uint? dateRateLimit, SoundNormalizationMode normalizationMode, double soundLevel, double soundLevelBS1770, uint? priority)
+        private FolderSettings(ProcessingFolder owner, string folderPath, bool scanDeep, bool limitDataRate, uint? dataRateLimit, SoundNormalizationMode normalizationMode, double soundLevel, double soundLevelBS1770, uint? priority)
         {
             // Once an owner is attached, the data rate limit and priority must hold values.
-            Debug.Assert(null == owner || dateRateLimit.HasValue);
+            Debug.Assert(null == owner || dataRateLimit.HasValue);
             Debug.Assert(null == owner || priority.HasValue);
             this._owner = owner;
 
@@ -53,8 +53,8 @@ namespace SLFolderScaner
             this._scanDeep = scanDeep;
             this._limitDataRate = limitDataRate;
 
-            this._dateRateLimit = dateRateLimit;
-            this._dataRateLimitString = _dateRateLimit.ToString();
+            this._dataRateLimit = dataRateLimit;
+            this._dataRateLimitString = _dataRateLimit.ToString();
 
             this._soundNormalizationMode = normalizationMode;
 
@@ -79,7 +79,7 @@ namespace SLFolderScaner
             source._folderPath,
             source._scanDeep,
             source._limitDataRate,
-            source._dateRateLimit,
+            source._dataRateLimit,
             source._soundNormalizationMode,
             source._soundLevel,
             source._soundLevelBS1770,
@@ -342,14 +342,14 @@ namespace SLFolderScaner
                     if (v < SoundLevelNormalizer.MinDataRate || v > SoundLevelNormalizer.MaxDataRate) { throw new ArgumentOutOfRangeException(); }
                     // Writes the field directly, so DataRateLimitString keeps exactly what the
                     // user typed instead of being reformatted.
-                    _dateRateLimit = v;
+                    _dataRateLimit = v;
                     _dataRateLimitError = null;
 
                 }
                 catch (Exception ex)
                 {
                     _dataRateLimitError = ex.Message;
-                    _dateRateLimit = null;
+                    _dataRateLimit = null;
                 }
 
                 OnPropertyChanged(_pcea_DataRateLimit);
@@ -361,27 +361,27 @@ namespace SLFolderScaner
         private string _dataRateLimitError;
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private uint? _dateRateLimit;
+        private uint? _dataRateLimit;
         /// <summary>
         /// Data rate limit value.
         /// </summary>
         public uint? DataRateLimit
         {
-            get { return _dateRateLimit; }
+            get { return _dataRateLimit; }
             set
             {
                 // As with Priority, a null value skips this range check because the lifted
                 // comparisons are false.
                 if (value < SoundLevelNormalizer.MinDataRate || value > SoundLevelNormalizer.MaxDataRate) { throw new ArgumentOutOfRangeException(); }
-                if (_dateRateLimit == value) { return; }
+                if (_dataRateLimit == value) { return; }
 
-                _dateRateLimit = value;
+                _dataRateLimit = value;
 
                 // The text is rebuilt from the number and any parse error is cleared. The text
                 // event fires only when the text actually changed, so typed input that already
                 // formats to the same string causes no refresh.
                 var oldDRLS = _dataRateLimitString;
-                _dataRateLimitString = _dateRateLimit.ToString();
+                _dataRateLimitString = _dataRateLimit.ToString();
                 _dataRateLimitError = null;
 
                 OnPropertyChanged(_pcea_DataRateLimit);

@@ -367,7 +367,7 @@ namespace SLFolderScaner
 		}   // appendFile
 
 
-		protected bool removeEntry( string fullPathName, bool enqueueToProcess )
+		protected bool ensureFolderEntry( string fullPathName, bool enqueueToProcess )
 		{
 			DirectoryInfo di = new DirectoryInfo( fullPathName );
 			lock ( synchronizationLock )
@@ -382,7 +382,7 @@ namespace SLFolderScaner
 			}   // lock
 
 			return true;
-		}   // removeEntry
+		}   // ensureFolderEntry
 
 
 		/// <summary>
@@ -658,7 +658,7 @@ namespace SLFolderScaner
 		/// it goes back to the end of the queue and is tried later, and the finally block still
 		/// runs.
 		/// </summary>
-		internal void ProcessFile( FSFile file, FileInfo fileInfo, EventWaitHandle stopEvent, int nextScanStepTimeout )
+		internal void ProcessFile( FSFile file, FileInfo fileInfo, EventWaitHandle stopEvent, int pollTimeout )
 		{
 			ILogger logger = FolderScaner.Logger;
 			LogWriter logWriter = null;
@@ -727,18 +727,18 @@ namespace SLFolderScaner
 				// without reaching 100 or being counted, and it is closed with WriteLogMode.None.
 				for ( ; ; )
 				{
-					if ( stopEvent.WaitOne( nextScanStepTimeout ) )
+					if ( stopEvent.WaitOne( pollTimeout ) )
 					{
 						_fileContentProcessor.Stop( logWriter, processingContext, logger, logWriter.sourceFileName );
 						return;
 					}
 
-					byte _progress;
+					byte progress;
 					string errorMessage;
 					// False from GetProgress means the work is done; an error message becomes an
 					// exception, so the general catch logs it as an error and writes the fallback
 					// file.
-					if ( !_fileContentProcessor.GetProgress( logWriter, processingContext, out _progress, out errorMessage, logger, logWriter.sourceFileName ) )
+					if ( !_fileContentProcessor.GetProgress( logWriter, processingContext, out progress, out errorMessage, logger, logWriter.sourceFileName ) )
 					{
 						Trace.WriteLine( "----- complete ------" );
 						break;
@@ -749,7 +749,7 @@ namespace SLFolderScaner
 						Trace.WriteLine( "----- error ------" );
 						throw new Exception( errorMessage );
 					}
-					FileProcessingProgress = _progress;
+					FileProcessingProgress = progress;
 				}   // end of timerfor
 				// Only a finished run is closed with ProcessingContextOnly.
 				writeLogMode = WriteLogMode.ProcessingContextOnly;
