@@ -263,7 +263,7 @@ namespace SLSlideShow2AVI
                 Exit(false);
                 return;
             }
-            bool IsParamDYError = false;
+            bool SecondArgIsOption = false;
             for (int i=0;i<Args.Count();i++)
             {
                 string Arg = Args[i];
@@ -281,7 +281,7 @@ namespace SLSlideShow2AVI
                 string ParVal = "";
                 if (Arg.ToUpper().IndexOf("DX=") == 0)
                 {
-                    if (i == 1) IsParamDYError = true;
+                    if (i == 1) SecondArgIsOption = true;
                     ParVal = Arg.Substring(3);
                     if (!int.TryParse(ParVal, out DesiredDX))
                     {
@@ -292,7 +292,7 @@ namespace SLSlideShow2AVI
                 }
                 if (Arg.ToUpper().IndexOf("DY=") == 0)
                 {
-                    if (i == 1) IsParamDYError = true;
+                    if (i == 1) SecondArgIsOption = true;
                     ParVal = Arg.Substring(3);
                     if (!int.TryParse(ParVal, out DesiredDY))
                     {
@@ -303,7 +303,7 @@ namespace SLSlideShow2AVI
                 }
                 if (Arg.ToUpper().IndexOf("Q=") == 0)
                 {
-                    if (i == 1) IsParamDYError = true;
+                    if (i == 1) SecondArgIsOption = true;
                     ParVal = Arg.Substring(2);
                     if (!int.TryParse(ParVal, out DesiredQ))
                     {
@@ -328,7 +328,7 @@ namespace SLSlideShow2AVI
                 }
             }
             FileInfo _fi_OutFile;
-            if (Args.Count() > 1 && !IsParamDYError) 
+            if (Args.Count() > 1 && !SecondArgIsOption) 
             { 
                 _fi_OutFile = new FileInfo(Args[1]);
                 if (_fi_OutFile.Extension == "") _fi_OutFile = new FileInfo(Args[1]+".avi");
@@ -419,7 +419,7 @@ namespace SLSlideShow2AVI
 
                         while ((iLen > 0) && (iChunk < iChunks))
                         {
-                            int offsetHigh; uint offsetHighLow; uint lenBytes;
+                            int offsetHigh; uint offsetLow; uint lenBytes;
                             stChunk tChunk;
                             if (spTmp.IsEmpty)
                             {
@@ -428,8 +428,8 @@ namespace SLSlideShow2AVI
                             else //read sound for AVI
                             {
                                 sLastOp = "GetAudioChunkInfo";
-                                avii.GetAudioChunkInfo(0, iChunk++, out offsetHigh, out offsetHighLow, out lenBytes);
-                                long offset = ((long)offsetHigh << 32) + offsetHighLow;
+                                avii.GetAudioChunkInfo(0, iChunk++, out offsetHigh, out offsetLow, out lenBytes);
+                                long offset = ((long)offsetHigh << 32) + offsetLow;
                                 if (iMarkIn != 0)
                                 {
                                     if (iMarkIn >= (long)(ulong)lenBytes)

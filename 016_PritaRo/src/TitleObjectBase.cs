@@ -195,35 +195,35 @@ namespace PritaRo
 
         public override void RemoveAt(int index)
         {
-            int CE = _chiefElement - 1;
-            if (index == CE)
+            int chiefIndex = _chiefElement - 1;
+            if (index == chiefIndex)
             {
                 Items[index].IsChief = false;
-                CE = -1;
+                chiefIndex = -1;
             }
             else
             {
-                if (CE > index)
-                    CE--;
+                if (chiefIndex > index)
+                    chiefIndex--;
             }
 
             base.RemoveAt(index);
 
             ResetNames();
 
-            ChiefElementIndex = CE + 1;
+            ChiefElementIndex = chiefIndex + 1;
         }
 
         public override void Insert(int index, TitleRegionBase item)
         {
-            int CE = _chiefElement - 1;
+            int chiefIndex = _chiefElement - 1;
 
             base.Insert(index, item);
             ResetNames();
 
-            if (CE >= index)
-                CE++;
-            ChiefElementIndex = CE + 1;
+            if (chiefIndex >= index)
+                chiefIndex++;
+            ChiefElementIndex = chiefIndex + 1;
         }
 
         public override int AddRange(TitleRegionBase[] x)
@@ -661,7 +661,7 @@ namespace PritaRo
                     int curEndTime = 0;
                     int curHrRes = 0;
                     string curErrorMsg;
-                    bool ISChift = false;
+                    bool isChief = false;
                     try
                     {
                         string regName = reader[strNameXMLAttr];
@@ -681,7 +681,7 @@ namespace PritaRo
 
                         int index = Items.IndexOf(item);
                         if (index != -1 && index == ChiefElementIndex - 1)
-                            ISChift = true;
+                            isChief = true;
 
                         item.CheckTask(reader, getInfo, out RegionState, out curHrRes, out curErrorMsg, out curEndTime);
                     }
@@ -699,7 +699,7 @@ namespace PritaRo
 					if (ChiefElementIndex > 0)
 					{
 						chanFound = true;
-						if (ISChift)
+						if (isChief)
 						{
 							maxEndTime = curEndTime;
 							loopState = RegionState != 0 ? 2 : 1;

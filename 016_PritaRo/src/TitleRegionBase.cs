@@ -607,23 +607,23 @@ namespace PritaRo
         {
             while (IsUniqueName(name) == false)
             {
-                int prefix = 0;
+                int number = 0;
 
                 int i = name.LastIndexOf('_');
                 if (i != -1)
                 {
                     try
                     {
-                        prefix = int.Parse(name.Substring(i + 1, name.Length - i - 1));
-                        ++prefix;
+                        number = int.Parse(name.Substring(i + 1, name.Length - i - 1));
+                        ++number;
                         name = name.Remove(i, name.Length - i);
                     }
                     catch
                     {
-                        prefix = 0;
+                        number = 0;
                     }
                 }
-                name += "_" + prefix.ToString();
+                name += "_" + number.ToString();
             }
             return name;
         }

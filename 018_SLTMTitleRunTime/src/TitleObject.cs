@@ -826,10 +826,10 @@ namespace SLTMTitleRunTime
 
         private void StopAll(int stopTime, int duration)
         {
-            int tmp = ChiefElementIndex - 1;
+            int chiefIndex = ChiefElementIndex - 1;
             for (int i = 0; i < this.Items.Count; i++)
             {
-                if (i != tmp)
+                if (i != chiefIndex)
                 {
                     try
                     {

@@ -696,10 +696,10 @@ namespace PritaRo.TitleProperties
 			{
 				int[] val = new int[2];
 
-				Size point = (Size)value;
+				Size size = (Size)value;
 
-				val[0] = point.Width;
-				val[1] = point.Height;
+				val[0] = size.Width;
+				val[1] = size.Height;
 
 				Region.Design[Index] = val;
 				Region.BuildClipRects();
@@ -792,8 +792,8 @@ namespace PritaRo.TitleProperties
                         {
                             if (key.X < 0)
                             {
-                                string exception = MessageFormat.FormatP(typeof(TitlePropertySpec), Region.Design.name, "InvalidColorKeys", value);
-                                Region.TitleLog.PutEntry(EntryType.Warning, exception);
+                                string message = MessageFormat.FormatP(typeof(TitlePropertySpec), Region.Design.name, "InvalidColorKeys", value);
+                                Region.TitleLog.PutEntry(EntryType.Warning, message);
                                 return;
                             }
 
@@ -832,8 +832,8 @@ namespace PritaRo.TitleProperties
 
                             if (pnt.X < 0 || pnt.Y < 0)
                             {
-                                string exception = MessageFormat.FormatP(typeof(TitlePropertySpec), Region.Design.name, "InvalidColorKeyCoord", value, (parent != null) ? MessageFormat.Format(typeof(TitlePropertySpec), "ParentRegion", parent.Name) : MessageFormat.Format(typeof(TitlePropertySpec), "ParentContainer"));
-                                Region.TitleLog.PutEntry(EntryType.Warning, exception);
+                                string message = MessageFormat.FormatP(typeof(TitlePropertySpec), Region.Design.name, "InvalidColorKeyCoord", value, (parent != null) ? MessageFormat.Format(typeof(TitlePropertySpec), "ParentRegion", parent.Name) : MessageFormat.Format(typeof(TitlePropertySpec), "ParentContainer"));
+                                Region.TitleLog.PutEntry(EntryType.Warning, message);
                                 return;
                             }
                         }

@@ -185,9 +185,9 @@ namespace PritaRo.TitleProperties
 					return str;
 				}
 				
-				string strTest = LocalizationManager.Inst.Format(typeof(TitlePropertySpec), "FileNotExistEx", System.Environment.NewLine, str);
+				string message = LocalizationManager.Inst.Format(typeof(TitlePropertySpec), "FileNotExistEx", System.Environment.NewLine, str);
 				string strCaption = LocalizationManager.Inst.Format(typeof(TitlePropertySpec), "FileNamePropertyCaption", Region.Design.name, this.DisplayName);
-				DialogResult result = MessageBox.Show(strTest, strCaption,
+				DialogResult result = MessageBox.Show(message, strCaption,
 				                                      MessageBoxButtons.AbortRetryIgnore, MessageBoxIcon.Exclamation,
 				                                      MessageBoxDefaultButton.Button3, MessageBoxOptions.DefaultDesktopOnly);
 				switch (result)
