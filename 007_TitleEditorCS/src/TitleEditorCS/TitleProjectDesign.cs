@@ -1259,11 +1259,8 @@ namespace TitleEditorCS
 			return obRO;
 		}
 
-		private bool _copyFailed;
-
-		public void OnCopy()
+		public bool OnCopy()
 		{
-			_copyFailed = false;
 			try
 			{
 				MemoryStream o1 = new MemoryStream();
@@ -1292,18 +1289,18 @@ namespace TitleEditorCS
 				dataObj.SetData(isObject ? clipboardObjectFormat.Name : clipboardRegionsFormat.Name, buf);    //в dataObj BLOB
 				dataObj.SetData(data);											// в dataObj стринг
 				Clipboard.SetDataObject(dataObj, true);
+				return true;
 			}
 			catch (Exception ex)
 			{
-				_copyFailed = true;
 				Error.Show(ex, "Serialization Error");
+				return false;
 			}
 		}
 
 		public void OnCut()
 		{
-			OnCopy();
-			if (!_copyFailed)
+			if (OnCopy())
 				DeleteSelected(true);
 		}
 
