@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Odbc;
+using System.Security;
 using System.Text;
 using System.Threading;
 
@@ -115,6 +116,9 @@ namespace ElbeRex
             }
             catch
             {
+                // e.g. a malformed connection string: the thread ends, so Start may run it again
+                _running = false;
+                _state = ReaderFromSqlState.Stoped | ReaderFromSqlState.DBConnectError;
             }
         }
 
@@ -233,7 +237,7 @@ namespace ElbeRex
             {
                 for (int i = 0; i < _fldnm.Length; i++)
                 {
-                    s += String.Format("\t<{0}>{1}</{0}>\r\n", _fldnm[i], _crnt[i]);
+                    s += String.Format("\t<{0}>{1}</{0}>\r\n", _fldnm[i], SecurityElement.Escape(_crnt[i]));
                 }
             }
             s += "</Record>";

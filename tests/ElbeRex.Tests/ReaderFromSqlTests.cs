@@ -82,6 +82,27 @@ namespace ElbeRex.Tests
             finally { reader.Stop(); }
         }
 
+        [Fact]
+        public void MarkupInAValueIsEscapedInTheXml()
+        {
+            ReaderFromSql reader = new ReaderFromSql(Dsn, "SELECT 'a<b & c' AS name", 1);
+            reader.Start();
+            try
+            {
+                NextRow(reader);
+                Assert.Equal("<Record>\r\n\t<name>a&lt;b &amp; c</name>\r\n</Record>", reader.GetXML());
+            }
+            finally { reader.Stop(); }
+        }
+
+        [Fact]
+        public void AMalformedConnectionStringStopsWithAConnectError()
+        {
+            ReaderFromSql reader = new ReaderFromSql("DSN=ElbeRex;x", "SELECT name FROM elberex_rows", 1);
+            reader.Start();
+            WaitFor(() => reader.State == (ReaderFromSqlState.Stoped | ReaderFromSqlState.DBConnectError));
+        }
+
         [Theory]
         [InlineData("DSN=ElbeRexNoSuchSource", "SELECT name FROM elberex_rows", ReaderFromSqlState.DBConnectError)]
         [InlineData(Dsn, "SELECT nosuch FROM elberex_rows", ReaderFromSqlState.DBReadError)]
