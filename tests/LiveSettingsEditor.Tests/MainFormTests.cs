@@ -93,6 +93,15 @@ namespace LiveSettingsEditor.Tests
           Ui.Click(form, "newToolStripMenuItem_Click");
         }
         Assert.Equal(20, control.Duration);
+
+        // A recent file that has since gone is reported, and the open document stays.
+        File.Delete(file);
+        using (var answer = new ModalAnswer(DialogResult.No))
+        {
+          recent.DropDownItems[0].PerformClick();
+          Assert.Contains("a.ses", answer.Shown.Last());
+        }
+        Assert.Equal(20, control.Duration);
         Ui.Call(form, "NewFile", true);
       }
     }

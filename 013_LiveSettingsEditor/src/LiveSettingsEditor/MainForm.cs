@@ -354,7 +354,18 @@ namespace LiveSettingsEditor
     /// </summary>
     private void Open(string fileName)
     {
-      using (StreamReader reader = new StreamReader(fileName))
+      StreamReader reader;
+      try
+      {
+        reader = new StreamReader(fileName);
+      }
+      catch (IOException exc)
+      {
+        // A recent entry whose file has gone or is locked is reported; the open document stays.
+        MessageBox.Show(exc.Message, Assembly.GetExecutingAssembly().GetName().Name);
+        return;
+      }
+      using (reader)
       {
         bool modified;
         if (lsControl.LoadText(reader, out modified))
